@@ -1,0 +1,8 @@
+namespace Client.Shared.FromChildRefresh;
+
+public interface IFromChildRefreshService
+{
+    event Action? RefreshRequested;
+
+    void CallRequestRefresh();
+}

@@ -1,0 +1,7 @@
+namespace Client.Shared.Modals.Services.Abstracts;
+
+public interface ILoaderService
+{
+    void Show();
+    void Close();
+}
