@@ -22,24 +22,16 @@ global using Nethereum.Hex.HexTypes;
 global using Blazored.Modal;
 
 global using Client;
-global using Client.Configuration;
 global using Client.Extensions;
 global using Client.Models;
-global using Client.Models.Key;
 global using Client.Services;
-global using Client.Services.Api;
 global using Client.Services.BlazorInterop;
-global using Client.Services.Balance.Base;
-global using Client.Services.Balance.CrimeCashBalance;
-global using Client.Services.Balance.CrimeCashOthersBalance;
-global using Client.Services.Balance.LpStakingBalance;
-global using Client.Services.Balance.MasterBalance;
 global using Client.Services.CrimerInteraction;
-global using Client.Services.Pagination;
 global using Client.Services.WalletService;
 global using Client.Shared.FromChildRefresh;
 
 
+using Microsoft.Extensions.Configuration;
 using Microsoft.Extensions.DependencyInjection;
 using Nethereum.UI;
 using Plk.Blazor.DragDrop;
@@ -53,6 +45,15 @@ public class Program
         var builder = WebAssemblyHostBuilder.CreateDefault(args);
         builder.RootComponents.Add<App>("#app");
         builder.RootComponents.Add<HeadOutlet>("head::after");
+
+        AddServices(builder.Services, builder.Configuration, builder.Logging);
+
+        await builder.Build().RunAsync();
+    }
+
+    public static void AddServices(IServiceCollection services, IConfiguration configuration, ILoggingBuilder logging)
+    {
+        var builder = new { Services = services, Configuration = configuration, Logging = logging };
 
         builder.Services.AddScoped<Microsoft.Extensions.Logging.ILogger, Services.Logger.ConsoleLogger>();
 
@@ -86,7 +87,5 @@ public class Program
 
         var appState = new AppState(5000);
         builder.Services.AddSingleton(appState);
-
-        await builder.Build().RunAsync();
     }
 }

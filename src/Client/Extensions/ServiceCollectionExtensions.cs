@@ -106,7 +106,8 @@ namespace Client.Extensions
                 { "RpcPolicy", retryPolicy }
             };
             
-            services.AddPolicyRegistry(registry).AddHttpClient("Rpc", (IServiceProvider serviceProvider, HttpClient client) =>
+            services.AddPolicyRegistry(registry);
+            services.AddHttpClient("Rpc", (IServiceProvider serviceProvider, HttpClient client) =>
                 {
                     if (DateTime.UtcNow > NextRpcLatencyCheck)
                     {

@@ -16,7 +16,6 @@ using Client.Shared.Components.Loader;
 using Client.Shared.Dashboard.Balance;
 using Domain.CrimerInfoStorage.ContractDefinition;
 using Domain.Enums;
-using Domain.Models.Account;
 
 namespace Client.Pages
 {
@@ -121,7 +120,7 @@ namespace Client.Pages
             RenderTabButton(builder, DashboardBalanceType.Bank, "Bank");
             RenderTabButton(builder, DashboardBalanceType.Wallet, "Wallet Transactions");
             RenderTabButton(builder, DashboardBalanceType.StakingCrime, "Staking Crime");
-            RenderTabButton(builder, DashboardBalanceType.StakingDorteVik, "Staking DorteVik");
+            RenderTabButton(builder, DashboardBalanceType.StakingCrimeCash, "Staking DorteVik");
 
             if (IsAvailableLiquidityPoolToken)
             {
@@ -180,11 +179,11 @@ namespace Client.Pages
                 builder.AddAttribute(59, "LinkName", DashboardBalanceType.StakingCrime.ToString());
                 builder.CloseComponent();
             }
-            else if (ActiveTabName == DashboardBalanceType.StakingDorteVik.ToString())
+            else if (ActiveTabName == DashboardBalanceType.StakingCrimeCash.ToString())
             {
-                builder.OpenComponent<StakingDorteVikTransactionComponent>(60);
+                builder.OpenComponent<StakingCrimeCashTransactionComponent>(60);
                 builder.AddAttribute(61, "FarmService", FarmService);
-                builder.AddAttribute(62, "LinkName", DashboardBalanceType.StakingDorteVik.ToString());
+                builder.AddAttribute(62, "LinkName", DashboardBalanceType.StakingCrimeCash.ToString());
                 builder.CloseComponent();
             }
             else if (CurrentLiquidityPoolIndexActive > 0)
@@ -246,7 +245,7 @@ namespace Client.Pages
                     "Withdrawal without tax is available in 48 hours.",
                     "If you want to withdraw sooner than 48 hours - the fee will be 2%."
                 },
-                DashboardBalanceType.StakingDorteVik => new[]
+                DashboardBalanceType.StakingCrimeCash => new[]
                 {
                     "You can claim your rewards only once a day. Your reward will be BURNED, if you forget to claim it.",
                     "You cannot claim your reward the same day you staked your tokens."
@@ -348,7 +347,7 @@ namespace Client.Pages
             {
                 if (FarmService != null)
                 {
-                    FarmStakingBlockInfos = await FarmService.GetAllPoolsExceptDorteVikPool();
+                    FarmStakingBlockInfos = await FarmService.GetAllPoolsExceptCrimeCashPool();
                 }
             }
             catch (Exception e)
@@ -366,7 +365,7 @@ namespace Client.Pages
                 DashboardBalanceType.Bank => DashboardBalanceType.Bank,
                 DashboardBalanceType.Wallet => DashboardBalanceType.Wallet,
                 DashboardBalanceType.StakingCrime => DashboardBalanceType.StakingCrime,
-                DashboardBalanceType.StakingDorteVik => DashboardBalanceType.StakingDorteVik,
+                DashboardBalanceType.StakingCrimeCash => DashboardBalanceType.StakingCrimeCash,
                 _ => DashboardBalanceType.None
             };
             CurrentLiquidityPoolIndexActive = 0;

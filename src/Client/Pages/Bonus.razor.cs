@@ -99,12 +99,12 @@ namespace Client.Pages
             if(string.IsNullOrEmpty(AppState.CurrentAccountAddress)) {
                 if (!AppState.IsMetamaskAvailable)
                 {
-                    ToastService.ShowError("Please install Metamask", "");
+                    ToastService.ShowError("Please install Metamask");
                 }
 
                 if (!AppState.IsMetamaskConnected)
                 {
-                    ToastService.ShowError("Please connect Metamask", "");
+                    ToastService.ShowError("Please connect Metamask");
                 }
                 
                 NavigationManager.NavigateTo("landing", false, false);
@@ -113,7 +113,7 @@ namespace Client.Pages
 
             if (string.IsNullOrEmpty(_inputKey))
             {
-                ToastService.ShowError("You are trying to use the wrong key", "");
+                ToastService.ShowError("You are trying to use the wrong key");
                 return;
             }
             
@@ -128,18 +128,18 @@ namespace Client.Pages
                 var response = await Loader.WaitFor(HttpService.PostAsync<SendBonusResponse, SendBonusRequest>("Bonus/SendBonus", request));
 
                 if (response.Status.Contains("Success")) {
-                    ToastService.ShowSuccess(response.Status, "");
+                    ToastService.ShowSuccess(response.Status);
                 }
                 else
                 {
-                    ToastService.ShowError(response.Status.Length < 50 ? response.Status : "Error", "");
+                    ToastService.ShowError(response.Status.Length < 50 ? response.Status : "Error");
                     Logger.LogError("GetBonus exception: " + response.Status);
                 }
                     
             }
             catch(Exception e)
             {
-                ToastService.ShowError("Error", "");
+                ToastService.ShowError("Error");
                 Logger.LogError("GetBonus exception: " + e.Message);
             }
         }

@@ -2,12 +2,11 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
-using Client.Configs;
 using Client.Extensions;
-using Client.Pages.FightPage.Model;
 using Client.Services.Http;
 using Client.Services.Nonce;
 using Domain.Models;
+using Domain.Models.Enums;
 using Domain.Models.Entities;
 using Domain.Models.HttpModels;
 using Microsoft.AspNetCore.Components;
@@ -70,7 +69,7 @@ namespace Client.Pages
                 builder.AddMarkupContent(11, "\n");
                 builder.OpenElement(12, "p");
                 builder.AddContent(13, "Clan role: ");
-                builder.AddContent(14, _currentCrimerWithClanInfo.ClanRole == ClanRoles.Leader ? "Leader" : "Member");
+                builder.AddContent(14, _currentCrimerWithClanInfo.ClanRole == ClanRole.Leader ? "Leader" : "Member");
                 builder.CloseElement();
                 builder.AddMarkupContent(15, "\n");
                 builder.OpenElement(16, "p");
@@ -86,7 +85,7 @@ namespace Client.Pages
                     EventCallback.Factory.Create<MouseEventArgs>(this, () => TryLeaveClan()));
                 builder.AddContent(25, "Leave");
                 builder.CloseElement();
-                if (_currentCrimerWithClanInfo.ClanRole == ClanRoles.Leader)
+                if (_currentCrimerWithClanInfo.ClanRole == ClanRole.Leader)
                 {
                     builder.OpenElement(26, "button");
                     builder.AddAttribute(27, "onclick",
@@ -101,8 +100,8 @@ namespace Client.Pages
                     builder.OpenElement(29, "p");
                     builder.AddContent(30, clanMember.CrimerAddress);
                     builder.AddContent(31, " - ");
-                    builder.AddContent(32, clanMember.ClanRole == ClanRoles.Leader ? "Leader" : "Member");
-                    if (_currentCrimerWithClanInfo.ClanRole == ClanRoles.Leader &&
+                    builder.AddContent(32, clanMember.ClanRole == ClanRole.Leader ? "Leader" : "Member");
+                    if (_currentCrimerWithClanInfo.ClanRole == ClanRole.Leader &&
                         AppState.CurrentAccountAddress != clanMember.CrimerAddress)
                     {
                         builder.OpenElement(33, "button");
@@ -202,7 +201,7 @@ namespace Client.Pages
         {
             try
             {
-                if (_currentCrimerWithClanInfo!.ClanRole == ClanRoles.Leader)
+                if (_currentCrimerWithClanInfo!.ClanRole == ClanRole.Leader)
                 {
                     ToastService.ShowError("Clan leader cannot leave");
                     return;

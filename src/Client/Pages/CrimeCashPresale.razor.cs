@@ -1,5 +1,4 @@
 using Blazored.Toast.Services;
-using Client.Infrastructure.Helpers.Web3;
 using Client.Services;
 using Client.Services.NethereumServiceManager;
 using Client.Shared.Components.Loader;

@@ -457,7 +457,7 @@ namespace Client.Pages
         private void OnLeave(object sender, LocationChangedEventArgs args)
         {
             if (!_hasChanges) return;
-            ToastService.ShowWarning("You have unsaved changes. Make your changes again and save them.", "");
+            ToastService.ShowWarning("You have unsaved changes. Make your changes again and save them.");
             _hasChanges = false;
         }
 

@@ -2,7 +2,6 @@ using System.Numerics;
 using Blazored.Modal;
 using Blazored.Modal.Services;
 using Blazored.Toast.Services;
-using Client.Exceptions;
 using Client.Extensions;
 using Client.Models;
 using Client.Services;
@@ -29,6 +28,7 @@ using Microsoft.Extensions.Configuration;
 using Microsoft.Extensions.Logging;
 using Microsoft.JSInterop;
 using Nethereum.Contracts;
+using Error = Client.Shared.Error;
 using Nethereum.Hex.HexTypes;
 using Nethereum.RPC.Eth.DTOs;
 

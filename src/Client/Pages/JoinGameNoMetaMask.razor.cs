@@ -10,7 +10,6 @@ using Client.Shared;
 using Client.Shared.Components.Loader;
 using Client.Shared.Layouts;
 
-using ClientAppState;
 
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Rendering;

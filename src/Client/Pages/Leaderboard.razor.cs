@@ -112,7 +112,7 @@ public partial class Leaderboard : StateDataChangeableBase
     {
         if (AppState.IsMetamaskConnected)
         {
-            _web3 = await _loader.WaitFor(EthereumHostProvider.GetWeb3Async(), withRerender: true);
+            _web3 = await _loader.WaitFor(EthereumHostProvider.GetWeb3Async(), disableBackground: true);
             _stakeCrime =
                 (await _serviceManager.CrimeGoldStakingService.StakedQueryAsync(AppState.CurrentAccountAddress))
                 .ToDecimal(CrimeDecimals);
@@ -317,11 +317,11 @@ public partial class Leaderboard : StateDataChangeableBase
                 _leaderboard = _overallLeaderboardType switch
                 {
                     OverallLeaderboardTypes.Crime =>
-                        await _leaderboardService.GetLeaderboardOverallCrime(_round, asc: true),
+                        await _leaderboardService.GetLeaderboardOverallCrime(_round, fromDB: true),
                     OverallLeaderboardTypes.Weapons => await _leaderboardService.GetLeaderboardOverallWeapons(_round,
-                        asc: true),
+                        fromDB: true),
                     OverallLeaderboardTypes.Perks => await _leaderboardService.GetLeaderboardOverallPerks(_round,
-                        asc: true),
+                        fromDB: true),
                     _ => _leaderboard
                 };
 
@@ -330,15 +330,15 @@ public partial class Leaderboard : StateDataChangeableBase
                 _leaderboard = _monthlyLeaderboardType switch
                 {
                     MonthlyLeaderboardTypes.Power => await _leaderboardService.GetLeaderboardMonthlyPower(_round,
-                        asc: true),
+                        fromDB: true),
                     MonthlyLeaderboardTypes.Cash => await _leaderboardService.GetLeaderboardMonthlyCash(_round,
-                        asc: true),
+                        fromDB: true),
                     MonthlyLeaderboardTypes.Referrals => await _leaderboardService.GetLeaderboardMonthlyReferrals(
-                        _round, asc: true),
+                        _round, fromDB: true),
                     MonthlyLeaderboardTypes.Weapons => await _leaderboardService.GetLeaderboardMonthlyWeapons(_round,
-                        asc: true),
+                        fromDB: true),
                     MonthlyLeaderboardTypes.Perks => await _leaderboardService.GetLeaderboardMonthlyPerks(_round,
-                        asc: true),
+                        fromDB: true),
                     _ => _leaderboard
                 };
 
@@ -347,9 +347,9 @@ public partial class Leaderboard : StateDataChangeableBase
                 _leaderboard = _weeklyLeaderboardType switch
                 {
                     WeeklyLeaderboardTypes.Power => await _leaderboardService.GetLeaderboardWeeklyPower(_round, _week,
-                        asc: true),
+                        fromDB: true),
                     WeeklyLeaderboardTypes.Cash => await _leaderboardService.GetLeaderboardWeeklyCash(_round, _week,
-                        asc: true),
+                        fromDB: true),
                     _ => _leaderboard
                 };
 
@@ -404,7 +404,7 @@ public partial class Leaderboard : StateDataChangeableBase
         {
             _logger.LogError("WithdrawCrimeCashAndUnstakeLPTokensFromPrevRound: " +
                              ex.Message);
-            _toastService.ShowError("Error", "");
+            _toastService.ShowError("Error");
         }
     }
 
@@ -433,11 +433,11 @@ public partial class Leaderboard : StateDataChangeableBase
                         OldCrimeCashAddress = crimeCashAddress.CrimeCash,
                         GasPrice = gasPrice
                     });
-            _toastService.ShowSuccess("WithdrawCrimeCashFromPrevRound: Success", "");
+            _toastService.ShowSuccess("WithdrawCrimeCashFromPrevRound: Success");
         }
         else
         {
-            _toastService.ShowInfo("WithdrawCrimeCashFromPrevRound: No ccash to withdraw", "");
+            _toastService.ShowInfo("WithdrawCrimeCashFromPrevRound: No ccash to withdraw");
         }
     }
 
@@ -473,11 +473,11 @@ public partial class Leaderboard : StateDataChangeableBase
 
         if (isUnstaked)
         {
-            _toastService.ShowSuccess("UnstakeLPTokensFromPrevRound: Success", "");
+            _toastService.ShowSuccess("UnstakeLPTokensFromPrevRound: Success");
         }
         else
         {
-            _toastService.ShowInfo("UnstakeLPTokensFromPrevRound: No token to unstake", "");
+            _toastService.ShowInfo("UnstakeLPTokensFromPrevRound: No token to unstake");
         }
     }
 }

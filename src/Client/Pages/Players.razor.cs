@@ -3,11 +3,9 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
 using BlazorPagination;
-using Client.Components;
 using Client.Models;
 using Client.Shared;
 using Client.Shared.Components.Loader;
-using Domain.Contracts;
 using Domain.CrimerInfo.ContractDefinition;
 using Domain.CrimerInfoStorage.ContractDefinition;
 using Domain.Enums;
@@ -203,9 +201,9 @@ namespace Client.Pages
         private void RenderSortIcon(RenderTreeBuilder builder, int sequence, CrimerInfoStorageOrderByType orderBy)
         {
             builder.OpenRegion(sequence);
-            if (_orderByFilter.OrderByDirectionType == OrderByDirectionType.Down && _orderByFilter.crimerInfoStorageOrderByType == orderBy)
+            if (_orderByFilter.OrderByDirectionType == OrderByDirectionType.Descending && _orderByFilter.crimerInfoStorageOrderByType == orderBy)
                 builder.AddMarkupContent(0, SortDownIcon);
-            else if (_orderByFilter.OrderByDirectionType == OrderByDirectionType.Up && _orderByFilter.crimerInfoStorageOrderByType == orderBy)
+            else if (_orderByFilter.OrderByDirectionType == OrderByDirectionType.Ascending && _orderByFilter.crimerInfoStorageOrderByType == orderBy)
                 builder.AddMarkupContent(1, SortUpIcon);
             else
                 builder.AddMarkupContent(2, SortNoneIcon);
@@ -517,14 +515,14 @@ namespace Client.Pages
                 {
                     CrimerInfoStorageOrderByType.None =>
                         await SubgraphQueryService.GetPartCrimerInfoStoragesBySeasonNumber((int)AppState.RoundNumber, first, skipAmount),
-                    CrimerInfoStorageOrderByType.Power when orderByDirection == OrderByDirectionType.Down =>
-                        await SubgraphQueryService.GetPartCrimerInfoStoragesBySeasonNumberOrderByParam((int)AppState.RoundNumber, CrimerInfoStorageOrderByType.Power, OrderByDirectionType.Down, first, skipAmount),
-                    CrimerInfoStorageOrderByType.Power when orderByDirection == OrderByDirectionType.Up =>
-                        await SubgraphQueryService.GetPartCrimerInfoStoragesBySeasonNumberOrderByParam((int)AppState.RoundNumber, CrimerInfoStorageOrderByType.Power, OrderByDirectionType.Up, first, skipAmount),
-                    CrimerInfoStorageOrderByType.CoinInHand when orderByDirection == OrderByDirectionType.Up =>
-                        await SubgraphQueryService.GetPartCrimerInfoStoragesBySeasonNumberOrderByParam((int)AppState.RoundNumber, CrimerInfoStorageOrderByType.CoinInHand, OrderByDirectionType.Up, first, skipAmount),
-                    CrimerInfoStorageOrderByType.CoinInHand when orderByDirection == OrderByDirectionType.Down =>
-                        await SubgraphQueryService.GetPartCrimerInfoStoragesBySeasonNumberOrderByParam((int)AppState.RoundNumber, CrimerInfoStorageOrderByType.CoinInHand, OrderByDirectionType.Down, first, skipAmount),
+                    CrimerInfoStorageOrderByType.Power when orderByDirection == OrderByDirectionType.Descending =>
+                        await SubgraphQueryService.GetPartCrimerInfoStoragesBySeasonNumberOrderByParam((int)AppState.RoundNumber, CrimerInfoStorageOrderByType.Power, OrderByDirectionType.Descending, first, skipAmount),
+                    CrimerInfoStorageOrderByType.Power when orderByDirection == OrderByDirectionType.Ascending =>
+                        await SubgraphQueryService.GetPartCrimerInfoStoragesBySeasonNumberOrderByParam((int)AppState.RoundNumber, CrimerInfoStorageOrderByType.Power, OrderByDirectionType.Ascending, first, skipAmount),
+                    CrimerInfoStorageOrderByType.CoinInHand when orderByDirection == OrderByDirectionType.Ascending =>
+                        await SubgraphQueryService.GetPartCrimerInfoStoragesBySeasonNumberOrderByParam((int)AppState.RoundNumber, CrimerInfoStorageOrderByType.CoinInHand, OrderByDirectionType.Ascending, first, skipAmount),
+                    CrimerInfoStorageOrderByType.CoinInHand when orderByDirection == OrderByDirectionType.Descending =>
+                        await SubgraphQueryService.GetPartCrimerInfoStoragesBySeasonNumberOrderByParam((int)AppState.RoundNumber, CrimerInfoStorageOrderByType.CoinInHand, OrderByDirectionType.Descending, first, skipAmount),
                     _ => throw new ArgumentOutOfRangeException(nameof(crimerInfoStorageOrderByType), $"Not expected order by type value: {crimerInfoStorageOrderByType}")
                 };
 
@@ -694,15 +692,15 @@ namespace Client.Pages
             _orderByFilter = previous switch
             {
                 (OrderByDirectionType.None, CrimerInfoStorageOrderByType.None) =>
-                    (OrderByDirectionType.Up, CrimerInfoStorageOrderByType.Power),
-                (OrderByDirectionType.Up, CrimerInfoStorageOrderByType.Power) =>
-                    (OrderByDirectionType.Down, CrimerInfoStorageOrderByType.Power),
-                (OrderByDirectionType.Down, CrimerInfoStorageOrderByType.Power) =>
+                    (OrderByDirectionType.Ascending, CrimerInfoStorageOrderByType.Power),
+                (OrderByDirectionType.Ascending, CrimerInfoStorageOrderByType.Power) =>
+                    (OrderByDirectionType.Descending, CrimerInfoStorageOrderByType.Power),
+                (OrderByDirectionType.Descending, CrimerInfoStorageOrderByType.Power) =>
                     (OrderByDirectionType.None, CrimerInfoStorageOrderByType.None),
-                (OrderByDirectionType.Up, CrimerInfoStorageOrderByType.CoinInHand) =>
-                    (OrderByDirectionType.Up, CrimerInfoStorageOrderByType.Power),
-                (OrderByDirectionType.Down, CrimerInfoStorageOrderByType.CoinInHand) =>
-                    (OrderByDirectionType.Up, CrimerInfoStorageOrderByType.Power),
+                (OrderByDirectionType.Ascending, CrimerInfoStorageOrderByType.CoinInHand) =>
+                    (OrderByDirectionType.Ascending, CrimerInfoStorageOrderByType.Power),
+                (OrderByDirectionType.Descending, CrimerInfoStorageOrderByType.CoinInHand) =>
+                    (OrderByDirectionType.Ascending, CrimerInfoStorageOrderByType.Power),
                 _ => throw new ArgumentOutOfRangeException(nameof(previous), $"Not expected order by : {previous.crimerInfoStorageOrderByType} or directionType : {previous.OrderByDirectionType}")
             };
 
@@ -715,15 +713,15 @@ namespace Client.Pages
             _orderByFilter = previous switch
             {
                 (OrderByDirectionType.None, CrimerInfoStorageOrderByType.None) =>
-                    (OrderByDirectionType.Up, CrimerInfoStorageOrderByType.CoinInHand),
-                (OrderByDirectionType.Up, CrimerInfoStorageOrderByType.CoinInHand) =>
-                    (OrderByDirectionType.Down, CrimerInfoStorageOrderByType.CoinInHand),
-                (OrderByDirectionType.Up, CrimerInfoStorageOrderByType.Power) =>
-                    (OrderByDirectionType.Up, CrimerInfoStorageOrderByType.CoinInHand),
-                (OrderByDirectionType.Down, CrimerInfoStorageOrderByType.CoinInHand) =>
+                    (OrderByDirectionType.Ascending, CrimerInfoStorageOrderByType.CoinInHand),
+                (OrderByDirectionType.Ascending, CrimerInfoStorageOrderByType.CoinInHand) =>
+                    (OrderByDirectionType.Descending, CrimerInfoStorageOrderByType.CoinInHand),
+                (OrderByDirectionType.Ascending, CrimerInfoStorageOrderByType.Power) =>
+                    (OrderByDirectionType.Ascending, CrimerInfoStorageOrderByType.CoinInHand),
+                (OrderByDirectionType.Descending, CrimerInfoStorageOrderByType.CoinInHand) =>
                     (OrderByDirectionType.None, CrimerInfoStorageOrderByType.None),
-                (OrderByDirectionType.Down, CrimerInfoStorageOrderByType.Power) =>
-                    (OrderByDirectionType.Up, CrimerInfoStorageOrderByType.CoinInHand),
+                (OrderByDirectionType.Descending, CrimerInfoStorageOrderByType.Power) =>
+                    (OrderByDirectionType.Ascending, CrimerInfoStorageOrderByType.CoinInHand),
                 _ => throw new ArgumentOutOfRangeException(nameof(previous), $"Not expected order by : {previous.crimerInfoStorageOrderByType} or directionType : {previous.OrderByDirectionType}")
             };
 
@@ -737,17 +735,17 @@ namespace Client.Pages
             {
                 CrimerInfoStorageOrderByType.None =>
                     await LoadUpCrimerInfoStoragesBySeasonNumber(PlayersOnPage),
-                CrimerInfoStorageOrderByType.CoinInHand when orderByCoinDirection == OrderByDirectionType.Down =>
-                    await LoadUpCrimerInfoStoragesBySeasonNumber(PlayersOnPage, orderByDirection: OrderByDirectionType.Down,
+                CrimerInfoStorageOrderByType.CoinInHand when orderByCoinDirection == OrderByDirectionType.Descending =>
+                    await LoadUpCrimerInfoStoragesBySeasonNumber(PlayersOnPage, orderByDirection: OrderByDirectionType.Descending,
                         crimerInfoStorageOrderByType: CrimerInfoStorageOrderByType.CoinInHand),
-                CrimerInfoStorageOrderByType.CoinInHand when orderByCoinDirection == OrderByDirectionType.Up =>
-                    await LoadUpCrimerInfoStoragesBySeasonNumber(PlayersOnPage, orderByDirection: OrderByDirectionType.Up,
+                CrimerInfoStorageOrderByType.CoinInHand when orderByCoinDirection == OrderByDirectionType.Ascending =>
+                    await LoadUpCrimerInfoStoragesBySeasonNumber(PlayersOnPage, orderByDirection: OrderByDirectionType.Ascending,
                         crimerInfoStorageOrderByType: CrimerInfoStorageOrderByType.CoinInHand),
-                CrimerInfoStorageOrderByType.Power when orderByCoinDirection == OrderByDirectionType.Down =>
-                    await LoadUpCrimerInfoStoragesBySeasonNumber(PlayersOnPage, orderByDirection: OrderByDirectionType.Down,
+                CrimerInfoStorageOrderByType.Power when orderByCoinDirection == OrderByDirectionType.Descending =>
+                    await LoadUpCrimerInfoStoragesBySeasonNumber(PlayersOnPage, orderByDirection: OrderByDirectionType.Descending,
                         crimerInfoStorageOrderByType: CrimerInfoStorageOrderByType.Power),
-                CrimerInfoStorageOrderByType.Power when orderByCoinDirection == OrderByDirectionType.Up =>
-                    await LoadUpCrimerInfoStoragesBySeasonNumber(PlayersOnPage, orderByDirection: OrderByDirectionType.Up,
+                CrimerInfoStorageOrderByType.Power when orderByCoinDirection == OrderByDirectionType.Ascending =>
+                    await LoadUpCrimerInfoStoragesBySeasonNumber(PlayersOnPage, orderByDirection: OrderByDirectionType.Ascending,
                         crimerInfoStorageOrderByType: CrimerInfoStorageOrderByType.Power),
                 _ => throw new ArgumentOutOfRangeException(nameof(orderBy), orderBy, null)
             };

@@ -334,8 +334,7 @@ public class Profile : StateDataChangeableBase
             if (imageExtension is not (".jpg" or ".jpeg" or ".png" or ".gif" or ".tiff" or ".tif" or ".svg"))
             {
                 ToastService.ShowError(
-                    "Please upload an image! File extension should be: .jpg, .jpeg, .png, .svg, .gif, .tiff, .tif !",
-                    "");
+                    "Please upload an image! File extension should be: .jpg, .jpeg, .png, .svg, .gif, .tiff, .tif !");
 
                 return;
             }
@@ -343,7 +342,7 @@ public class Profile : StateDataChangeableBase
 
             if (browseFile.Size > MaxImageSize)
             {
-                ToastService.ShowError("You can upload 2 MB picture maximum!", "");
+                ToastService.ShowError("You can upload 2 MB picture maximum!");
                 return;
             }
 
@@ -353,7 +352,7 @@ public class Profile : StateDataChangeableBase
         catch (Exception e)
         {
             Logger.LogError(e.Message);
-            ToastService.ShowError("Image update failed", "");
+            ToastService.ShowError("Image update failed");
         }
 
         StateHasChanged();
@@ -390,7 +389,7 @@ public class Profile : StateDataChangeableBase
                 || userName.Length > AvailableSymbolsLengthUsername
                 || !UserNameRegex.IsMatch(userName.Trim()))
             {
-                ToastService.ShowError("Only latin symbols, '-', '_' available in username!", "");
+                ToastService.ShowError("Only latin symbols, '-', '_' available in username!");
                 return;
             }
 
@@ -398,8 +397,7 @@ public class Profile : StateDataChangeableBase
             if (!string.IsNullOrWhiteSpace(desc) && !DescriptionRegex.IsMatch(desc))
             {
                 ToastService.ShowError(
-                    "Only latin symbols, '-', '_', '.', ',', '!', '?', ';' available in description!",
-                    "");
+                    "Only latin symbols, '-', '_', '.', ',', '!', '?', ';' available in description!");
 
                 return;
             }
@@ -409,7 +407,7 @@ public class Profile : StateDataChangeableBase
 
             if (string.IsNullOrEmpty(nonce))
             {
-                ToastService.ShowError("Failed to auth", "");
+                ToastService.ShowError("Failed to auth");
 
                 return;
             }
@@ -455,7 +453,7 @@ public class Profile : StateDataChangeableBase
 
             if (showToast)
             {
-                ToastService.ShowSuccess("Info successfully updated", "");
+                ToastService.ShowSuccess("Info successfully updated");
             }
 
             AppState.InvokeStateUpdate();
@@ -463,7 +461,7 @@ public class Profile : StateDataChangeableBase
         catch (Exception e)
         {
             Logger.LogError(e.Message);
-            ToastService.ShowError("Info update failed", "");
+            ToastService.ShowError("Info update failed");
         }
 
         StateHasChanged();

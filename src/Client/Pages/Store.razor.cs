@@ -347,7 +347,7 @@ public class Store : StateDataChangeableBase
     }
 
     private async Task<IDictionary<Asset, bool>> GetAssets(
-        OrderByDirectionType orderByDirection = OrderByDirectionType.Normal,
+        OrderByDirectionType orderByDirection = OrderByDirectionType.None,
         AssetOrderByType assetOrderByType = AssetOrderByType.None)
     {
         var assetsDictionary = new Dictionary<Asset, bool>();
@@ -411,11 +411,11 @@ public class Store : StateDataChangeableBase
     {
         _orderByFilter = _orderByFilter switch
         {
-            (OrderByDirectionType.Normal, AssetOrderByType.None) => new ValueTuple<OrderByDirectionType, AssetOrderByType>(OrderByDirectionType.Ascending, AssetOrderByType.Power),
+            (OrderByDirectionType.None, AssetOrderByType.None) => new ValueTuple<OrderByDirectionType, AssetOrderByType>(OrderByDirectionType.Ascending, AssetOrderByType.Power),
             (OrderByDirectionType.Ascending, AssetOrderByType.Cost) => new ValueTuple<OrderByDirectionType, AssetOrderByType>(OrderByDirectionType.Ascending, AssetOrderByType.Power),
             (OrderByDirectionType.Ascending, AssetOrderByType.Power) => new ValueTuple<OrderByDirectionType, AssetOrderByType>(OrderByDirectionType.Descending, AssetOrderByType.Power),
             (OrderByDirectionType.Descending, AssetOrderByType.Cost) => new ValueTuple<OrderByDirectionType, AssetOrderByType>(OrderByDirectionType.Ascending, AssetOrderByType.Power),
-            (OrderByDirectionType.Descending, AssetOrderByType.Power) => new ValueTuple<OrderByDirectionType, AssetOrderByType>(OrderByDirectionType.Normal, AssetOrderByType.None),
+            (OrderByDirectionType.Descending, AssetOrderByType.Power) => new ValueTuple<OrderByDirectionType, AssetOrderByType>(OrderByDirectionType.None, AssetOrderByType.None),
             _ => throw new ArgumentOutOfRangeException("previous", $"Not expected order by : {_orderByFilter.Item2} or directionType : {_orderByFilter.Item1}")
         };
         await OrderByFilter(_orderByFilter.Item1, _orderByFilter.Item2);
@@ -425,9 +425,9 @@ public class Store : StateDataChangeableBase
     {
         _orderByFilter = _orderByFilter switch
         {
-            (OrderByDirectionType.Normal, AssetOrderByType.None) => new ValueTuple<OrderByDirectionType, AssetOrderByType>(OrderByDirectionType.Ascending, AssetOrderByType.Cost),
+            (OrderByDirectionType.None, AssetOrderByType.None) => new ValueTuple<OrderByDirectionType, AssetOrderByType>(OrderByDirectionType.Ascending, AssetOrderByType.Cost),
             (OrderByDirectionType.Descending, AssetOrderByType.Power) => new ValueTuple<OrderByDirectionType, AssetOrderByType>(OrderByDirectionType.Ascending, AssetOrderByType.Cost),
-            (OrderByDirectionType.Descending, AssetOrderByType.Cost) => new ValueTuple<OrderByDirectionType, AssetOrderByType>(OrderByDirectionType.Normal, AssetOrderByType.None),
+            (OrderByDirectionType.Descending, AssetOrderByType.Cost) => new ValueTuple<OrderByDirectionType, AssetOrderByType>(OrderByDirectionType.None, AssetOrderByType.None),
             (OrderByDirectionType.Ascending, AssetOrderByType.Cost) => new ValueTuple<OrderByDirectionType, AssetOrderByType>(OrderByDirectionType.Descending, AssetOrderByType.Cost),
             (OrderByDirectionType.Ascending, AssetOrderByType.Power) => new ValueTuple<OrderByDirectionType, AssetOrderByType>(OrderByDirectionType.Ascending, AssetOrderByType.Cost),
             _ => throw new ArgumentOutOfRangeException("previous", $"Not expected order by : {_orderByFilter.Item2} or directionType : {_orderByFilter.Item1}")

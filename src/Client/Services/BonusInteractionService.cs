@@ -1,6 +1,5 @@
 using Client.Services.Http;
 using Domain.Models.Entities;
-using Domain.Models.Extensions;
 using Domain.Models.HttpModels;
 using System.Collections.Generic;
 using System.Threading.Tasks;

@@ -58,7 +58,7 @@ public class CacheService : ICacheService
             return new ValueTask<string>(cached);
         }
         return new ValueTask<string>(CallRequestAndCachedAsync(cachekey,
-            () => _http.PostAsync<object?>(uri, null, headers),
+            () => _http.PostAsync<object?>(uri, headers: headers),
             cacheExpiration));
     }
 

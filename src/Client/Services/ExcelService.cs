@@ -10,7 +10,6 @@ namespace Client.Services
         public static byte[] ConvertIEnumerableToBytes<T>(IEnumerable<T> list) where T : class
         {
             var stream = new MemoryStream();
-            ExcelPackage.LicenseContext = LicenseContext.Commercial;
             using (var package = new ExcelPackage(stream))
             {
                 var sheet = package.Workbook.Worksheets.Add("T");

@@ -68,7 +68,7 @@ namespace Client.Services
 		/// cost = 6800000000000000000 - 6.80
 		/// </summary>
 		/// <param name="cost">Must contain 0x...</param>
-		public static string GetNumberWithoutPrecision(string cost, byte decimals)
+		public static string GetNumberWithoutPrecision(string cost, byte decimals = 2)
 		{
 			BigInteger temp = new Nethereum.Hex.HexTypes.HexBigInteger(cost).Value;
 			return new Nethereum.Hex.HexTypes.HexBigInteger(BigInteger.Divide(temp, BigInteger.Pow(10, decimals))).HexValue;

@@ -126,7 +126,7 @@ namespace Client.Shared
                         .Select(e => e.Event)
                         .Single();
                     ToastService.ShowSuccess(
-                        $"You successfully looted {stealCash.StolenCash.ToDecimal(CcashPrecision)} CCASH", "");
+                        $"You successfully looted {stealCash.StolenCash.ToDecimal(CcashPrecision)} CCASH");
 
                     _cash -= stealCash.StolenCash;
                     

@@ -22,7 +22,7 @@ using Client.Services.Http;
 
 namespace Client.Shared
 {
-    [Layout(typeof(Dashboard))]
+    [Layout(typeof(Pages.Dashboard))]
     public class DashboardAssets : StateDataChangeableBase
     {
         private const string CssScope = "b-x17afj3lsm";
@@ -248,7 +248,7 @@ namespace Client.Shared
             userAssetStatistic = userAssetStatistic
                 .Where(v => v.Crimer.ToLower().Equals(AppState.CurrentAccountAddress, StringComparison.InvariantCultureIgnoreCase));
 
-            var assets = await HttpService.GetAsync<List<Asset>>("assets") ?? new List<Asset>();
+            var assets = await HttpService.GetAsync<List<Domain.Models.Entities.Asset>>("assets") ?? new List<Domain.Models.Entities.Asset>();
 
             var boosts = assets.Where(t => t.Type == 3);
             var list = userAssetStatistic

@@ -136,7 +136,7 @@ public class GameSettings : StateDataChangeableBase
     protected override Task OnInitializedAsync()
     {
        
-        return Loader.WaitFor(Initialize(), withStateHasChanged: true);
+        return Loader.WaitFor(Initialize(), disableBackground: true);
         
     }
     private async Task Initialize()
@@ -188,7 +188,7 @@ public class GameSettings : StateDataChangeableBase
         try
         {
             _changeNftRollsAmountBtnDisabled = true;
-            await Loader.WaitFor(ChangeNftRollsAmount(), withStateHasChanged: true);
+            await Loader.WaitFor(ChangeNftRollsAmount(), disableBackground: true);
 
         }
         catch (Exception ex)
@@ -224,7 +224,7 @@ public class GameSettings : StateDataChangeableBase
     }
     protected override async Task OnAppStateChange(object sender, Services.AppState newAccount)
     {
-        await Loader.WaitFor(Initialize(), withStateHasChanged: true);
+        await Loader.WaitFor(Initialize(), disableBackground: true);
     }
     private async Task ChangeSettings()
     {
@@ -258,7 +258,7 @@ public class GameSettings : StateDataChangeableBase
 
             var receipt = await Loader.WaitFor(
                     contract.SetGameSettingsRequestAndWaitForReceiptAsync(command), 
-                    withStateHasChanged: true);
+                    disableBackground: true);
             ToastService.ShowSuccess("Params successfully updated");
             
         }

@@ -1,7 +1,6 @@
 using BlazorPagination;
 using Blazored.SessionStorage;
 using Blazored.Toast.Services;
-using Client.Extensions.Versize;
 using Client.Pages;
 using Client.Services;
 using Client.Services.Clipboard;
@@ -9,7 +8,6 @@ using Client.Services.CrimerInteraction;
 using Client.Services.Http;
 using Client.Services.NethereumServiceManager;
 using Client.Shared.Components.Loader;
-using Client.Utils;
 using Domain.Models.Entities;
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Rendering;

@@ -327,13 +327,13 @@ public class UserStateBar : StateDataChangeableBase
 
         if (datetime <= 0)
         {
-            ToastService.ShowWarning("Protection has been disabled. You aren't now protected from players.", "");
+            ToastService.ShowWarning("Protection has been disabled. You aren't now protected from players.");
         }
         else
         {
             var timeSpan = TimeSpan.FromSeconds(datetime);
             var timeStr = $"{timeSpan.Minutes:D2}min : {timeSpan.Seconds:D2}sec";
-            ToastService.ShowSuccess($"Protection has been enabled. You are now protected from loots for {timeStr}.", "");
+            ToastService.ShowSuccess($"Protection has been enabled. You are now protected from loots for {timeStr}.");
         }
     }
 

@@ -12,11 +12,14 @@ using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Forms;
 using Microsoft.Extensions.Configuration;
 using Microsoft.Extensions.Logging;
+using Nethereum.Contracts;
 using Nethereum.Hex.HexTypes;
 using Nethereum.UI;
 using Nethereum.Web3;
 
 namespace Client.Shared.AdminMenu;
+
+using Asset = Domain.Models.Entities.Asset;
 
 public partial class AddAsset: StateDataChangeableBase
 {

@@ -3,7 +3,6 @@ using Blazored.Toast.Services;
 using Client.Pages;
 using Client.Services;
 using Client.Services.Http;
-using Client.Services.Interfaces;
 using Client.Shared.Components.Loader;
 using Domain.Models.Entities;
 using Microsoft.AspNetCore.Components;

@@ -20,7 +20,6 @@ using CrimeCash = Domain.CrimeCash;
 using CrimeCashPresale = Domain.CrimeCashPresale;
 using Domain.Extensions;
 using Nethereum.UI;
-using ApiBackWallet.Contracts.CCashTransparentProxy.ContractDefinition;
 using Client.Services.NethereumServiceManager;
 
 namespace Client.Shared.AdminMenu;

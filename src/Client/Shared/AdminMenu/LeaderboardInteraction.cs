@@ -182,12 +182,12 @@ namespace Client.Shared.AdminMenu
                 {
                     throw new Exception("Cannot save weekly cash leaderboard to db.");
                 }
-                _toastService.ShowSuccess("Success", "");
+                _toastService.ShowSuccess("Success");
             }
             catch (Exception e)
             {
                 _logger.LogInformation(e.ToString());
-                _toastService.ShowError("Cannot save leaderboards to db.", "");
+                _toastService.ShowError("Cannot save leaderboards to db.");
                 await _leaderboardService.DeleteLeaderboardOverallCrime(_actualRoundNumber);
                 await _leaderboardService.DeleteLeaderboardOverallWeapons(_actualRoundNumber);
                 await _leaderboardService.DeleteLeaderboardOverallPerks(_actualRoundNumber);
@@ -215,12 +215,12 @@ namespace Client.Shared.AdminMenu
                 await _leaderboardService.DeleteLeaderboardMonthlyPerks(_actualRoundNumber);
                 await _leaderboardService.DeleteLeaderboardWeeklyPower(_actualRoundNumber, 4);
                 await _leaderboardService.DeleteLeaderboardWeeklyCash(_actualRoundNumber, 4);
-                _toastService.ShowSuccess("Success", "");
+                _toastService.ShowSuccess("Success");
             }
             catch (Exception e)
             {
                 _logger.LogInformation(e.ToString());
-                _toastService.ShowError("Cannot delete leaderboards from db.", "");
+                _toastService.ShowError("Cannot delete leaderboards from db.");
             }
         }
 
@@ -240,14 +240,14 @@ namespace Client.Shared.AdminMenu
                     throw new Exception("Cannot save weekly power leaderboard to db.");
                 }
                 
-                _toastService.ShowSuccess("Success", "");
+                _toastService.ShowSuccess("Success");
             }
             catch (Exception e)
             {
                 await _leaderboardService.DeleteLeaderboardWeeklyCash(_actualRoundNumber, weekNumber);
                 await _leaderboardService.DeleteLeaderboardWeeklyPower(_actualRoundNumber, weekNumber);
                 _logger.LogInformation(e.ToString());
-                _toastService.ShowError("Cannot save weekly leaderboards to db.", "");
+                _toastService.ShowError("Cannot save weekly leaderboards to db.");
             }
         }
         
@@ -267,12 +267,12 @@ namespace Client.Shared.AdminMenu
                     throw new Exception("Cannot delete weekly power leaderboard from db.");
                 }
                 
-                _toastService.ShowSuccess("Success", "");
+                _toastService.ShowSuccess("Success");
             }
             catch (Exception e)
             {
                 _logger.LogInformation(e.ToString());
-                _toastService.ShowError("Cannot delete weekly leaderboards from db.", "");
+                _toastService.ShowError("Cannot delete weekly leaderboards from db.");
             }
         }
 

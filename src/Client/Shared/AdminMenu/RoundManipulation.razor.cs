@@ -16,6 +16,7 @@ using Microsoft.AspNetCore.Components.Web;
 using Microsoft.Extensions.Configuration;
 using Microsoft.Extensions.Logging;
 using Microsoft.JSInterop;
+using Nethereum.Contracts;
 using Nethereum.UI;
 using Nethereum.Web3;
 using System;
@@ -24,7 +25,7 @@ using System.Linq;
 using System.Net.Http;
 using System.Threading.Tasks;
 using Client.Pages;
-using Error = Client.Pages.Error;
+using Error = Client.Shared.Error;
 
 namespace Client.Shared.AdminMenu
 {

@@ -4,8 +4,6 @@ using Blazored.LocalStorage;
 using Blazored.Toast.Services;
 using Client.Extensions;
 using Client.Services;
-using Client.Services.CrimerInfoService;
-using Client.Services.Extensions;
 using Client.Services.Http;
 using Client.Services.NethereumServiceManager;
 using Client.Services.WalletService;
@@ -23,11 +21,8 @@ using Nethereum.Signer;
 using Nethereum.UI;
 using Nethereum.Web3;
 using Domain.Models.HttpModels;
-using Client.Services.CacheService;
 using Client.Shared;
-using Client.Shared.Components;
 using Client.Shared.Components.Loader;
-using Client.Shared.Icons;
 using Client.Pages;
 
 public partial class SetupGame : StateDataChangeableBase

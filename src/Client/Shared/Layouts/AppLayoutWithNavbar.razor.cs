@@ -7,7 +7,6 @@ using Microsoft.AspNetCore.Components.Web;
 using Blazored.Toast.Configuration;
 using Blazored.Toast;
 using Client.Services;
-using Client.Services.DTO;
 using Timer = System.Threading.Timer;
 
 namespace Client.Shared.Layouts;
@@ -43,7 +42,7 @@ public class AppLayoutWithNavbar : LayoutComponentBase
         __builder.OpenComponent<global::Blazored.Toast.BlazoredToasts>(13);
         __builder.AddAttribute(14, "Position", Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<Blazored.Toast.Configuration.ToastPosition>(global::Blazored.Toast.Configuration.ToastPosition.BottomRight));
         __builder.AddAttribute(15, "Timeout", Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<System.Int32>(10));
-        __builder.AddAttribute(16, "IconType", Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<System.Nullable<global::Blazored.Toast.IconType>>(global::Blazored.Toast.IconType.FontAwesome));
+        __builder.AddAttribute(16, "IconType", Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<global::Blazored.Toast.Configuration.IconType>(global::Blazored.Toast.Configuration.IconType.FontAwesome));
         __builder.AddAttribute(17, "InfoClass", "info-toast-override");
         __builder.AddAttribute(18, "SuccessClass", "success-toast-override");
         __builder.AddAttribute(19, "WarningClass", "warning-toast-override");

@@ -478,7 +478,7 @@ namespace Client.Shared.Layouts
             await Initialize();
             if (AppState.RightNetworkUsing)
             {
-                ToastService.ShowSuccess("Metamask has set correct network for interaction with website.", "");
+                ToastService.ShowSuccess("Metamask has set correct network for interaction with website.");
             }
             
             AppState.InvokeStateUpdate();

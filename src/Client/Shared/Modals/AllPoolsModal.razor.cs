@@ -132,7 +132,7 @@ namespace Client.Shared.Modals
             
             if (userStakedAmount == 0)
             {
-                ToastService.ShowWarning("You have no LP tokens staked in this Pool", "");
+                ToastService.ShowWarning("You have no LP tokens staked in this Pool");
             }
             else
             {
@@ -147,7 +147,7 @@ namespace Client.Shared.Modals
                         GasPrice = gasPrice
                     })).DecodeAllEvents<UnstakeLpEventDTO>().First().Event;
                     
-                ToastService.ShowSuccess($"Successfully claimed {@event.Amount} of LP", "");
+                ToastService.ShowSuccess($"Successfully claimed {@event.Amount} of LP");
             }
         }
         

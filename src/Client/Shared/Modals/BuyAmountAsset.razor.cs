@@ -5,14 +5,12 @@ using Client.Pages;
 using Client.Services;
 using Client.Services.Http;
 using Client.Shared.Components.Loader;
-using Client.Shared.Dialogs;
 using Domain.CrimerInfo.ContractDefinition;
 using Domain.Extensions;
 using Domain.Models.Entities;
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Rendering;
 using Microsoft.AspNetCore.Components.Web;
-using Nethereum.Blazor;
 using Nethereum.Web3;
 using System;
 using System.Globalization;
@@ -26,6 +24,7 @@ using Domain.AssetManager.ContractDefinition;
 
 namespace Client.Shared.Modals
 {
+    using Asset = Domain.Models.Entities.Asset;
     public class BuyAmountAsset : StateDataChangeableBase
     {        
         private Web3 _web3;

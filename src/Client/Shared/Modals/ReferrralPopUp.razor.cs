@@ -49,7 +49,7 @@ namespace Client.Shared.Modals
 
         private void StartCloseModalTimer()
         {
-            var timer = new Timer();
+            var timer = new System.Timers.Timer();
             timer.Interval = 1000;
             timer.Elapsed += (_, _) =>
             {

@@ -19,6 +19,8 @@ using Nethereum.UI;
 
 namespace Client.Shared.Statistics;
 
+using Asset = Domain.Models.Entities.Asset;
+
 public class BuyAssets : StateDataChangeableBase
 {
     private const int CrimeCashDecimals = 2;

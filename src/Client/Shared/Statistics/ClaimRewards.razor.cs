@@ -78,30 +78,30 @@ public partial class ClaimRewards : StateDataChangeableBase
         {
             var getClaimRewards = cashOrderByType switch
             {
-                CashOrderByType.none => (await SubgraphQueryService
+                CashOrderByType.None => (await SubgraphQueryService
                         .GetPartClaimRewardsStatisticsByUserAndSeasonNumber(_statisticsService.SelectedAccount,
-                            (int)AppState.RoundNumber, CashOrderByType.TimeStampOrderByType, OrderByDirectionType.desc, first, skipAmount))
+                            (int)AppState.RoundNumber, CashOrderByType.TimeStampOrderByType, OrderByDirectionType.Descending, first, skipAmount))
                     .OrderBy(obj => obj.RoundDay).ThenBy(obj => obj.Time).ToList(),
-                CashOrderByType.TimeStampOrderByType when orderByDirection == OrderByDirectionType.desc => (await SubgraphQueryService
+                CashOrderByType.TimeStampOrderByType when orderByDirection == OrderByDirectionType.Descending => (await SubgraphQueryService
                         .GetPartClaimRewardsStatisticsByUserAndSeasonNumber(_statisticsService.SelectedAccount,
-                            (int)AppState.RoundNumber, CashOrderByType.TimeStampOrderByType, OrderByDirectionType.desc, first, skipAmount))
+                            (int)AppState.RoundNumber, CashOrderByType.TimeStampOrderByType, OrderByDirectionType.Descending, first, skipAmount))
                     .ToList(),
-                CashOrderByType.TimeStampOrderByType when orderByDirection == OrderByDirectionType.asc => (await SubgraphQueryService
+                CashOrderByType.TimeStampOrderByType when orderByDirection == OrderByDirectionType.Ascending => (await SubgraphQueryService
                         .GetPartClaimRewardsStatisticsByUserAndSeasonNumber(_statisticsService.SelectedAccount,
-                            (int)AppState.RoundNumber, CashOrderByType.TimeStampOrderByType, OrderByDirectionType.asc, first, skipAmount))
+                            (int)AppState.RoundNumber, CashOrderByType.TimeStampOrderByType, OrderByDirectionType.Ascending, first, skipAmount))
                     .ToList(),
-                CashOrderByType.PoolIndex when orderByDirection == OrderByDirectionType.asc => (await SubgraphQueryService
+                CashOrderByType.PoolIndex when orderByDirection == OrderByDirectionType.Ascending => (await SubgraphQueryService
                     .GetPartClaimRewardsStatisticsByUserAndSeasonNumber(_statisticsService.SelectedAccount, 
-                        (int)AppState.RoundNumber, CashOrderByType.PoolIndex, OrderByDirectionType.desc, first, skipAmount)).ToList(),
-                CashOrderByType.PoolIndex when orderByDirection == OrderByDirectionType.desc => (await SubgraphQueryService
+                        (int)AppState.RoundNumber, CashOrderByType.PoolIndex, OrderByDirectionType.Descending, first, skipAmount)).ToList(),
+                CashOrderByType.PoolIndex when orderByDirection == OrderByDirectionType.Descending => (await SubgraphQueryService
                     .GetPartClaimRewardsStatisticsByUserAndSeasonNumber(_statisticsService.SelectedAccount, 
-                        (int)AppState.RoundNumber, CashOrderByType.PoolIndex, OrderByDirectionType.asc, first, skipAmount)).ToList(),
-                CashOrderByType.Amount when orderByDirection == OrderByDirectionType.desc => (await SubgraphQueryService
+                        (int)AppState.RoundNumber, CashOrderByType.PoolIndex, OrderByDirectionType.Ascending, first, skipAmount)).ToList(),
+                CashOrderByType.Amount when orderByDirection == OrderByDirectionType.Descending => (await SubgraphQueryService
                     .GetPartClaimRewardsStatisticsByUserAndSeasonNumber(_statisticsService.SelectedAccount, 
-                        (int)AppState.RoundNumber, CashOrderByType.Amount, OrderByDirectionType.desc, first, skipAmount)).ToList(),
-                CashOrderByType.Amount when orderByDirection == OrderByDirectionType.asc => (await SubgraphQueryService
+                        (int)AppState.RoundNumber, CashOrderByType.Amount, OrderByDirectionType.Descending, first, skipAmount)).ToList(),
+                CashOrderByType.Amount when orderByDirection == OrderByDirectionType.Ascending => (await SubgraphQueryService
                     .GetPartClaimRewardsStatisticsByUserAndSeasonNumber(_statisticsService.SelectedAccount, 
-                        (int)AppState.RoundNumber, CashOrderByType.Amount, OrderByDirectionType.asc, first, skipAmount)).ToList(),
+                        (int)AppState.RoundNumber, CashOrderByType.Amount, OrderByDirectionType.Ascending, first, skipAmount)).ToList(),
                 _ => throw new ArgumentOutOfRangeException(nameof(cashOrderByType),
                     $"Not expected order by type value: {cashOrderByType}")
             };
@@ -144,7 +144,7 @@ public partial class ClaimRewards : StateDataChangeableBase
         };
 
         _claimRewardsStatistics =
-            await AttachInfo(_elementsOnPage, 0, OrderByDirectionType.none, CashOrderByType.none);
+            await AttachInfo(_elementsOnPage, 0, OrderByDirectionType.None, CashOrderByType.None);
         _overallCount =
             await SubgraphQueryService.GetClaimRewardsStatisticsByUserAndSeasonNumberCount(
                 _statisticsService.SelectedAccount, (int)AppState.RoundNumber);
@@ -159,15 +159,15 @@ public partial class ClaimRewards : StateDataChangeableBase
 
         _orderByFilter = previous switch
         {
-            (OrderByDirectionType.none, CashOrderByType.none) =>
-                (OrderByDirectionType.asc, CashOrderByType.TimeStampOrderByType),
-            (OrderByDirectionType.asc, CashOrderByType.TimeStampOrderByType) =>
-                (OrderByDirectionType.desc, CashOrderByType.TimeStampOrderByType),
-            (OrderByDirectionType.asc, CashOrderByType.PoolIndex) or (OrderByDirectionType.asc, CashOrderByType.Amount) or
-                (OrderByDirectionType.desc, CashOrderByType.PoolIndex) or (OrderByDirectionType.desc, CashOrderByType.Amount) =>
-                (OrderByDirectionType.asc, CashOrderByType.TimeStampOrderByType),
-            (OrderByDirectionType.desc, CashOrderByType.TimeStampOrderByType) =>
-                (OrderByDirectionType.none, CashOrderByType.none),
+            (OrderByDirectionType.None, CashOrderByType.None) =>
+                (OrderByDirectionType.Ascending, CashOrderByType.TimeStampOrderByType),
+            (OrderByDirectionType.Ascending, CashOrderByType.TimeStampOrderByType) =>
+                (OrderByDirectionType.Descending, CashOrderByType.TimeStampOrderByType),
+            (OrderByDirectionType.Ascending, CashOrderByType.PoolIndex) or (OrderByDirectionType.Ascending, CashOrderByType.Amount) or
+                (OrderByDirectionType.Descending, CashOrderByType.PoolIndex) or (OrderByDirectionType.Descending, CashOrderByType.Amount) =>
+                (OrderByDirectionType.Ascending, CashOrderByType.TimeStampOrderByType),
+            (OrderByDirectionType.Descending, CashOrderByType.TimeStampOrderByType) =>
+                (OrderByDirectionType.None, CashOrderByType.None),
             _ => throw new ArgumentOutOfRangeException(nameof(previous),
                 $"Not expected order by : {previous.Item2} or directionType : {previous.Item1}")
         };
@@ -181,14 +181,14 @@ public partial class ClaimRewards : StateDataChangeableBase
 
         _orderByFilter = previous switch
         {
-            (OrderByDirectionType.none, CashOrderByType.none) or
-                (OrderByDirectionType.asc, CashOrderByType.TimeStampOrderByType) or (OrderByDirectionType.asc, CashOrderByType.Amount) or
-                (OrderByDirectionType.desc, CashOrderByType.TimeStampOrderByType) or (OrderByDirectionType.desc, CashOrderByType.Amount) =>
-                (OrderByDirectionType.asc, CashOrderByType.PoolIndex),
-            (OrderByDirectionType.asc, CashOrderByType.PoolIndex) =>
-                (OrderByDirectionType.desc, CashOrderByType.PoolIndex),
-            (OrderByDirectionType.desc, CashOrderByType.PoolIndex) =>
-                (OrderByDirectionType.none, CashOrderByType.none),
+            (OrderByDirectionType.None, CashOrderByType.None) or
+                (OrderByDirectionType.Ascending, CashOrderByType.TimeStampOrderByType) or (OrderByDirectionType.Ascending, CashOrderByType.Amount) or
+                (OrderByDirectionType.Descending, CashOrderByType.TimeStampOrderByType) or (OrderByDirectionType.Descending, CashOrderByType.Amount) =>
+                (OrderByDirectionType.Ascending, CashOrderByType.PoolIndex),
+            (OrderByDirectionType.Ascending, CashOrderByType.PoolIndex) =>
+                (OrderByDirectionType.Descending, CashOrderByType.PoolIndex),
+            (OrderByDirectionType.Descending, CashOrderByType.PoolIndex) =>
+                (OrderByDirectionType.None, CashOrderByType.None),
             _ => throw new ArgumentOutOfRangeException(nameof(previous),
                 $"Not expected order by : {previous.Item2} or directionType : {previous.Item1}")
         };
@@ -202,14 +202,14 @@ public partial class ClaimRewards : StateDataChangeableBase
         
         _orderByFilter = previous switch
         {
-            (OrderByDirectionType.none, CashOrderByType.none) or
-                (OrderByDirectionType.asc, CashOrderByType.TimeStampOrderByType) or (OrderByDirectionType.asc, CashOrderByType.PoolIndex) or
-                (OrderByDirectionType.desc, CashOrderByType.TimeStampOrderByType) or (OrderByDirectionType.desc, CashOrderByType.PoolIndex) =>
-                (OrderByDirectionType.asc, CashOrderByType.Amount),
-            (OrderByDirectionType.asc, CashOrderByType.Amount) =>
-                (OrderByDirectionType.desc, CashOrderByType.Amount),
-            (OrderByDirectionType.desc, CashOrderByType.Amount) =>
-                (OrderByDirectionType.none, CashOrderByType.none),
+            (OrderByDirectionType.None, CashOrderByType.None) or
+                (OrderByDirectionType.Ascending, CashOrderByType.TimeStampOrderByType) or (OrderByDirectionType.Ascending, CashOrderByType.PoolIndex) or
+                (OrderByDirectionType.Descending, CashOrderByType.TimeStampOrderByType) or (OrderByDirectionType.Descending, CashOrderByType.PoolIndex) =>
+                (OrderByDirectionType.Ascending, CashOrderByType.Amount),
+            (OrderByDirectionType.Ascending, CashOrderByType.Amount) =>
+                (OrderByDirectionType.Descending, CashOrderByType.Amount),
+            (OrderByDirectionType.Descending, CashOrderByType.Amount) =>
+                (OrderByDirectionType.None, CashOrderByType.None),
             _ => throw new ArgumentOutOfRangeException(nameof(previous),
                 $"Not expected order by : {previous.Item2} or directionType : {previous.Item1}")
         };
@@ -221,20 +221,20 @@ public partial class ClaimRewards : StateDataChangeableBase
     {
         var getClaimRewardsStatisticsResult = orderBy switch
         {
-            CashOrderByType.none => await AttachInfo(_elementsOnPage),
-            CashOrderByType.TimeStampOrderByType when statisticsOrderByType == OrderByDirectionType.desc =>
-                await AttachInfo(_elementsOnPage, 0, OrderByDirectionType.desc, CashOrderByType.TimeStampOrderByType),
-            CashOrderByType.TimeStampOrderByType when statisticsOrderByType == OrderByDirectionType.asc =>
-                await AttachInfo(_elementsOnPage, 0, OrderByDirectionType.asc,
+            CashOrderByType.None => await AttachInfo(_elementsOnPage),
+            CashOrderByType.TimeStampOrderByType when statisticsOrderByType == OrderByDirectionType.Descending =>
+                await AttachInfo(_elementsOnPage, 0, OrderByDirectionType.Descending, CashOrderByType.TimeStampOrderByType),
+            CashOrderByType.TimeStampOrderByType when statisticsOrderByType == OrderByDirectionType.Ascending =>
+                await AttachInfo(_elementsOnPage, 0, OrderByDirectionType.Ascending,
                     CashOrderByType.TimeStampOrderByType),
-            CashOrderByType.PoolIndex when statisticsOrderByType == OrderByDirectionType.desc => await AttachInfo(
-                _elementsOnPage, 0, OrderByDirectionType.desc, CashOrderByType.PoolIndex),
-            CashOrderByType.PoolIndex when statisticsOrderByType == OrderByDirectionType.asc => await AttachInfo(
-                _elementsOnPage, 0, OrderByDirectionType.asc, CashOrderByType.PoolIndex),
-            CashOrderByType.Amount when statisticsOrderByType == OrderByDirectionType.desc => await AttachInfo(
-                _elementsOnPage, 0, OrderByDirectionType.desc, CashOrderByType.Amount),
-            CashOrderByType.Amount when statisticsOrderByType == OrderByDirectionType.asc => await AttachInfo(
-                _elementsOnPage, 0, OrderByDirectionType.asc, CashOrderByType.Amount),
+            CashOrderByType.PoolIndex when statisticsOrderByType == OrderByDirectionType.Descending => await AttachInfo(
+                _elementsOnPage, 0, OrderByDirectionType.Descending, CashOrderByType.PoolIndex),
+            CashOrderByType.PoolIndex when statisticsOrderByType == OrderByDirectionType.Ascending => await AttachInfo(
+                _elementsOnPage, 0, OrderByDirectionType.Ascending, CashOrderByType.PoolIndex),
+            CashOrderByType.Amount when statisticsOrderByType == OrderByDirectionType.Descending => await AttachInfo(
+                _elementsOnPage, 0, OrderByDirectionType.Descending, CashOrderByType.Amount),
+            CashOrderByType.Amount when statisticsOrderByType == OrderByDirectionType.Ascending => await AttachInfo(
+                _elementsOnPage, 0, OrderByDirectionType.Ascending, CashOrderByType.Amount),
             _ => throw new ArgumentOutOfRangeException(nameof(orderBy), orderBy, null)
         };
         

@@ -93,16 +93,16 @@ namespace Client.Shared.Statistics
                     CashOrderByType.None => (await SubgraphQueryService.GetPartFundMoveStatisticsOrderByParam(
                             _statisticsService.SelectedAccount,
                             (int) AppState.RoundNumber, (int) type, CashOrderByType.Day,
-                            OrderByDirectionType.UnDescending,
+                            OrderByDirectionType.Ascending,
                             first, skipAmount)).OrderBy(obj => obj.RoundDay)
                         .ThenBy(obj => obj.Time)
                         .ToList(),
                     CashOrderByType.Day => orderByDirection switch
                     {
-                        OrderByDirectionType.UnDescending => (await SubgraphQueryService
+                        OrderByDirectionType.Ascending => (await SubgraphQueryService
                             .GetPartFundMoveStatisticsOrderByParam(
                                 _statisticsService.SelectedAccount, (int) AppState.RoundNumber, (int) type,
-                                CashOrderByType.Day, OrderByDirectionType.UnDescending, first, skipAmount)).ToList(),
+                                CashOrderByType.Day, OrderByDirectionType.Ascending, first, skipAmount)).ToList(),
                         OrderByDirectionType.Descending => (await SubgraphQueryService
                             .GetPartFundMoveStatisticsOrderByParam(
                                 _statisticsService.SelectedAccount, (int) AppState.RoundNumber, (int) type,
@@ -115,9 +115,9 @@ namespace Client.Shared.Statistics
                         OrderByDirectionType.Descending => (await SubgraphQueryService
                             .GetPartFundMoveStatisticsOrderByParam(_statisticsService.SelectedAccount,
                                 (int) AppState.RoundNumber, (int) type,
-                                CashOrderByType.Time, OrderByDirectionType.UnDescending, first,
+                                CashOrderByType.Time, OrderByDirectionType.Ascending, first,
                                 skipAmount)).ToList(),
-                        OrderByDirectionType.UnDescending => (await SubgraphQueryService
+                        OrderByDirectionType.Ascending => (await SubgraphQueryService
                             .GetPartFundMoveStatisticsOrderByParam(_statisticsService.SelectedAccount,
                                 (int) AppState.RoundNumber, (int) type,
                                 CashOrderByType.Time, OrderByDirectionType.Descending, first, skipAmount)).ToList(),
@@ -126,10 +126,10 @@ namespace Client.Shared.Statistics
                     },
                     CashOrderByType.Amount => orderByDirection switch
                     {
-                        OrderByDirectionType.UnDescending => (await SubgraphQueryService
+                        OrderByDirectionType.Ascending => (await SubgraphQueryService
                             .GetPartFundMoveStatisticsOrderByParam(_statisticsService.SelectedAccount,
                                 (int) AppState.RoundNumber, (int) type,
-                                CashOrderByType.Amount, OrderByDirectionType.UnDescending, first,
+                                CashOrderByType.Amount, OrderByDirectionType.Ascending, first,
                                 skipAmount)).ToList(),
                         OrderByDirectionType.Descending => (await SubgraphQueryService
                             .GetPartFundMoveStatisticsOrderByParam(_statisticsService.SelectedAccount,
@@ -197,19 +197,19 @@ namespace Client.Shared.Statistics
         {
             _orderByFilter = _orderByFilter switch
             {
-                (OrderByDirectionType.None, OrderByTypes.CashOrderByType.None) =>
+                (OrderByDirectionType.None, CashOrderByType.None) =>
                     (OrderByDirectionType.Descending, CashOrderByType.Day),
                 (OrderByDirectionType.Descending, CashOrderByType.Day) =>
-                    (OrderByDirectionType.UnDescending, CashOrderByType.Day),
+                    (OrderByDirectionType.Ascending, CashOrderByType.Day),
                 (OrderByDirectionType.Descending, CashOrderByType.Time) => (OrderByDirectionType.Descending,
                     CashOrderByType.Day),
                 (OrderByDirectionType.Descending, CashOrderByType.Amount) => (OrderByDirectionType.Descending,
                     CashOrderByType.Day),
-                (OrderByDirectionType.UnDescending, CashOrderByType.Day) => (OrderByDirectionType.None,
+                (OrderByDirectionType.Ascending, CashOrderByType.Day) => (OrderByDirectionType.None,
                     CashOrderByType.None),
-                (OrderByDirectionType.UnDescending, CashOrderByType.Time) => (OrderByDirectionType.Descending,
+                (OrderByDirectionType.Ascending, CashOrderByType.Time) => (OrderByDirectionType.Descending,
                     CashOrderByType.Day),
-                (OrderByDirectionType.UnDescending, CashOrderByType.Amount) => (OrderByDirectionType.Descending,
+                (OrderByDirectionType.Ascending, CashOrderByType.Amount) => (OrderByDirectionType.Descending,
                     CashOrderByType.Day),
                 _ => throw new ArgumentOutOfRangeException("previous",
                     $"Not expected order by : {_orderByFilter.Item2} or directionType : {_orderByFilter.Item1}")
@@ -221,19 +221,19 @@ namespace Client.Shared.Statistics
         {
             _orderByFilter = _orderByFilter switch
             {
-                (OrderByDirectionType.None, OrderByTypes.CashOrderByType.None) =>
+                (OrderByDirectionType.None, CashOrderByType.None) =>
                     (OrderByDirectionType.Descending, CashOrderByType.Time),
                 (OrderByDirectionType.Descending, CashOrderByType.Day) => (OrderByDirectionType.Descending,
                     CashOrderByType.Time),
                 (OrderByDirectionType.Descending, CashOrderByType.Time) =>
-                    (OrderByDirectionType.UnDescending, CashOrderByType.Time),
+                    (OrderByDirectionType.Ascending, CashOrderByType.Time),
                 (OrderByDirectionType.Descending, CashOrderByType.Amount) => (OrderByDirectionType.Descending,
                     CashOrderByType.Time),
-                (OrderByDirectionType.UnDescending, CashOrderByType.Day) => (OrderByDirectionType.Descending,
+                (OrderByDirectionType.Ascending, CashOrderByType.Day) => (OrderByDirectionType.Descending,
                     CashOrderByType.Time),
-                (OrderByDirectionType.UnDescending, CashOrderByType.Time) => (OrderByDirectionType.None,
+                (OrderByDirectionType.Ascending, CashOrderByType.Time) => (OrderByDirectionType.None,
                     CashOrderByType.None),
-                (OrderByDirectionType.UnDescending, CashOrderByType.Amount) => (OrderByDirectionType.Descending,
+                (OrderByDirectionType.Ascending, CashOrderByType.Amount) => (OrderByDirectionType.Descending,
                     CashOrderByType.Time),
                 _ => throw new ArgumentOutOfRangeException("previous",
                     $"Not expected order by : {_orderByFilter.Item2} or directionType : {_orderByFilter.Item1}")
@@ -245,19 +245,19 @@ namespace Client.Shared.Statistics
         {
             _orderByFilter = _orderByFilter switch
             {
-                (OrderByDirectionType.None, OrderByTypes.CashOrderByType.None) =>
+                (OrderByDirectionType.None, CashOrderByType.None) =>
                     (OrderByDirectionType.Descending, CashOrderByType.Amount),
                 (OrderByDirectionType.Descending, CashOrderByType.Day) => (OrderByDirectionType.Descending,
                     CashOrderByType.Amount),
                 (OrderByDirectionType.Descending, CashOrderByType.Time) => (OrderByDirectionType.Descending,
                     CashOrderByType.Amount),
                 (OrderByDirectionType.Descending, CashOrderByType.Amount) =>
-                    (OrderByDirectionType.UnDescending, CashOrderByType.Amount),
-                (OrderByDirectionType.UnDescending, CashOrderByType.Day) => (OrderByDirectionType.Descending,
+                    (OrderByDirectionType.Ascending, CashOrderByType.Amount),
+                (OrderByDirectionType.Ascending, CashOrderByType.Day) => (OrderByDirectionType.Descending,
                     CashOrderByType.Amount),
-                (OrderByDirectionType.UnDescending, CashOrderByType.Time) => (OrderByDirectionType.Descending,
+                (OrderByDirectionType.Ascending, CashOrderByType.Time) => (OrderByDirectionType.Descending,
                     CashOrderByType.Amount),
-                (OrderByDirectionType.UnDescending, CashOrderByType.Amount) => (OrderByDirectionType.None,
+                (OrderByDirectionType.Ascending, CashOrderByType.Amount) => (OrderByDirectionType.None,
                     CashOrderByType.None),
                 _ => throw new ArgumentOutOfRangeException("previous",
                     $"Not expected order by : {_orderByFilter.Item2} or directionType : {_orderByFilter.Item1}")
@@ -275,24 +275,24 @@ namespace Client.Shared.Statistics
                     CashOrderByType.None => await AttachInfo(type, _elementsOnPage),
                     CashOrderByType.Day => statisticsOrderByType switch
                     {
-                        OrderByDirectionType.UnDescending => await AttachInfo(type, _elementsOnPage, 0,
-                            OrderByDirectionType.UnDescending, CashOrderByType.Day),
+                        OrderByDirectionType.Ascending => await AttachInfo(type, _elementsOnPage, 0,
+                            OrderByDirectionType.Ascending, CashOrderByType.Day),
                         OrderByDirectionType.Descending => await AttachInfo(type, _elementsOnPage, 0,
                             OrderByDirectionType.Descending, CashOrderByType.Day),
                         _ => throw new ArgumentOutOfRangeException(nameof(orderBy), orderBy, null)
                     },
                     CashOrderByType.Time => statisticsOrderByType switch
                     {
-                        OrderByDirectionType.UnDescending => await AttachInfo(type, _elementsOnPage, 0,
-                            OrderByDirectionType.UnDescending, CashOrderByType.Time),
+                        OrderByDirectionType.Ascending => await AttachInfo(type, _elementsOnPage, 0,
+                            OrderByDirectionType.Ascending, CashOrderByType.Time),
                         OrderByDirectionType.Descending => await AttachInfo(type, _elementsOnPage, 0,
                             OrderByDirectionType.Descending, CashOrderByType.Time),
                         _ => throw new ArgumentOutOfRangeException(nameof(orderBy), orderBy, null)
                     },
                     CashOrderByType.Amount => statisticsOrderByType switch
                     {
-                        OrderByDirectionType.UnDescending => await AttachInfo(type, _elementsOnPage, 0,
-                            OrderByDirectionType.UnDescending, CashOrderByType.Amount),
+                        OrderByDirectionType.Ascending => await AttachInfo(type, _elementsOnPage, 0,
+                            OrderByDirectionType.Ascending, CashOrderByType.Amount),
                         OrderByDirectionType.Descending => await AttachInfo(type, _elementsOnPage, 0,
                             OrderByDirectionType.Descending, CashOrderByType.Amount),
                         _ => throw new ArgumentOutOfRangeException(nameof(orderBy), orderBy, null)
@@ -310,16 +310,16 @@ namespace Client.Shared.Statistics
                     CashOrderByType.None => await AttachInfo(type, _elementsOnPage),
                     CashOrderByType.Day => statisticsOrderByType switch
                     {
-                        OrderByDirectionType.UnDescending => await AttachInfo(type, _elementsOnPage, 0,
-                            OrderByDirectionType.UnDescending, CashOrderByType.Day),
+                        OrderByDirectionType.Ascending => await AttachInfo(type, _elementsOnPage, 0,
+                            OrderByDirectionType.Ascending, CashOrderByType.Day),
                         OrderByDirectionType.Descending => await AttachInfo(type, _elementsOnPage, 0,
                             OrderByDirectionType.Descending, CashOrderByType.Day),
                         _ => throw new ArgumentOutOfRangeException(nameof(orderBy), orderBy, null)
                     },
                     CashOrderByType.Time => statisticsOrderByType switch
                     {
-                        OrderByDirectionType.UnDescending => await AttachInfo(type, _elementsOnPage, 0,
-                            OrderByDirectionType.UnDescending,
+                        OrderByDirectionType.Ascending => await AttachInfo(type, _elementsOnPage, 0,
+                            OrderByDirectionType.Ascending,
                             CashOrderByType.Time),
                         OrderByDirectionType.Descending => await AttachInfo(type, _elementsOnPage, 0,
                             OrderByDirectionType.Descending, CashOrderByType.Time),
@@ -327,8 +327,8 @@ namespace Client.Shared.Statistics
                     },
                     CashOrderByType.Amount => statisticsOrderByType switch
                     {
-                        OrderByDirectionType.UnDescending => await AttachInfo(type, _elementsOnPage, 0,
-                            OrderByDirectionType.UnDescending, CashOrderByType.Amount),
+                        OrderByDirectionType.Ascending => await AttachInfo(type, _elementsOnPage, 0,
+                            OrderByDirectionType.Ascending, CashOrderByType.Amount),
                         OrderByDirectionType.Descending => await AttachInfo(type, _elementsOnPage, 0,
                             OrderByDirectionType.Descending,
                             CashOrderByType.Amount),

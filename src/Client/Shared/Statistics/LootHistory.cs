@@ -219,9 +219,9 @@ namespace Client.Shared.Statistics
         {
             builder.OpenRegion(sequence);
 
-            if (_orderByFilter.Item1 == OrderByDirectionType.Desc && _orderByFilter.Item2 == orderBy)
+            if (_orderByFilter.Item1 == OrderByDirectionType.Descending && _orderByFilter.Item2 == orderBy)
                 builder.AddMarkupContent(0, "<img alt=\"sort-down\" src=\"/icons/sort_down.svg\" class=\"sort-img\">");
-            else if (_orderByFilter.Item1 == OrderByDirectionType.Asc && _orderByFilter.Item2 == orderBy)
+            else if (_orderByFilter.Item1 == OrderByDirectionType.Ascending && _orderByFilter.Item2 == orderBy)
                 builder.AddMarkupContent(1, "<img alt=\"sort-up\" src=\"/icons/sort_down.svg\" class=\"sort-img\" style=\"transform: rotate(180deg);\">");
             else
                 builder.AddMarkupContent(2, "<img alt=\"sort-none\" src=\"/icons/sort.svg\" class=\"sort-img\">");
@@ -411,7 +411,7 @@ namespace Client.Shared.Statistics
                 Task<System.Collections.Generic.List<(LootStatisticsGraphModel, string)>>
                 AttachInfo(StatisticsLootHistoryType option,
                            int first = 1, int skipAmount = 0,
-                           OrderByDirectionType orderByDirection = OrderByDirectionType.Default,
+                           OrderByDirectionType orderByDirection = OrderByDirectionType.None,
                            LootOrderByType lootOrderByType = LootOrderByType.Default)
         {
             var res = new System.Collections.Generic.List<(LootStatisticsGraphModel, string)>();
@@ -427,21 +427,21 @@ namespace Client.Shared.Statistics
                     {
                         LootOrderByType.Default => (await
                                                        SubgraphQueryService.GetPartLootStatisticsByUserAndSeasonNumber(_statisticsService.SelectedAccount, (int)AppState.RoundNumber, LootOrderByType.Day,
-                                                                                                                       OrderByDirectionType.Desc,
+                                                                                                                       OrderByDirectionType.Descending,
                                                                                                                        first, skipAmount))
                                                    .OrderBy(stats => stats.RoundDay)
                                                    .ThenBy(stats => stats.Time)
                                                    .ToList(),
                         LootOrderByType.Day => orderByDirection switch
                                                {
-                                                   OrderByDirectionType.Asc =>
+                                                   OrderByDirectionType.Ascending =>
                                                        (await
-                                                            SubgraphQueryService.GetPartLootStatisticsByUserAndSeasonNumber(_statisticsService.SelectedAccount, (int)AppState.RoundNumber, lootOrderByType, OrderByDirectionType.Asc, first,
+                                                            SubgraphQueryService.GetPartLootStatisticsByUserAndSeasonNumber(_statisticsService.SelectedAccount, (int)AppState.RoundNumber, lootOrderByType, OrderByDirectionType.Ascending, first,
                                                                                                                             skipAmount))
                                                        .ToList(),
-                                                   OrderByDirectionType.Desc =>
+                                                   OrderByDirectionType.Descending =>
                                                        (await
-                                                            SubgraphQueryService.GetPartLootStatisticsByUserAndSeasonNumber(_statisticsService.SelectedAccount, (int)AppState.RoundNumber, lootOrderByType, OrderByDirectionType.Desc,
+                                                            SubgraphQueryService.GetPartLootStatisticsByUserAndSeasonNumber(_statisticsService.SelectedAccount, (int)AppState.RoundNumber, lootOrderByType, OrderByDirectionType.Descending,
                                                                                                                             first,
                                                                                                                             skipAmount))
                                                        .ToList(),
@@ -449,16 +449,16 @@ namespace Client.Shared.Statistics
                                                },
                         LootOrderByType.Time => orderByDirection switch
                                                 {
-                                                    OrderByDirectionType.Desc =>
+                                                    OrderByDirectionType.Descending =>
                                                         (await
                                                              SubgraphQueryService.GetPartLootStatisticsByUserAndSeasonNumber(_statisticsService.SelectedAccount, (int)AppState.RoundNumber,
                                                                                                                              lootOrderByType,
-                                                                                                                             OrderByDirectionType.Asc, first,
+                                                                                                                             OrderByDirectionType.Ascending, first,
                                                                                                                              skipAmount))
                                                         .ToList(),
-                                                    OrderByDirectionType.Asc => (await
+                                                    OrderByDirectionType.Ascending => (await
                                                                                     SubgraphQueryService.GetPartLootStatisticsByUserAndSeasonNumber(_statisticsService.SelectedAccount, (int)AppState.RoundNumber, lootOrderByType,
-                                                                                                                                                    OrderByDirectionType.Desc,
+                                                                                                                                                    OrderByDirectionType.Descending,
                                                                                                                                                     first,
                                                                                                                                                     skipAmount))
                                                                                 .ToList(),
@@ -466,16 +466,16 @@ namespace Client.Shared.Statistics
                                                 },
                         LootOrderByType.StolenCash => orderByDirection switch
                                                       {
-                                                          OrderByDirectionType.Desc =>
+                                                          OrderByDirectionType.Descending =>
                                                               (await
                                                                    SubgraphQueryService
                                                                        .GetPartLootStatisticsByUserAndSeasonNumber(_statisticsService.SelectedAccount, (int)AppState.RoundNumber, lootOrderByType,
-                                                                                                                   OrderByDirectionType.Asc, first,
+                                                                                                                   OrderByDirectionType.Ascending, first,
                                                                                                                    skipAmount))
                                                               .ToList(),
-                                                          OrderByDirectionType.Asc => (await
+                                                          OrderByDirectionType.Ascending => (await
                                                                                           SubgraphQueryService.GetPartLootStatisticsByUserAndSeasonNumber(_statisticsService.SelectedAccount, (int)AppState.RoundNumber, lootOrderByType,
-                                                                                                                                                          OrderByDirectionType.Desc,
+                                                                                                                                                          OrderByDirectionType.Descending,
                                                                                                                                                           first,
                                                                                                                                                           skipAmount))
                                                                                       .ToList(),
@@ -514,55 +514,55 @@ namespace Client.Shared.Statistics
                     {
                         LootOrderByType.Default => (await
                                                        SubgraphQueryService.GetPartLootStatisticsByOthersAndSeasonNumber(_statisticsService.SelectedAccount, (int)AppState.RoundNumber, LootOrderByType.Day,
-                                                                                                                         OrderByDirectionType.Desc, first, skipAmount))
+                                                                                                                         OrderByDirectionType.Descending, first, skipAmount))
                                                    .OrderBy(stats => stats.RoundDay)
                                                    .ThenBy(stats => stats.Time)
                                                    .ToList(),
                         LootOrderByType.Day => orderByDirection switch
                                                {
-                                                   OrderByDirectionType.Asc =>
+                                                   OrderByDirectionType.Ascending =>
                                                        (await
                                                             SubgraphQueryService.GetPartLootStatisticsByOthersAndSeasonNumber(_statisticsService.SelectedAccount, (int)AppState.RoundNumber, lootOrderByType,
-                                                                                                                              OrderByDirectionType.Asc,
+                                                                                                                              OrderByDirectionType.Ascending,
                                                                                                                               first, skipAmount))
                                                        .ToList(),
-                                                   OrderByDirectionType.Desc =>
+                                                   OrderByDirectionType.Descending =>
                                                        (await
                                                             SubgraphQueryService.GetPartLootStatisticsByOthersAndSeasonNumber(_statisticsService.SelectedAccount, (int)AppState.RoundNumber, lootOrderByType,
-                                                                                                                              OrderByDirectionType.Desc, first,
+                                                                                                                              OrderByDirectionType.Descending, first,
                                                                                                                               skipAmount))
                                                        .ToList(),
                                                    _ => throw new ArgumentOutOfRangeException(nameof(lootOrderByType), $"Not expected order by type value: {lootOrderByType}")
                                                },
                         LootOrderByType.Time => orderByDirection switch
                                                 {
-                                                    OrderByDirectionType.Desc =>
+                                                    OrderByDirectionType.Descending =>
                                                         (await
                                                              SubgraphQueryService.GetPartLootStatisticsByOthersAndSeasonNumber(_statisticsService.SelectedAccount, (int)AppState.RoundNumber, lootOrderByType,
-                                                                                                                               OrderByDirectionType.Asc, first,
+                                                                                                                               OrderByDirectionType.Ascending, first,
                                                                                                                                skipAmount))
                                                         .ToList(),
-                                                    OrderByDirectionType.Asc => (await
+                                                    OrderByDirectionType.Ascending => (await
                                                                                     SubgraphQueryService
                                                                                         .GetPartLootStatisticsByOthersAndSeasonNumber(_statisticsService.SelectedAccount, (int)AppState.RoundNumber, lootOrderByType,
-                                                                                                                                      OrderByDirectionType.Desc,
+                                                                                                                                      OrderByDirectionType.Descending,
                                                                                                                                       first, skipAmount))
                                                                                 .ToList(),
                                                     _ => throw new ArgumentOutOfRangeException(nameof(lootOrderByType), $"Not expected order by type value: {lootOrderByType}")
                                                 },
                         LootOrderByType.StolenCash => orderByDirection switch
                                                       {
-                                                          OrderByDirectionType.Desc =>
+                                                          OrderByDirectionType.Descending =>
                                                               (await
                                                                    SubgraphQueryService.GetPartLootStatisticsByOthersAndSeasonNumber(_statisticsService.SelectedAccount, (int)AppState.RoundNumber,
                                                                                                                                      lootOrderByType,
-                                                                                                                                     OrderByDirectionType.Asc,
+                                                                                                                                     OrderByDirectionType.Ascending,
                                                                                                                                      first, skipAmount))
                                                               .ToList(),
-                                                          OrderByDirectionType.Asc => (await
+                                                          OrderByDirectionType.Ascending => (await
                                                                                           SubgraphQueryService
                                                                                               .GetPartLootStatisticsByOthersAndSeasonNumber(_statisticsService.SelectedAccount, (int)AppState.RoundNumber, lootOrderByType,
-                                                                                                                                            OrderByDirectionType.Desc,
+                                                                                                                                            OrderByDirectionType.Descending,
                                                                                                                                             first, skipAmount))
                                                                                       .ToList(),
                                                           _ => throw new ArgumentOutOfRangeException(nameof(lootOrderByType), $"Not expected order by type value: {lootOrderByType}")
@@ -619,15 +619,15 @@ namespace Client.Shared.Statistics
             var previous = _orderByFilter;
             _orderByFilter = (previous.Item1, previous.Item2) switch
                              {
-                                 (OrderByDirectionType.Default, LootOrderByType.Default) => (OrderByDirectionType.Asc, LootOrderByType.Day),
-                                 (OrderByDirectionType.Asc, LootOrderByType.Day) => (OrderByDirectionType.Desc, LootOrderByType.Day),
-                                 (OrderByDirectionType.Desc, LootOrderByType.Day) => (OrderByDirectionType.Default, LootOrderByType.Default),
-                                 (OrderByDirectionType.Asc, LootOrderByType.Time) => (OrderByDirectionType.Asc, LootOrderByType.Day),
-                                 (OrderByDirectionType.Asc, LootOrderByType.Crimer) => (OrderByDirectionType.Asc, LootOrderByType.Day),
-                                 (OrderByDirectionType.Asc, LootOrderByType.StolenCash) => (OrderByDirectionType.Asc, LootOrderByType.Day),
-                                 (OrderByDirectionType.Desc, LootOrderByType.Time) => (OrderByDirectionType.Asc, LootOrderByType.Day),
-                                 (OrderByDirectionType.Desc, LootOrderByType.Crimer) => (OrderByDirectionType.Asc, LootOrderByType.Day),
-                                 (OrderByDirectionType.Desc, LootOrderByType.StolenCash) => (OrderByDirectionType.Asc, LootOrderByType.Day),
+                                 (OrderByDirectionType.None, LootOrderByType.Default) => (OrderByDirectionType.Ascending, LootOrderByType.Day),
+                                 (OrderByDirectionType.Ascending, LootOrderByType.Day) => (OrderByDirectionType.Descending, LootOrderByType.Day),
+                                 (OrderByDirectionType.Descending, LootOrderByType.Day) => (OrderByDirectionType.None, LootOrderByType.Default),
+                                 (OrderByDirectionType.Ascending, LootOrderByType.Time) => (OrderByDirectionType.Ascending, LootOrderByType.Day),
+                                 (OrderByDirectionType.Ascending, LootOrderByType.Crimer) => (OrderByDirectionType.Ascending, LootOrderByType.Day),
+                                 (OrderByDirectionType.Ascending, LootOrderByType.StolenCash) => (OrderByDirectionType.Ascending, LootOrderByType.Day),
+                                 (OrderByDirectionType.Descending, LootOrderByType.Time) => (OrderByDirectionType.Ascending, LootOrderByType.Day),
+                                 (OrderByDirectionType.Descending, LootOrderByType.Crimer) => (OrderByDirectionType.Ascending, LootOrderByType.Day),
+                                 (OrderByDirectionType.Descending, LootOrderByType.StolenCash) => (OrderByDirectionType.Ascending, LootOrderByType.Day),
                                  _ => throw new ArgumentOutOfRangeException(nameof(previous),
                                                                             $"Not expected order by : {previous.Item2} or directionType : {previous.Item1}")
                              };
@@ -639,15 +639,15 @@ namespace Client.Shared.Statistics
             var previous = _orderByFilter;
             _orderByFilter = (previous.Item1, previous.Item2) switch
                              {
-                                 (OrderByDirectionType.Default, LootOrderByType.Default) => (OrderByDirectionType.Asc, LootOrderByType.Crimer),
-                                 (OrderByDirectionType.Asc, LootOrderByType.Crimer) => (OrderByDirectionType.Desc, LootOrderByType.Crimer),
-                                 (OrderByDirectionType.Desc, LootOrderByType.Crimer) => (OrderByDirectionType.Default, LootOrderByType.Default),
-                                 (OrderByDirectionType.Asc, LootOrderByType.Day) => (OrderByDirectionType.Asc, LootOrderByType.Crimer),
-                                 (OrderByDirectionType.Asc, LootOrderByType.Time) => (OrderByDirectionType.Asc, LootOrderByType.Crimer),
-                                 (OrderByDirectionType.Asc, LootOrderByType.StolenCash) => (OrderByDirectionType.Asc, LootOrderByType.Crimer),
-                                 (OrderByDirectionType.Desc, LootOrderByType.Day) => (OrderByDirectionType.Asc, LootOrderByType.Crimer),
-                                 (OrderByDirectionType.Desc, LootOrderByType.Time) => (OrderByDirectionType.Asc, LootOrderByType.Crimer),
-                                 (OrderByDirectionType.Desc, LootOrderByType.StolenCash) => (OrderByDirectionType.Asc, LootOrderByType.Crimer),
+                                 (OrderByDirectionType.None, LootOrderByType.Default) => (OrderByDirectionType.Ascending, LootOrderByType.Crimer),
+                                 (OrderByDirectionType.Ascending, LootOrderByType.Crimer) => (OrderByDirectionType.Descending, LootOrderByType.Crimer),
+                                 (OrderByDirectionType.Descending, LootOrderByType.Crimer) => (OrderByDirectionType.None, LootOrderByType.Default),
+                                 (OrderByDirectionType.Ascending, LootOrderByType.Day) => (OrderByDirectionType.Ascending, LootOrderByType.Crimer),
+                                 (OrderByDirectionType.Ascending, LootOrderByType.Time) => (OrderByDirectionType.Ascending, LootOrderByType.Crimer),
+                                 (OrderByDirectionType.Ascending, LootOrderByType.StolenCash) => (OrderByDirectionType.Ascending, LootOrderByType.Crimer),
+                                 (OrderByDirectionType.Descending, LootOrderByType.Day) => (OrderByDirectionType.Ascending, LootOrderByType.Crimer),
+                                 (OrderByDirectionType.Descending, LootOrderByType.Time) => (OrderByDirectionType.Ascending, LootOrderByType.Crimer),
+                                 (OrderByDirectionType.Descending, LootOrderByType.StolenCash) => (OrderByDirectionType.Ascending, LootOrderByType.Crimer),
                                  _ => throw new ArgumentOutOfRangeException(nameof(previous),
                                                                             $"Not expected order by : {previous.Item2} or directionType : {previous.Item1}")
                              };
@@ -660,15 +660,15 @@ namespace Client.Shared.Statistics
             var previous = _orderByFilter;
             _orderByFilter = (previous.Item1, previous.Item2) switch
                              {
-                                 (OrderByDirectionType.Default, LootOrderByType.Default) => (OrderByDirectionType.Asc, LootOrderByType.StolenCash),
-                                 (OrderByDirectionType.Asc, LootOrderByType.StolenCash) => (OrderByDirectionType.Desc, LootOrderByType.StolenCash),
-                                 (OrderByDirectionType.Desc, LootOrderByType.StolenCash) => (OrderByDirectionType.Default, LootOrderByType.Default),
-                                 (OrderByDirectionType.Asc, LootOrderByType.Day) => (OrderByDirectionType.Asc, LootOrderByType.StolenCash),
-                                 (OrderByDirectionType.Asc, LootOrderByType.Time) => (OrderByDirectionType.Asc, LootOrderByType.StolenCash),
-                                 (OrderByDirectionType.Asc, LootOrderByType.Crimer) => (OrderByDirectionType.Asc, LootOrderByType.StolenCash),
-                                 (OrderByDirectionType.Desc, LootOrderByType.Day) => (OrderByDirectionType.Asc, LootOrderByType.StolenCash),
-                                 (OrderByDirectionType.Desc, LootOrderByType.Time) => (OrderByDirectionType.Asc, LootOrderByType.StolenCash),
-                                 (OrderByDirectionType.Desc, LootOrderByType.Crimer) => (OrderByDirectionType.Asc, LootOrderByType.StolenCash),
+                                 (OrderByDirectionType.None, LootOrderByType.Default) => (OrderByDirectionType.Ascending, LootOrderByType.StolenCash),
+                                 (OrderByDirectionType.Ascending, LootOrderByType.StolenCash) => (OrderByDirectionType.Descending, LootOrderByType.StolenCash),
+                                 (OrderByDirectionType.Descending, LootOrderByType.StolenCash) => (OrderByDirectionType.None, LootOrderByType.Default),
+                                 (OrderByDirectionType.Ascending, LootOrderByType.Day) => (OrderByDirectionType.Ascending, LootOrderByType.StolenCash),
+                                 (OrderByDirectionType.Ascending, LootOrderByType.Time) => (OrderByDirectionType.Ascending, LootOrderByType.StolenCash),
+                                 (OrderByDirectionType.Ascending, LootOrderByType.Crimer) => (OrderByDirectionType.Ascending, LootOrderByType.StolenCash),
+                                 (OrderByDirectionType.Descending, LootOrderByType.Day) => (OrderByDirectionType.Ascending, LootOrderByType.StolenCash),
+                                 (OrderByDirectionType.Descending, LootOrderByType.Time) => (OrderByDirectionType.Ascending, LootOrderByType.StolenCash),
+                                 (OrderByDirectionType.Descending, LootOrderByType.Crimer) => (OrderByDirectionType.Ascending, LootOrderByType.StolenCash),
                                  _ => throw new ArgumentOutOfRangeException(nameof(previous),
                                                                             $"Not expected order by : {previous.Item2} or directionType : {previous.Item1}")
                              };
@@ -681,15 +681,15 @@ namespace Client.Shared.Statistics
             var previous = _orderByFilter;
             _orderByFilter = (previous.Item1, previous.Item2) switch
                              {
-                                 (OrderByDirectionType.Default, LootOrderByType.Default) => (OrderByDirectionType.Asc, LootOrderByType.Time),
-                                 (OrderByDirectionType.Asc, LootOrderByType.Time) => (OrderByDirectionType.Desc, LootOrderByType.Time),
-                                 (OrderByDirectionType.Desc, LootOrderByType.Time) => (OrderByDirectionType.Default, LootOrderByType.Default),
-                                 (OrderByDirectionType.Asc, LootOrderByType.Day) => (OrderByDirectionType.Asc, LootOrderByType.Time),
-                                 (OrderByDirectionType.Asc, LootOrderByType.Crimer) => (OrderByDirectionType.Asc, LootOrderByType.Time),
-                                 (OrderByDirectionType.Asc, LootOrderByType.StolenCash) => (OrderByDirectionType.Asc, LootOrderByType.Time),
-                                 (OrderByDirectionType.Desc, LootOrderByType.Day) => (OrderByDirectionType.Asc, LootOrderByType.Time),
-                                 (OrderByDirectionType.Desc, LootOrderByType.Crimer) => (OrderByDirectionType.Asc, LootOrderByType.Time),
-                                 (OrderByDirectionType.Desc, LootOrderByType.StolenCash) => (OrderByDirectionType.Asc, LootOrderByType.Time),
+                                 (OrderByDirectionType.None, LootOrderByType.Default) => (OrderByDirectionType.Ascending, LootOrderByType.Time),
+                                 (OrderByDirectionType.Ascending, LootOrderByType.Time) => (OrderByDirectionType.Descending, LootOrderByType.Time),
+                                 (OrderByDirectionType.Descending, LootOrderByType.Time) => (OrderByDirectionType.None, LootOrderByType.Default),
+                                 (OrderByDirectionType.Ascending, LootOrderByType.Day) => (OrderByDirectionType.Ascending, LootOrderByType.Time),
+                                 (OrderByDirectionType.Ascending, LootOrderByType.Crimer) => (OrderByDirectionType.Ascending, LootOrderByType.Time),
+                                 (OrderByDirectionType.Ascending, LootOrderByType.StolenCash) => (OrderByDirectionType.Ascending, LootOrderByType.Time),
+                                 (OrderByDirectionType.Descending, LootOrderByType.Day) => (OrderByDirectionType.Ascending, LootOrderByType.Time),
+                                 (OrderByDirectionType.Descending, LootOrderByType.Crimer) => (OrderByDirectionType.Ascending, LootOrderByType.Time),
+                                 (OrderByDirectionType.Descending, LootOrderByType.StolenCash) => (OrderByDirectionType.Ascending, LootOrderByType.Time),
                                  _ => throw new ArgumentOutOfRangeException(nameof(previous),
                                                                             $"Not expected order by : {previous.Item2} or directionType : {previous.Item1}")
                              };
@@ -706,54 +706,54 @@ namespace Client.Shared.Statistics
                                                                                                 LootOrderByType.Default => await
                                                                                                                                AttachInfo(_lootHistoryType, _elementsOnPage,
                                                                                                                                           0),
-                                                                                                LootOrderByType.Day when lootOrderByType == OrderByDirectionType.Desc =>
+                                                                                                LootOrderByType.Day when lootOrderByType == OrderByDirectionType.Descending =>
                                                                                                     await
                                                                                                         AttachInfo(_lootHistoryType,
                                                                                                                    _elementsOnPage,
                                                                                                                    0,
-                                                                                                                   OrderByDirectionType.Desc,
+                                                                                                                   OrderByDirectionType.Descending,
                                                                                                                    LootOrderByType.Day),
-                                                                                                LootOrderByType.Day when lootOrderByType == OrderByDirectionType.Asc => await
+                                                                                                LootOrderByType.Day when lootOrderByType == OrderByDirectionType.Ascending => await
                                                                                                                                                                            AttachInfo(_lootHistoryType,
                                                                                                                                                                                _elementsOnPage,
-                                                                                                                                                                               0, OrderByDirectionType.Asc,
+                                                                                                                                                                               0, OrderByDirectionType.Ascending,
                                                                                                                                                                                LootOrderByType.Day),
-                                                                                                LootOrderByType.Time when lootOrderByType == OrderByDirectionType.Desc => await
+                                                                                                LootOrderByType.Time when lootOrderByType == OrderByDirectionType.Descending => await
                                                                                                                                                                           AttachInfo(_lootHistoryType,
                                                                                                                                                                               _elementsOnPage,
                                                                                                                                                                               0,
-                                                                                                                                                                              OrderByDirectionType.Desc,
+                                                                                                                                                                              OrderByDirectionType.Descending,
                                                                                                                                                                               LootOrderByType.Time),
-                                                                                                LootOrderByType.Time when lootOrderByType == OrderByDirectionType.Asc => await
+                                                                                                LootOrderByType.Time when lootOrderByType == OrderByDirectionType.Ascending => await
                                                                                                                                                                           AttachInfo(_lootHistoryType,
                                                                                                                                                                               _elementsOnPage,
-                                                                                                                                                                              0, OrderByDirectionType.Asc,
+                                                                                                                                                                              0, OrderByDirectionType.Ascending,
                                                                                                                                                                               LootOrderByType.Time),
-                                                                                                LootOrderByType.StolenCash when lootOrderByType == OrderByDirectionType.Desc =>
+                                                                                                LootOrderByType.StolenCash when lootOrderByType == OrderByDirectionType.Descending =>
                                                                                                                                     await
                                                                                                                                     AttachInfo(_lootHistoryType,
                                                                                                                                                _elementsOnPage,
                                                                                                                                                0,
-                                                                                                                                               OrderByDirectionType.Desc,
+                                                                                                                                               OrderByDirectionType.Descending,
                                                                                                                                                LootOrderByType
                                                                                                                                                   .StolenCash),
-                                                                                                LootOrderByType.StolenCash when lootOrderByType == OrderByDirectionType.Asc => await
+                                                                                                LootOrderByType.StolenCash when lootOrderByType == OrderByDirectionType.Ascending => await
                                                                                                                                                                                AttachInfo(_lootHistoryType,
                                                                                                                                                                                    _elementsOnPage,
                                                                                                                                                                                    0,
-                                                                                                                                                                                   OrderByDirectionType.Asc,
+                                                                                                                                                                                   OrderByDirectionType.Ascending,
                                                                                                                                                                                    LootOrderByType.StolenCash),
-                                                                                                LootOrderByType.Crimer when lootOrderByType == OrderByDirectionType.Desc => (await
+                                                                                                LootOrderByType.Crimer when lootOrderByType == OrderByDirectionType.Descending => (await
                                                                                                                                                                                 AttachInfo(_lootHistoryType, _elementsOnPage, 0,
-                                                                                                                                                                                           OrderByDirectionType.Desc,
+                                                                                                                                                                                           OrderByDirectionType.Descending,
                                                                                                                                                                                            LootOrderByType.Day))
                                                                                                                                                                             .OrderBy(tuple => tuple.Item2)
                                                                                                                                                                             .ToList(),
-                                                                                                LootOrderByType.Crimer when lootOrderByType == OrderByDirectionType.Asc =>
+                                                                                                LootOrderByType.Crimer when lootOrderByType == OrderByDirectionType.Ascending =>
                                                                                                                                                                              (await
                                                                                                                                                                                   AttachInfo(_lootHistoryType,
                                                                                                                                                                                       _elementsOnPage, 0,
-                                                                                                                                                                                      OrderByDirectionType.Desc,
+                                                                                                                                                                                      OrderByDirectionType.Descending,
                                                                                                                                                                                       LootOrderByType.Day))
                                                                                                                                                                           .OrderByDescending(tuple => tuple.Item2)
                                                                                                                                                                           .ToList(),
@@ -771,54 +771,54 @@ namespace Client.Shared.Statistics
                                                                                                 LootOrderByType.Default => await
                                                                                                                                AttachInfo(_lootHistoryType, _elementsOnPage,
                                                                                                                                           0),
-                                                                                                LootOrderByType.Day when lootOrderByType == OrderByDirectionType.Desc =>
+                                                                                                LootOrderByType.Day when lootOrderByType == OrderByDirectionType.Descending =>
                                                                                                     await
                                                                                                         AttachInfo(_lootHistoryType,
                                                                                                                    _elementsOnPage,
                                                                                                                    0,
-                                                                                                                   OrderByDirectionType.Desc,
+                                                                                                                   OrderByDirectionType.Descending,
                                                                                                                    LootOrderByType.Day),
-                                                                                                LootOrderByType.Day when lootOrderByType == OrderByDirectionType.Asc => await
+                                                                                                LootOrderByType.Day when lootOrderByType == OrderByDirectionType.Ascending => await
                                                                                                                                                                            AttachInfo(_lootHistoryType,
                                                                                                                                                                                _elementsOnPage,
-                                                                                                                                                                               0, OrderByDirectionType.Asc,
+                                                                                                                                                                               0, OrderByDirectionType.Ascending,
                                                                                                                                                                                LootOrderByType.Day),
-                                                                                                LootOrderByType.Time when lootOrderByType == OrderByDirectionType.Desc => await
+                                                                                                LootOrderByType.Time when lootOrderByType == OrderByDirectionType.Descending => await
                                                                                                                                                                           AttachInfo(_lootHistoryType,
                                                                                                                                                                               _elementsOnPage,
                                                                                                                                                                               0,
-                                                                                                                                                                              OrderByDirectionType.Desc,
+                                                                                                                                                                              OrderByDirectionType.Descending,
                                                                                                                                                                               LootOrderByType.Time),
-                                                                                                LootOrderByType.Time when lootOrderByType == OrderByDirectionType.Asc => await
+                                                                                                LootOrderByType.Time when lootOrderByType == OrderByDirectionType.Ascending => await
                                                                                                                                                                           AttachInfo(_lootHistoryType,
                                                                                                                                                                               _elementsOnPage,
-                                                                                                                                                                              0, OrderByDirectionType.Asc,
+                                                                                                                                                                              0, OrderByDirectionType.Ascending,
                                                                                                                                                                               LootOrderByType.Time),
-                                                                                                LootOrderByType.StolenCash when lootOrderByType == OrderByDirectionType.Desc =>
+                                                                                                LootOrderByType.StolenCash when lootOrderByType == OrderByDirectionType.Descending =>
                                                                                                                                     await
                                                                                                                                     AttachInfo(_lootHistoryType,
                                                                                                                                                _elementsOnPage,
                                                                                                                                                0,
-                                                                                                                                               OrderByDirectionType.Desc,
+                                                                                                                                               OrderByDirectionType.Descending,
                                                                                                                                                LootOrderByType
                                                                                                                                                   .StolenCash),
-                                                                                                LootOrderByType.StolenCash when lootOrderByType == OrderByDirectionType.Asc => await
+                                                                                                LootOrderByType.StolenCash when lootOrderByType == OrderByDirectionType.Ascending => await
                                                                                                                                                                                AttachInfo(_lootHistoryType,
                                                                                                                                                                                    _elementsOnPage,
                                                                                                                                                                                    0,
-                                                                                                                                                                                   OrderByDirectionType.Asc,
+                                                                                                                                                                                   OrderByDirectionType.Ascending,
                                                                                                                                                                                    LootOrderByType.StolenCash),
-                                                                                                LootOrderByType.Crimer when lootOrderByType == OrderByDirectionType.Desc => (await
+                                                                                                LootOrderByType.Crimer when lootOrderByType == OrderByDirectionType.Descending => (await
                                                                                                                                                                                 AttachInfo(_lootHistoryType, _elementsOnPage, 0,
-                                                                                                                                                                                           OrderByDirectionType.Desc,
+                                                                                                                                                                                           OrderByDirectionType.Descending,
                                                                                                                                                                                            LootOrderByType.Day))
                                                                                                                                                                             .OrderBy(tuple => tuple.Item2)
                                                                                                                                                                             .ToList(),
-                                                                                                LootOrderByType.Crimer when lootOrderByType == OrderByDirectionType.Asc =>
+                                                                                                LootOrderByType.Crimer when lootOrderByType == OrderByDirectionType.Ascending =>
                                                                                                                                                                              (await
                                                                                                                                                                                   AttachInfo(_lootHistoryType,
                                                                                                                                                                                       _elementsOnPage, 0,
-                                                                                                                                                                                      OrderByDirectionType.Asc,
+                                                                                                                                                                                      OrderByDirectionType.Ascending,
                                                                                                                                                                                       LootOrderByType.Day))
                                                                                                                                                                           .OrderByDescending(tuple => tuple.Item2)
                                                                                                                                                                           .ToList(),

@@ -27,7 +27,7 @@ using Domain.GraphQl.Models;
 namespace Client.Shared.Statistics
 {
     [Route("/dashboard/referralProgram")]
-    [Layout(typeof(Dashboard))]
+    [Layout(typeof(Pages.Dashboard))]
     public class MyReferrals : StateDataChangeableBase
     {
         private int _currentPage = 1;

@@ -26,6 +26,8 @@ public partial class Loader
     [Parameter]
     public string? Message { get; set; } = "Loading...";
 
+    public string DragProviderId { get; } = Guid.NewGuid().ToString();
+
 
     [Parameter]
     public bool DisabledBackgroundBehindLoader {

@@ -371,7 +371,7 @@ public class GameTransactionComponent : StateDataChangeableBase
         }
         catch
         {
-            ToastService.ShowError("Transaction was rejected", "");
+            ToastService.ShowError("Transaction was rejected");
         }
     }
 
@@ -424,7 +424,7 @@ public class GameTransactionComponent : StateDataChangeableBase
         }
         catch
         {
-            ToastService.ShowError("Transaction was rejected", "");
+            ToastService.ShowError("Transaction was rejected");
         }
     }
 
@@ -468,7 +468,7 @@ public class GameTransactionComponent : StateDataChangeableBase
     {
         if (amount <= decimal.Zero)
         {
-            ToastService.ShowError("Not available amount.", "");
+            ToastService.ShowError("Not available amount.");
             return true;
         }
 
@@ -491,7 +491,7 @@ public class GameTransactionComponent : StateDataChangeableBase
                     "Other players can not loot your bank.",
                     "You cannot loot other criminals’ bank."
                 },
-            DashboardBalanceType.CcashBalance =>
+            DashboardBalanceType.CCashBalance =>
                 new[]
                 {
                     "You Cash Balance is the same as having money in your pocket. When another player attacks, he can potencially loot 10 - 50% of your current Cash Balance.",

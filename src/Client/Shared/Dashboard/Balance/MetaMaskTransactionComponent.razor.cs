@@ -18,7 +18,6 @@ using Domain.CrimeBankInteraction;
 using Nethereum.Web3.Accounts;
 using Domain.CrimeCash.ContractDefinition;
 using Domain.CrimeCash;
-using Domain.ExternalServices.External;
 using Domain.Extensions;
 
 namespace Client.Shared.Dashboard.Balance;
@@ -369,7 +368,7 @@ public class MetaMaskTransactionComponent : StateDataChangeableBase
 		}
 		catch
 		{
-			ToastService.ShowError("Transaction was rejected", "");
+			ToastService.ShowError("Transaction was rejected");
 		}
 	}
 
@@ -382,7 +381,7 @@ public class MetaMaskTransactionComponent : StateDataChangeableBase
 
 		if (inputUserCCashMetamask > _userCCashBalanceMetamask)
 		{
-			ToastService.ShowError("You don't have enough money on Metamask", "");
+			ToastService.ShowError("You don't have enough money on Metamask");
 			return false;
 		}
 
@@ -412,7 +411,7 @@ public class MetaMaskTransactionComponent : StateDataChangeableBase
 		}
 		catch
 		{
-			ToastService.ShowError("Approve Transaction was rejected", "");
+			ToastService.ShowError("Approve Transaction was rejected");
 			return false;
 		}
 	}
@@ -421,7 +420,7 @@ public class MetaMaskTransactionComponent : StateDataChangeableBase
 	{
 		if (userCCashMetamask <= 0)
 		{
-			ToastService.ShowError("Your MetaMask wallet hasn't CCash currency.", "");
+			ToastService.ShowError("Your MetaMask wallet hasn't CCash currency.");
 			return;
 		}
 
@@ -434,7 +433,7 @@ public class MetaMaskTransactionComponent : StateDataChangeableBase
 	{
 		if (cashInBank <= 0)
 		{
-			ToastService.ShowWarning("You have insufficient funds in Bank.", "");
+			ToastService.ShowWarning("You have insufficient funds in Bank.");
 			return;
 		}
 
@@ -471,7 +470,7 @@ public class MetaMaskTransactionComponent : StateDataChangeableBase
 	{
 		if (amount <= 0)
 		{
-			ToastService.ShowError("Not available amount.", "");
+			ToastService.ShowError("Not available amount.");
 			return true;
 		}
 

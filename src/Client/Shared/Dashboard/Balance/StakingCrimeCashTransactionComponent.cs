@@ -5,7 +5,6 @@ using Client.Services.FarmService;
 using Client.Services.NethereumServiceManager;
 using Client.Shared.Components.Button;
 using Client.Shared.Components.Loader;
-using Client.Shared.Components.ModalRoot;
 using Domain.CrimeCashGamePools;
 using Domain.CrimeCashGamePools.ContractDefinition;
 using Domain.Enums;

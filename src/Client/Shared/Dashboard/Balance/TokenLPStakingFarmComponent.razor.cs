@@ -4,7 +4,6 @@ using System.Linq;
 using System.Numerics;
 using System.Threading.Tasks;
 using Blazored.Toast.Services;
-using Client.Constants;
 using Client.Extensions;
 using Client.Models;
 using Client.Pages;
@@ -28,6 +27,7 @@ using Microsoft.AspNetCore.Components.Rendering;
 using Microsoft.AspNetCore.Components.Web;
 using Microsoft.Extensions.Configuration;
 using Microsoft.Extensions.Logging;
+using Nethereum.Contracts;
 using Nethereum.Hex.HexTypes;
 using Nethereum.Web3;
 using Nethereum.UI;
@@ -372,7 +372,7 @@ namespace Client.Shared.Dashboard.Balance
                 StateHasChanged();
 
                 AppState.InvokeStateUpdate();
-                ToastService.ShowSuccess("Staked successfully", "");
+                ToastService.ShowSuccess("Staked successfully");
             }
             catch (Exception ex)
             {
@@ -429,7 +429,7 @@ namespace Client.Shared.Dashboard.Balance
                 await Loader.WaitFor(ApproveAmountOf(_modalData.CurrentStakingBlockInfo, amount));
 
                 _modalData.CurrentStakingBlockInfo.Approved += amount;
-                ToastService.ShowSuccess("New pool added", "");
+                ToastService.ShowSuccess("New pool added");
             }
             catch (Exception ex)
             {

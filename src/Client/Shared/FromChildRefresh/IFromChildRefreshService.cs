@@ -1,8 +1,0 @@
-namespace Client.Shared.FromChildRefresh;
-
-public interface IFromChildRefreshService
-{
-    event Action? RefreshRequested;
-
-    void CallRequestRefresh();
-}

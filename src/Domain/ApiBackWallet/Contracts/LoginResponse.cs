@@ -1,0 +1,6 @@
+namespace ApiBackWallet.Contracts;
+
+public class LoginResponse
+{
+    public string Token { get; set; }
+}

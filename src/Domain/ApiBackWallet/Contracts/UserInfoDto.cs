@@ -1,0 +1,6 @@
+namespace ApiBackWallet.Contracts;
+
+public class UserInfoDto
+{
+    public string Address { get; set; }
+}

@@ -1,0 +1,10 @@
+namespace Domain.Enums.OrderByTypes;
+
+public enum AssetOrderByType
+{
+    None,
+    Day,
+    Time,
+    Cost,
+    Power
+}

@@ -1,0 +1,11 @@
+namespace Domain.Enums.OrderByTypes;
+
+public enum CashOrderByType
+{
+    None,
+    Day,
+    Time,
+    Amount,
+    TimeStampOrderByType,
+    PoolIndex
+}

@@ -1,0 +1,8 @@
+namespace Domain.Enums.OrderByTypes;
+
+public enum CrimerInfoStorageOrderByType
+{
+    None,
+    Power,
+    CoinInHand
+}

@@ -1,0 +1,10 @@
+namespace Domain.Enums.OrderByTypes;
+
+public enum LootOrderByType
+{
+    Default,
+    Day,
+    Crimer,
+    StolenCash,
+    Time
+}

@@ -1,0 +1,7 @@
+namespace Domain.GraphQl.Models;
+
+public class ReferralStatisticsGraphModel
+{
+    public string Crimer { get; set; }
+    public long Time { get; set; }
+}

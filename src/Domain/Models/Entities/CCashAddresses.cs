@@ -1,0 +1,6 @@
+namespace Domain.Models.Entities;
+
+public class CCashAddresses
+{
+    public string CrimeCash { get; set; }
+}

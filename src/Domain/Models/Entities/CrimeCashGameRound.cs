@@ -1,0 +1,8 @@
+namespace Domain.Models.Entities;
+
+public class CrimeCashGameRound
+{
+    public int ActualRoundNumber { get; set; }
+    public int ContractRoundNumber { get; set; }
+    public string CrimeCashGameAddress { get; set; }
+}

@@ -1,0 +1,6 @@
+namespace Domain.Models.Entities;
+
+public class Statistics
+{
+    public string CrimerId { get; set; }
+}

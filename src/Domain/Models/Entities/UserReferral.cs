@@ -1,0 +1,9 @@
+using System;
+
+namespace Domain.Models.Entities;
+
+public class UserReferral
+{
+    public string UserAddress { get; set; }
+    public DateTime DateTime { get; set; }
+}

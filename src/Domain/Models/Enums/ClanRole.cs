@@ -1,0 +1,7 @@
+namespace Domain.Models.Enums;
+
+public enum ClanRole
+{
+    Member,
+    Leader
+}

@@ -1,0 +1,6 @@
+namespace Domain.Models.HttpModels;
+
+public class BooleanResponse
+{
+    public bool Result { get; set; }
+}

@@ -1,0 +1,6 @@
+namespace Domain.Models.HttpModels;
+
+public class ChangeClanLeaderRequest
+{
+    public string newClanLeaderAddress { get; set; }
+}

@@ -1,0 +1,6 @@
+namespace Domain.Models.HttpModels;
+
+public class ContractAddress
+{
+    public string Address { get; set; }
+}

@@ -1,0 +1,6 @@
+namespace Domain.Models.HttpModels;
+
+public class IntegerResponse
+{
+    public int Result { get; set; }
+}

@@ -1,0 +1,6 @@
+namespace Domain.Models.HttpModels;
+
+public class KickClanMemberRequest
+{
+    public string ClanMemberAddress { get; set; }
+}

@@ -1,0 +1,6 @@
+namespace Domain.Models.HttpModels;
+
+public class SendBonusResponse
+{
+    public string Status { get; set; }
+}

@@ -1,0 +1,62 @@
+using System.Text;
+using Bunit;
+using Microsoft.AspNetCore.Builder;
+using Microsoft.AspNetCore.Components;
+using Microsoft.AspNetCore.Hosting.Server;
+using Microsoft.AspNetCore.Hosting.Server.Features;
+using Microsoft.Extensions.Configuration;
+using Microsoft.Extensions.DependencyInjection;
+using Microsoft.Extensions.Logging;
+using Microsoft.JSInterop;
+using Newtonsoft.Json.Linq;
+
+[assembly: Xunit.CollectionBehavior(DisableTestParallelization = true)]
+
+namespace Client.Tests;
+
+/// The app as Program wires it, its hosts at a fresh stubs/GameHost on a free port, the browser's JS in TestWallet.
+public class AppTestContext : BunitContext
+{
+    private readonly WebApplication _host;
+
+    public string HostUrl { get; }
+    public TestWallet Wallet { get; }
+    public IConfiguration Configuration { get; }
+
+    public AppTestContext(string account = Seed.Player)
+    {
+        _host = GameHost.Program.Build(new[] { "--urls", "http://127.0.0.1:0" });
+        _host.StartAsync().GetAwaiter().GetResult();
+        HostUrl = _host.Services.GetRequiredService<IServer>().Features.Get<IServerAddressesFeature>()!.Addresses.First();
+
+        var settings = File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "appsettings.client.json"))
+            .Replace("http://localhost:5100", HostUrl);
+        Configuration = new ConfigurationBuilder().AddJsonStream(new MemoryStream(Encoding.UTF8.GetBytes(settings))).Build();
+
+        Wallet = new TestWallet(HostUrl + "/rpc", account, Seed.ChainId);
+        Services.AddSingleton(Configuration);
+        Services.AddLogging();
+        Program.AddServices(Services, Configuration, new LoggingBuilder(Services));
+        Services.AddSingleton<IJSRuntime>(Wallet);
+    }
+
+    public IRenderedComponent<App> Open(string path)
+    {
+        Services.GetRequiredService<NavigationManager>().NavigateTo(path);
+        return Render<App>();
+    }
+
+    public JArray Transactions() =>
+        JArray.Parse(new HttpClient().GetStringAsync(HostUrl + "/rpc/transactions").GetAwaiter().GetResult());
+
+    protected override void Dispose(bool disposing)
+    {
+        base.Dispose(disposing);
+        _host.StopAsync().GetAwaiter().GetResult();
+    }
+
+    private class LoggingBuilder(IServiceCollection services) : ILoggingBuilder
+    {
+        public IServiceCollection Services { get; } = services;
+    }
+}
