@@ -49,6 +49,9 @@ public class AppTestContext : BunitContext
     public JArray Transactions() =>
         JArray.Parse(new HttpClient().GetStringAsync(HostUrl + "/rpc/transactions").GetAwaiter().GetResult());
 
+    public JToken Api(string path) =>
+        JToken.Parse(new HttpClient().GetStringAsync($"{HostUrl}/api/{path}").GetAwaiter().GetResult());
+
     protected override void Dispose(bool disposing)
     {
         base.Dispose(disposing);
