@@ -1,4 +1,6 @@
 // Stand-in for the game's HTTP API (apiUrl): seeded JSON from data/api.json, stored bodies, nonce and admin-key checks.
+// A seeded POST/PUT reply may be a list of {"when": {field: value}, "reply": ...} chosen by the request body (no "when": default).
+// Every POST/PUT/DELETE is listed, in order, by Requests().
 using System.Text;
 using Nethereum.Signer;
 using Newtonsoft.Json.Linq;
@@ -13,6 +15,7 @@ public class GameApi
     readonly Dictionary<string, Stored> _store = new();
     readonly Dictionary<string, JToken> _replies = new();
     readonly Dictionary<string, string> _nonces = new(StringComparer.OrdinalIgnoreCase);
+    readonly List<JObject> _requests = new();
     readonly string _adminApiKey;
 
     public GameApi(JObject seed, string adminApiKey)
@@ -59,6 +62,19 @@ public class GameApi
             return;
         }
 
+        if (!HttpMethods.IsGet(request.Method))
+        {
+            request.EnableBuffering();
+            var text = await new StreamReader(request.Body, leaveOpen: true).ReadToEndAsync();
+            request.Body.Position = 0;
+            lock (_lock)
+                _requests.Add(new JObject
+                {
+                    ["method"] = request.Method, ["path"] = ctx.Request.RouteValues["path"]?.ToString(),
+                    ["userAddress"] = request.Headers["UserAddress"].ToString(), ["body"] = ParseOrText(text)
+                });
+        }
+
         if (HttpMethods.IsGet(request.Method))
         {
             Stored? stored;
@@ -74,6 +90,8 @@ public class GameApi
             {
                 if (body != null) _store[full] = body;
                 reply = _replies.GetValueOrDefault(full) ?? _replies.GetValueOrDefault(path) ?? new JObject { ["result"] = true };
+                if (reply is JArray cases && cases.Count > 0 && cases.All(c => c is JObject o && o.ContainsKey("reply")))
+                    reply = cases.FirstOrDefault(c => c["when"] is not JObject when || When(when, body))?["reply"] ?? new JObject { ["result"] = true };
             }
             await Write(ctx, FromJson(reply));
         }
@@ -85,6 +103,25 @@ public class GameApi
             await Write(ctx, FromJson(new JObject { ["result"] = true }));
         }
         else ctx.Response.StatusCode = 405;
+    }
+
+    public JArray Requests()
+    {
+        lock (_lock) return new JArray(_requests.Select(r => r.DeepClone()));
+    }
+
+    static JToken? ParseOrText(string text)
+    {
+        if (string.IsNullOrWhiteSpace(text)) return null;
+        try { return JToken.Parse(text); }
+        catch { return text; }
+    }
+
+    static bool When(JObject when, Stored? body)
+    {
+        var fields = body == null ? null : ParseOrText(Encoding.UTF8.GetString(body.Body)) as JObject;
+        return fields != null && when.Properties().All(w =>
+            string.Equals(fields.GetValue(w.Name, StringComparison.OrdinalIgnoreCase)?.ToString(), w.Value.ToString(), StringComparison.OrdinalIgnoreCase));
     }
 
     static bool SignedBy(string nonce, string signature, string address)

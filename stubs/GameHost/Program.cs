@@ -30,6 +30,7 @@ public class Program
 
         app.MapPost("/rpc", async ctx => await Json(ctx, chain.Handle(JToken.Parse(await Body(ctx)))));
         app.MapGet("/rpc/transactions", ctx => Json(ctx, chain.Transactions()));
+        app.MapGet("/api-requests", ctx => Json(ctx, api.Requests()));
         app.Map("/api/{**path}", api.Handle);
         app.MapPost("/backwallet/api/{**path}", backWallet.Handle);
         foreach (var (route, subgraph) in subgraphs)

@@ -1,3 +1,5 @@
+using System.ComponentModel;
+using System.Runtime.ExceptionServices;
 using System.Text;
 using Bunit;
 using Microsoft.AspNetCore.Builder;
@@ -38,6 +40,17 @@ public class AppTestContext : BunitContext
         Services.AddLogging();
         Program.AddServices(Services, Configuration, new LoggingBuilder(Services));
         Services.AddSingleton<IJSRuntime>(Wallet);
+
+        // The browser runs the app on one thread: the app's timer ticks there, as on the renderer's dispatcher here.
+        Services.GetRequiredService<Services.AppState>().Timer.SynchronizingObject = new OnDispatcher(Renderer.Dispatcher);
+    }
+
+    static AppTestContext()
+    {
+        // Components' own timers re-render from a pool thread, which only a one-threaded browser allows: such a
+        // re-render is dropped here instead of ending the test run.
+        ExceptionHandling.SetUnhandledExceptionHandler(e =>
+            e is InvalidOperationException && e.Message.StartsWith("The current thread is not associated with the Dispatcher"));
     }
 
     public IRenderedComponent<App> Open(string path)
@@ -56,6 +69,14 @@ public class AppTestContext : BunitContext
     {
         base.Dispose(disposing);
         _host.StopAsync().GetAwaiter().GetResult();
+    }
+
+    private class OnDispatcher(Dispatcher dispatcher) : ISynchronizeInvoke
+    {
+        public bool InvokeRequired => true;
+        public IAsyncResult BeginInvoke(Delegate method, object[] args) => dispatcher.InvokeAsync(() => method.DynamicInvoke(args));
+        public object EndInvoke(IAsyncResult result) => null;
+        public object Invoke(Delegate method, object[] args) => dispatcher.InvokeAsync(() => method.DynamicInvoke(args)).Wait(TimeSpan.FromSeconds(10));
     }
 
     private class LoggingBuilder(IServiceCollection services) : ILoggingBuilder

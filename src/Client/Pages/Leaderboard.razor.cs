@@ -317,11 +317,11 @@ public partial class Leaderboard : StateDataChangeableBase
                 _leaderboard = _overallLeaderboardType switch
                 {
                     OverallLeaderboardTypes.Crime =>
-                        await _leaderboardService.GetLeaderboardOverallCrime(_round, fromDB: true),
+                        await _leaderboardService.GetLeaderboardOverallCrime(_round, fromDB: _round < _actualRoundNumber),
                     OverallLeaderboardTypes.Weapons => await _leaderboardService.GetLeaderboardOverallWeapons(_round,
-                        fromDB: true),
+                        fromDB: _round < _actualRoundNumber),
                     OverallLeaderboardTypes.Perks => await _leaderboardService.GetLeaderboardOverallPerks(_round,
-                        fromDB: true),
+                        fromDB: _round < _actualRoundNumber),
                     _ => _leaderboard
                 };
 
@@ -330,15 +330,15 @@ public partial class Leaderboard : StateDataChangeableBase
                 _leaderboard = _monthlyLeaderboardType switch
                 {
                     MonthlyLeaderboardTypes.Power => await _leaderboardService.GetLeaderboardMonthlyPower(_round,
-                        fromDB: true),
+                        fromDB: _round < _actualRoundNumber),
                     MonthlyLeaderboardTypes.Cash => await _leaderboardService.GetLeaderboardMonthlyCash(_round,
-                        fromDB: true),
+                        fromDB: _round < _actualRoundNumber),
                     MonthlyLeaderboardTypes.Referrals => await _leaderboardService.GetLeaderboardMonthlyReferrals(
-                        _round, fromDB: true),
+                        _round, fromDB: _round < _actualRoundNumber),
                     MonthlyLeaderboardTypes.Weapons => await _leaderboardService.GetLeaderboardMonthlyWeapons(_round,
-                        fromDB: true),
+                        fromDB: _round < _actualRoundNumber),
                     MonthlyLeaderboardTypes.Perks => await _leaderboardService.GetLeaderboardMonthlyPerks(_round,
-                        fromDB: true),
+                        fromDB: _round < _actualRoundNumber),
                     _ => _leaderboard
                 };
 
@@ -347,9 +347,9 @@ public partial class Leaderboard : StateDataChangeableBase
                 _leaderboard = _weeklyLeaderboardType switch
                 {
                     WeeklyLeaderboardTypes.Power => await _leaderboardService.GetLeaderboardWeeklyPower(_round, _week,
-                        fromDB: true),
+                        fromDB: _round < _actualRoundNumber),
                     WeeklyLeaderboardTypes.Cash => await _leaderboardService.GetLeaderboardWeeklyCash(_round, _week,
-                        fromDB: true),
+                        fromDB: _round < _actualRoundNumber),
                     _ => _leaderboard
                 };
 
