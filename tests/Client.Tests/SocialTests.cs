@@ -95,7 +95,7 @@ public class SocialTests
         foreach (var (button, count) in new[] { ("Kick", 1), ("New leader", 2), ("Delete", 3) })
         {
             page.InvokeAsync(() => Button(page, button).Click()).GetAwaiter().GetResult();
-            page.WaitForAssertion(() => Assert.Equal(count, page.FindAll(".blazored-toast-success").Count), Wait);
+            page.WaitForAssertion(() => Assert.Equal(count, Requests(app).Count), Wait);
         }
 
         var requests = Requests(app);
