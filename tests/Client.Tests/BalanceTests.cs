@@ -1,5 +1,7 @@
 using AngleSharp.Dom;
 using Bunit;
+using Microsoft.AspNetCore.Components;
+using Microsoft.Extensions.DependencyInjection;
 using Newtonsoft.Json.Linq;
 using Xunit;
 
@@ -83,6 +85,78 @@ public class BalanceTests
         Assert.Equal("30000", txs[2]["arguments"]!["Amount"]!.ToString());
     }
 
+    [Fact]
+    public void CrimeStakingTabShowsTiersAndStakesAndUnstakesByTheCooldown()
+    {
+        using var app = new AppTestContext();
+        var page = app.Open("/dashboard/balance/StakingCrime");
+        page.WaitForAssertion(() => Assert.Equal("2", Value(page, "Tier level")), Wait);
+        Assert.Equal("5 %", Value(page, "Farming Boost"));
+        Assert.Equal("5 %", Value(page, "Discount in game assets"));
+        Assert.Contains("250 CRIME", page.Markup);
+        Assert.Equal("Tier 1", page.Find("div.tier").TextContent);
+        page.InvokeAsync(() => page.Find("div.triangle-right-active").Click()).GetAwaiter().GetResult();
+        Assert.Equal("Tier 2", page.Find("div.tier").TextContent);
+        Assert.Contains("Staking 100 Crime", page.Markup);
+        Assert.Contains("Time to unstake", page.Markup);
+
+        // The player staked long ago: the cooldown is over, no fee.
+        Type(page, 1, "40");
+        Press(page, "unstake");
+        page.WaitForAssertion(() => Assert.Single(app.Transactions()), Wait);
+        // Staking restarts the cooldown: the next unstake pays the fee.
+        Type(page, 0, "50.5");
+        Press(page, "stake");
+        page.WaitForAssertion(() => Assert.Equal(3, app.Transactions().Count), Wait);
+        page.WaitForAssertion(() => Assert.Contains("DAY / HOUR / MINUTE / SECOND", page.Markup), Wait);
+        Type(page, 1, "10");
+        Press(page, "unstake");
+        page.WaitForAssertion(() => Assert.Equal(4, app.Transactions().Count), Wait);
+
+        var txs = app.Transactions();
+        Assert.Equal("unstakeWithoutFee(uint256)", txs[0]["function"]);
+        Assert.Equal("40000000000000000000", txs[0]["arguments"]!["Amount"]!.ToString());
+        Assert.Equal("approve(address,uint256)", txs[1]["function"]);
+        Assert.Equal("0xcc00000000000000000000000000000000000002", txs[1]["to"]);
+        Assert.Equal("stake(uint256)", txs[2]["function"]);
+        Assert.Equal("50500000000000000000", txs[2]["arguments"]!["Amount"]!.ToString());
+        Assert.Equal("unstakeWithFee(uint256)", txs[3]["function"]);
+        Assert.Equal("10000000000000000000", txs[3]["arguments"]!["Amount"]!.ToString());
+    }
+
+    [Fact]
+    public void CCashStakingTabReachedFromHomeAndNavBarStakesBankCash()
+    {
+        using var app = new AppTestContext();
+        var page = app.Open("/");
+        page.WaitForAssertion(() => Assert.Contains("Farm", page.Markup), Wait);
+        Assert.Contains("Welcome", page.Markup);
+        var links = page.FindAll("a").Select(a => (a.GetAttribute("href") ?? "").TrimStart('/'))
+            .Where(href => href.StartsWith("dashboard/balance/Staking")).ToList();
+        Assert.Equal(2, links.Count(href => href == "dashboard/balance/StakingCrimeCash")); // home page and navbar
+        Assert.DoesNotContain(links, href => href.Contains("DorteVik"));
+
+        page.InvokeAsync(() => app.Services.GetRequiredService<NavigationManager>().NavigateTo("/dashboard/balance/StakingCrimeCash"))
+            .GetAwaiter().GetResult();
+        page.WaitForAssertion(() => Assert.Equal("1,000 CCASH", Value(page, "personal locked")), Wait);
+        Assert.Equal("100 %", Value(page, "APY"));
+        Assert.Equal("25,000 CCASH", Value(page, "total locked"));
+        Assert.Contains("5,000 CCASH", page.Markup); // bank cash to stake
+
+        Type(page, 0, "1234.56");
+        Press(page, "stake ccash");
+        page.WaitForAssertion(() => Assert.Single(app.Transactions()), Wait);
+        var tx = app.Transactions()[0];
+        Assert.Equal("stakeCash(uint256,uint256)", tx["function"]);
+        Assert.Equal("0xcc00000000000000000000000000000000000006", tx["to"]);
+        Assert.Equal("123456", tx["arguments"]!["Amount"]!.ToString());
+        Assert.Equal("0", tx["arguments"]!["PoolIndex"]!.ToString());
+    }
+
+    private static string Value(IRenderedComponent<App> page, string label) =>
+        page.FindAll("div.border_bottom").First(row => row.FirstElementChild!.TextContent.Trim() == label)
+            .Children[1].TextContent.Trim();
+
     // Found and used in one step: the page re-renders on its own (timers, state changes).
     private static void Type(IRenderedComponent<App> page, int input, string value) =>
         page.InvokeAsync(() => page.FindAll("input[type=number]")[input].Input(value)).GetAwaiter().GetResult();
@@ -91,5 +165,5 @@ public class BalanceTests
         page.InvokeAsync(() => Button(page, text).Click()).GetAwaiter().GetResult();
 
     private static IElement Button(IRenderedComponent<App> page, string text) =>
-        page.FindAll("button").First(b => b.TextContent.Contains(text, StringComparison.OrdinalIgnoreCase));
+        page.FindAll("button").First(b => string.Equals(b.TextContent.Trim(), text, StringComparison.OrdinalIgnoreCase));
 }
