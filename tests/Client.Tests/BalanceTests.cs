@@ -153,6 +153,52 @@ public class BalanceTests
         Assert.Equal("0", tx["arguments"]!["PoolIndex"]!.ToString());
     }
 
+    [Fact]
+    public void PoolTabShowsThePoolApprovesAndStakesLpAndAddsLiquidityThroughTheRouter()
+    {
+        using var app = new AppTestContext();
+        var page = app.Open("/dashboard/balance/Bank");
+        page.WaitForAssertion(() => Press(page, "USD Coin LP"), Wait);
+        page.WaitForAssertion(() => Assert.Equal("1 CCASH", Value(page, "APY")), Wait);
+        Assert.EndsWith("/dashboard/balance/pool/1", app.Services.GetRequiredService<NavigationManager>().Uri);
+        Assert.Equal("0 USD", Value(page, "USDC"));
+        Assert.Equal("5", Value(page, "staking users"));
+        Assert.Equal("40,000,000,000,000,000,000 USDC", Value(page, "total locked"));
+        Assert.Equal("10,000,000,000,000,000,000", Value(page, "balance"));
+
+        // Approve, then stake the typed LP amount (in the token's smallest units, as the balance shows it).
+        Press(page, "add liquidity");
+        Type(page, 0, "4000000000000000000");
+        Press(page, "approve", ".input-modal");
+        page.WaitForAssertion(() => Press(page, "add liquidity", ".input-modal"), Wait);
+        page.WaitForAssertion(() => Assert.Equal(2, app.Transactions().Count), Wait);
+        var txs = app.Transactions();
+        Assert.Equal("approve(address,uint256)", txs[0]["function"]);
+        Assert.Equal("0xcc00000000000000000000000000000000000016", txs[0]["to"]);
+        Assert.Equal("0xcc00000000000000000000000000000000000006", txs[0]["arguments"]!["Spender"]!.ToString().ToLowerInvariant());
+        Assert.Equal("stakeLp(uint256,uint256)", txs[1]["function"]);
+        Assert.Equal("4000000000000000000", txs[1]["arguments"]!["Amount"]!.ToString());
+        Assert.Equal("1", txs[1]["arguments"]!["PoolIndex"]!.ToString());
+
+        // Add liquidity CCASH + USDC at the pair's ratio, then add the LP token to the wallet.
+        Press(page, "create lp token");
+        page.WaitForAssertion(() => Assert.Contains("you have to pay", page.Markup), Wait);
+        Type(page, 0, "25");
+        Press(page, "create", ".add-liquidity-modal");
+        page.WaitForAssertion(() => Assert.Contains("Pair LP token address", page.Markup), Wait);
+        Assert.Contains("0xcc00000000000000000000000000000000000016", page.Markup.ToLowerInvariant());
+        var add = app.Transactions()[2];
+        Assert.Equal("addLiquidity(address,address,uint256,uint256,uint256,uint256,address,uint256)", add["function"]);
+        Assert.Equal("0xcc00000000000000000000000000000000000012", add["to"]);
+        Assert.Equal("2500", add["arguments"]!["AmountADesired"]!.ToString());
+        Assert.Equal("50000", add["arguments"]!["AmountBDesired"]!.ToString());
+        Press(page, "Add to wallet");
+        page.WaitForAssertion(() => Assert.True(app.Wallet.Called("WalletService.addTokenToWallet")), Wait);
+        var call = app.Wallet.Calls.Single(c => c.Identifier == "WalletService.addTokenToWallet");
+        Assert.Equal("0xcc00000000000000000000000000000000000016", call.Args[0].ToString()!.ToLowerInvariant());
+        Assert.Equal("CCA-USD LP", call.Args[1]);
+    }
+
     private static string Value(IRenderedComponent<App> page, string label) =>
         page.FindAll("div.border_bottom").First(row => row.FirstElementChild!.TextContent.Trim() == label)
             .Children[1].TextContent.Trim();
@@ -161,9 +207,9 @@ public class BalanceTests
     private static void Type(IRenderedComponent<App> page, int input, string value) =>
         page.InvokeAsync(() => page.FindAll("input[type=number]")[input].Input(value)).GetAwaiter().GetResult();
 
-    private static void Press(IRenderedComponent<App> page, string text) =>
-        page.InvokeAsync(() => Button(page, text).Click()).GetAwaiter().GetResult();
+    private static void Press(IRenderedComponent<App> page, string text, string scope = null) =>
+        page.InvokeAsync(() => Button(page, text, scope).Click()).GetAwaiter().GetResult();
 
-    private static IElement Button(IRenderedComponent<App> page, string text) =>
-        page.FindAll("button").First(b => string.Equals(b.TextContent.Trim(), text, StringComparison.OrdinalIgnoreCase));
+    private static IElement Button(IRenderedComponent<App> page, string text, string scope = null) =>
+        page.FindAll(scope == null ? "button" : scope + " button").First(b => string.Equals(b.TextContent.Trim(), text, StringComparison.OrdinalIgnoreCase));
 }
