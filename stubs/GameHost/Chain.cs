@@ -35,6 +35,7 @@ public class Chain
         ChainId = (int)seed["chainId"]!;
         _block = (long)seed["blockNumber"]!;
         _names["$now"] = DateTimeOffset.UtcNow.ToUnixTimeSeconds();
+        _names["$yesterday"] = DateTimeOffset.UtcNow.AddDays(-1).ToUnixTimeSeconds();
         foreach (var c in (JObject)seed["contracts"]!)
         {
             _contracts[c.Key] = c.Value!.ToString();
