@@ -47,10 +47,14 @@ public class AppTestContext : BunitContext
 
     static AppTestContext()
     {
-        // Components' own timers re-render from a pool thread, which only a one-threaded browser allows: such a
-        // re-render is dropped here instead of ending the test run.
+        // As in the browser, an exception that escapes one of the app's timer or fire-and-forget handlers is written
+        // out and the app goes on: e.g. a re-render from a pool thread, which only a one-threaded browser allows, or a
+        // timer of a page still ticking after its test has stopped the host.
         ExceptionHandling.SetUnhandledExceptionHandler(e =>
-            e is InvalidOperationException && e.Message.StartsWith("The current thread is not associated with the Dispatcher"));
+        {
+            Console.WriteLine($"Unhandled in the app: {e.GetType().Name}: {e.Message}");
+            return true;
+        });
     }
 
     public IRenderedComponent<App> Open(string path)

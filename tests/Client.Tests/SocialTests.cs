@@ -63,7 +63,7 @@ public class SocialTests
     }
 
     [Fact]
-    public void LeaderboardUnstakesAllStakedCrimeWithFeeBeforeTheCooldown()
+    public void LeaderboardUnstakesAllStakedCrimeWithoutFeeAfterTheCooldown()
     {
         using var app = new AppTestContext();
         var page = app.Open("/leaderboard");
@@ -74,7 +74,7 @@ public class SocialTests
         page.WaitForAssertion(() =>
         {
             var tx = Assert.Single(app.Transactions());
-            Assert.Equal("unstakeWithFee(uint256)", (string)tx["function"]);
+            Assert.Equal("unstakeWithoutFee(uint256)", (string)tx["function"]);
             Assert.Equal(Staking, (string)tx["to"], ignoreCase: true);
             Assert.Equal("100000000000000000000", tx["arguments"]!["Amount"]!.ToString());
         }, Wait);

@@ -48,7 +48,7 @@ public class TestWallet : IJSInProcessRuntime
             "sessionStorage.removeItem" => SessionStorage.Remove((string) args[0]),
             _ => null
         };
-        if (result == null) return default;
+        if (result == null || typeof(TValue) == typeof(Microsoft.JSInterop.Infrastructure.IJSVoidResult)) return default;
         return result is TValue value ? value : JsonConvert.DeserializeObject<TValue>(JsonConvert.SerializeObject(result));
     }
 
