@@ -74,7 +74,7 @@ public class Chain
         "eth_chainId" => new HexBigInteger(ChainId).HexValue,
         "net_version" => ChainId.ToString(),
         "eth_blockNumber" => new HexBigInteger(_block).HexValue,
-        "eth_getBlockByNumber" => Block(p[0]!.ToString() is var tag && tag.StartsWith("0x") ? (long)new HexBigInteger(tag).Value : _block),
+        "eth_getBlockByNumber" => Block(p[0]!.ToString() is var tag && tag.StartsWith("0x") ? (long)new HexBigInteger(tag).Value : _block, p.Count > 1 && (bool)p[1]!),
         "eth_getBlockByHash" => Block(_block),
         "eth_gasPrice" or "eth_maxPriorityFeePerGas" => GasPrice,
         "eth_feeHistory" => FeeHistory((int)Abi.ToBigInteger(p[0]!), (p.Count > 2 ? p[2] as JArray : null)?.Count ?? 0),
@@ -167,7 +167,7 @@ public class Chain
     };
 
     string SendTransaction(JToken tx) =>
-        Record(tx["from"]!.ToString(), tx["to"]?.ToString(), tx["value"] is { } v ? new HexBigInteger(v.ToString()).Value : 0,
+        Record(tx["from"]!.ToString(), (string?)tx["to"], tx["value"] is { } v ? new HexBigInteger(v.ToString()).Value : 0,
             (tx["data"] ?? tx["input"])?.ToString() ?? "0x", null);
 
     string SendRawTransaction(string raw)
@@ -291,7 +291,7 @@ public class Chain
         };
     }
 
-    JObject Block(long number) => new()
+    JObject Block(long number, bool withTransactions = false) => new()
     {
         ["number"] = new HexBigInteger(number).HexValue, ["hash"] = BlockHash(number), ["parentHash"] = BlockHash(number - 1),
         ["nonce"] = "0x0000000000000000", ["sha3Uncles"] = "0x" + new string('0', 64), ["logsBloom"] = "0x" + new string('0', 512),
@@ -299,7 +299,8 @@ public class Chain
         ["miner"] = "0x0000000000000000000000000000000000000000", ["difficulty"] = "0x0", ["totalDifficulty"] = "0x0", ["extraData"] = "0x",
         ["size"] = "0x3e8", ["gasLimit"] = "0x1c9c380", ["gasUsed"] = "0x0",
         ["timestamp"] = new HexBigInteger(DateTimeOffset.UtcNow.ToUnixTimeSeconds()).HexValue,
-        ["transactions"] = new JArray(_transactions.Where(t => (long)t["blockNumber"]! == number).Select(t => t["hash"]!.ToString())),
+        ["transactions"] = new JArray(_transactions.Where(t => (long)t["blockNumber"]! == number)
+            .Select(t => withTransactions ? (JToken)TransactionObject(t) : t["hash"]!.ToString())),
         ["uncles"] = new JArray(), ["baseFeePerGas"] = GasPrice
     };
 

@@ -93,7 +93,8 @@ public class GameApi
         catch { return false; }
     }
 
-    // The body as sent; an uploaded file as itself; a body-less call with a query string stores its query parameters.
+    // The body as sent; an uploaded file as itself; a body-less call with a query string stores its query parameters,
+    // one without stores true (a switch turned on, as adminPayments/join; DELETE turns it off).
     static async Task<Stored?> ReadBody(HttpRequest request)
     {
         if (request.HasFormContentType)
@@ -108,7 +109,7 @@ public class GameApi
         await request.Body.CopyToAsync(buffer);
         if (buffer.Length > 0 && Encoding.UTF8.GetString(buffer.ToArray()).Trim() is not ("" or "null"))
             return new Stored(buffer.ToArray(), request.ContentType ?? "application/json");
-        if (request.Query.Count == 0) return null;
+        if (request.Query.Count == 0) return FromJson("true");
         return FromJson(new JObject(request.Query.Select(q => new JProperty(q.Key, q.Value.ToString()))));
     }
 

@@ -38,13 +38,13 @@ public class TestWallet : IJSInProcessRuntime
             "NethereumMetamaskInterop.SwitchChain" => SwitchChain((int) args[0]),
             "dimensions.getDimensions" => new Models.BrowserDimension { Width = 1280, Height = 800 },
             "localStorage.getItem" => LocalStorage.GetValueOrDefault((string) args[0]),
-            "localStorage.setItem" => LocalStorage[(string) args[0]] = (string) args[1],
+            "localStorage.setItem" => Set(LocalStorage, args),
             "localStorage.removeItem" => LocalStorage.Remove((string) args[0]),
             "localStorage.key" => LocalStorage.Keys.ElementAtOrDefault(Convert.ToInt32(args[0])),
             "localStorage.length" => LocalStorage.Count,
             "localStorage.clear" => Clear(LocalStorage),
             "sessionStorage.getItem" => SessionStorage.GetValueOrDefault((string) args[0]),
-            "sessionStorage.setItem" => SessionStorage[(string) args[0]] = (string) args[1],
+            "sessionStorage.setItem" => Set(SessionStorage, args),
             "sessionStorage.removeItem" => SessionStorage.Remove((string) args[0]),
             _ => null
         };
@@ -70,6 +70,13 @@ public class TestWallet : IJSInProcessRuntime
     {
         ChainId = chainId;
         return true;
+    }
+
+    // Like the browser's, setItem answers nothing (InvokeVoid reads no value).
+    private static object Set(Dictionary<string, string> storage, object[] args)
+    {
+        storage[(string) args[0]] = (string) args[1];
+        return null;
     }
 
     private static object Clear(Dictionary<string, string> storage)
