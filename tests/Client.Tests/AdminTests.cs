@@ -133,30 +133,25 @@ public class AdminTests
     {
         using var app = new AppTestContext(Seed.Owner);
         var page = OpenAdmin(app, "2");
-        page.WaitForAssertion(() => Assert.Equal(3, page.FindAll(Panel + "button").Count(b => b.TextContent == "Transfer Stable to owner")), Wait);
+        // The CCASH presale is still open (the buyers' page needs it): only the ended CRIME and new CCASH presales offer transfers.
+        page.WaitForAssertion(() => Assert.Equal(2, page.FindAll(Panel + "button").Count(b => b.TextContent == "Transfer Stable to owner")), Wait);
 
-        foreach (var i in new[] { 0, 1, 2 })
+        foreach (var i in new[] { 0, 1 })
             Press(page, "Transfer Stable to owner", i);
         Press(page, "Transfer CRIME to owner");
-        Press(page, "Transfer CCASH to owner");
         Press(page, "Transfer New CCASH to owner");
-        page.WaitForAssertion(() => Assert.Equal(3, Sent(app, "transferTokenToOwner").Length), Wait);
-        Assert.Equal(new[] { CrimeGoldPresale, CrimeCashPresale, NewCrimeCashPresale }, Sent(app, "transferStableToOwner").Select(t => ((string)t["to"]).ToLower()));
-        Assert.Equal(new[] { CrimeGoldPresale, CrimeCashPresale, NewCrimeCashPresale }, Sent(app, "transferTokenToOwner").Select(t => ((string)t["to"]).ToLower()));
+        page.WaitForAssertion(() => Assert.Equal(2, Sent(app, "transferTokenToOwner").Length), Wait);
+        Assert.Equal(new[] { CrimeGoldPresale, NewCrimeCashPresale }, Sent(app, "transferStableToOwner").Select(t => ((string)t["to"]).ToLower()));
+        Assert.Equal(new[] { CrimeGoldPresale, NewCrimeCashPresale }, Sent(app, "transferTokenToOwner").Select(t => ((string)t["to"]).ToLower()));
 
-        // CCASH presale: 30 000 CCASH in it; new CCASH presale: 1 000 000 CCASH unsold.
-        Settle(page);
-        Amount(page, "Stable Liq. Amount").Change("1000");
+        // New CCASH presale: 1 000 000 CCASH unsold.
         Settle(page);
         Amount(page, "Stable New Liq. Amount").Change("1000");
         Press(page, "Add Liquidity");
-        Press(page, "Add Liquidity", 1);
-        page.WaitForAssertion(() => Assert.Equal(2, Sent(app, "addLiquidityToRouter").Length), Wait);
+        page.WaitForAssertion(() => Assert.Single(Sent(app, "addLiquidityToRouter")), Wait);
         var added = Sent(app, "addLiquidityToRouter");
-        Assert.Equal(CrimeCashPresale, ((string)added[0]["to"]).ToLower());
-        Assert.Equal(new[] { "1000000000", "3000000" }, Args(added[0]));
-        Assert.Equal(NewCrimeCashPresale, ((string)added[1]["to"]).ToLower());
-        Assert.Equal(new[] { "1000000000", "100000000" }, Args(added[1]));
+        Assert.Equal(NewCrimeCashPresale, ((string)added[0]["to"]).ToLower());
+        Assert.Equal(new[] { "1000000000", "100000000" }, Args(added[0]));
     }
 
     [Fact]
