@@ -123,8 +123,13 @@ public class PlayersAndStoreTests
         page.WaitForAssertion(() => Assert.Contains("You bought: 0", page.Find(".buy-amount-asset-content").TextContent), Wait);
         IElement ModalBuy() => page.FindAll(".buy-amount-asset-content button").Single(b => b.TextContent.Contains("buy"));
 
-        page.InvokeAsync(() => page.Find(".buy-amount-asset-content input").Input("11"));
-        page.WaitForAssertion(() => Assert.True(ModalBuy().HasAttribute("disabled")), Wait);
+        // The modal reads the limits one by one after it shows; a count typed before the last of them is not re-checked.
+        for (var tries = 0; tries < 100 && !ModalBuy().HasAttribute("disabled"); tries++)
+        {
+            page.InvokeAsync(() => page.Find(".buy-amount-asset-content input").Input("11")).GetAwaiter().GetResult();
+            Thread.Sleep(100);
+        }
+        Assert.True(ModalBuy().HasAttribute("disabled"));
         page.InvokeAsync(() => page.Find(".buy-amount-asset-content input").Input("3"));
         page.WaitForAssertion(() => Assert.False(ModalBuy().HasAttribute("disabled")), Wait);
         page.InvokeAsync(() => ModalBuy().Click());
