@@ -363,4 +363,11 @@ public class GameStateBar : StateDataChangeableBase
         StateHasChanged();
         return Task.CompletedTask;
     }
+
+    protected override void Dispose(bool disposing)
+    {
+        PriceTakerTimer?.Stop();
+        NewRoundInTimer?.Stop();
+        base.Dispose(disposing);
+    }
 }
