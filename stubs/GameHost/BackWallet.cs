@@ -27,17 +27,17 @@ public class BackWallet
         {
             if (path == "user")
             {
-                if (_accounts.Any(a => a.Email == body["Email"]?.ToString()))
+                if (_accounts.Any(a => a.Email == Field(body, "Email")))
                 {
                     ctx.Response.StatusCode = 409;
                     return;
                 }
-                account = new Account(body["Email"]!.ToString(), body["Password"]!.ToString(), EthECKey.GenerateKey());
+                account = new Account(Field(body, "Email")!, Field(body, "Password")!, EthECKey.GenerateKey());
                 _accounts.Add(account);
             }
             else if (path == "user/login")
             {
-                account = _accounts.FirstOrDefault(a => a.Email == body["Email"]?.ToString() && a.Password == body["Password"]?.ToString());
+                account = _accounts.FirstOrDefault(a => a.Email == Field(body, "Email") && a.Password == Field(body, "Password"));
                 if (account != null)
                 {
                     token = Guid.NewGuid().ToString("N");
@@ -101,6 +101,9 @@ public class BackWallet
         }
         return _chain.Handle(request);
     }
+
+    // PostAsJsonAsync writes the LoginRequest in camelCase.
+    static string? Field(JToken body, string name) => (body as JObject)?.GetValue(name, StringComparison.OrdinalIgnoreCase)?.ToString();
 
     static System.Numerics.BigInteger Hex(JToken? value) => value == null || value.Type == JTokenType.Null ? 0 : Abi.ToBigInteger(value);
 }
