@@ -363,11 +363,4 @@ public class GameStateBar : StateDataChangeableBase
         StateHasChanged();
         return Task.CompletedTask;
     }
-
-    protected override void Dispose(bool disposing)
-    {
-        PriceTakerTimer?.Stop();
-        NewRoundInTimer?.Stop();
-        base.Dispose(disposing);
-    }
 }
