@@ -73,7 +73,9 @@ public class FortuneWheelTests
         using var app = new AppTestContext();
         var page = Open(app);
         page.Find("button.btn-tips-re-roll-nft").Click();
+        page.WaitForAssertion(() => Assert.NotEmpty(page.FindAll(".nft-asset-list-item-modal")), Wait);
         page.Find(".nft-asset-list-item-modal").Click();
+        page.WaitForAssertion(() => Assert.NotEmpty(page.FindAll(".nft-asset-list-confirmation-modal")), Wait);
         var confirmation = page.Find(".nft-asset-list-confirmation-modal");
         Assert.Contains("Steel Bat", confirmation.TextContent);
         Assert.Contains("Price 5.000000 CRIME", Regex.Replace(confirmation.TextContent, @"\s+", " "));
@@ -114,12 +116,13 @@ public class FortuneWheelTests
         var page = Open(app);
         page.Find("button.btn-tips-re-roll-nft").Click();
 
+        page.WaitForAssertion(() => Assert.NotEmpty(page.FindAll(".nft-asset-list-item-modal")), Wait);
         var items = page.FindAll(".nft-asset-list-item-modal");
         Assert.Equal(new[] { "Steel Bat" }, items.Select(i => i.QuerySelector(".nft-asset-list-item-title-modal")!.TextContent));
         Assert.EndsWith("/images/nft-2.png", items[0].QuerySelector("img")!.GetAttribute("src"));
 
         page.Find(".nft-asset-list-container-modal .btn-cross").Click();
-        Assert.Empty(page.FindAll(".nft-asset-list-container-modal"));
+        page.WaitForAssertion(() => Assert.Empty(page.FindAll(".nft-asset-list-container-modal")), Wait);
     }
 
     private static IRenderedComponent<App> Open(AppTestContext app)
