@@ -237,7 +237,7 @@ namespace Client.Pages
                 return;
             }
 
-            foreach (var weaponId in assetStats.WeaponIds)
+            foreach (var weaponId in assetStats.WeaponIds.Concat(assetStats.PerkIds))
             {
                 var nft = await ServiceManager.CrimeMarketplaceService.NftsQueryAsync(weaponId);
 
