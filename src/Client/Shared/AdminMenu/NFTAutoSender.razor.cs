@@ -312,7 +312,7 @@ namespace Client.Shared.AdminMenu
 
         private async Task downloadNFTHoldersFileForSend()
         {
-            var graphQuery = new GraphQlQueryService(new GraphQLHttpClient("https://api.thegraph.com/subgraphs/name/obvalor/nft-holders-v2", new NewtonsoftJsonSerializer()));
+            var graphQuery = new GraphQlQueryService(new GraphQLHttpClient(Configuration["subGraphNftHoldersUrl"], new NewtonsoftJsonSerializer()));
 
             int skip = 0;
             var holders = new List<NFTHolderGraphModel>();
