@@ -178,10 +178,8 @@ public class AdminToolsTests
     {
         using var app = new AppTestContext(Seed.Owner);
         var page = OpenTab(app, "19", "CCash Fortune Wheel settings");
-        page.WaitForAssertion(() => Assert.Equal("3", Panel(page).QuerySelector("#maxSpins")!.GetAttribute("value")), Wait);
-        Assert.Equal(("100", "5"), (Panel(page).QuerySelector("#maxPercentFormula")!.GetAttribute("value"),
-            Panel(page).QuerySelector("#percentFormula")!.GetAttribute("value")));
-        Assert.Equal(new[] { "0", "2", "5", "40" }, Panel(page).QuerySelectorAll(".input-apy-rate").Select(i => i.GetAttribute("value")));
+        page.WaitForAssertion(() => Assert.Equal(new[] { "3", "100", "5", "0", "2", "5", "40" },
+            Panel(page).QuerySelectorAll("#maxSpins, #maxPercentFormula, #percentFormula, .input-apy-rate").Select(i => i.GetAttribute("value"))), Wait);
 
         Change(page, () => Panel(page).QuerySelector("#maxSpins")!, "4");
         Click(page, "Change", 0);
