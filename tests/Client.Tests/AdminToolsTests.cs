@@ -53,7 +53,7 @@ public class AdminToolsTests
         page.InvokeAsync(() => Inputs(page)[0].Input(Seed.Newcomer)).GetAwaiter().GetResult();
         Click(page, "Send NFT to Address");
 
-        page.WaitForAssertion(() => Assert.Equal(new[] { $"mintItem(2,1,{Seed.Newcomer})" }, Calls(app)), Wait);
+        page.WaitForAssertion(() => Assert.Equal(new[] { $"mintItem(1,1,{Seed.Newcomer})" }, Calls(app)), Wait);
         Assert.Equal(NftItem, (string)app.Transactions()[0]["to"]);
     }
 
@@ -178,7 +178,7 @@ public class AdminToolsTests
     {
         using var app = new AppTestContext(Seed.Owner);
         var page = OpenTab(app, "19", "CCash Fortune Wheel settings");
-        page.WaitForAssertion(() => Assert.Equal(new[] { "3", "100", "5", "0", "2", "5", "40" },
+        page.WaitForAssertion(() => Assert.Equal(new[] { "3", "100", "5", "0", "1", "2", "4", "8", "12", "20", "40" },
             Panel(page).QuerySelectorAll("#maxSpins, #maxPercentFormula, #percentFormula, .input-apy-rate").Select(i => i.GetAttribute("value"))), Wait);
 
         Change(page, () => Panel(page).QuerySelector("#maxSpins")!, "4");
@@ -196,8 +196,9 @@ public class AdminToolsTests
         Assert.All(txs, tx => Assert.Equal(Wheel, (string)tx["to"]));
         Assert.Equal(new[] { "setMaxRollsPerDay(4)", "setPercentFormula(200,7)" }, Calls(app).Take(2));
         var multipliers = (JArray)txs[2]["arguments"]!["Multipliers"]!;
-        Assert.Equal(new[] { "0x", "3x", "5x", "40x" }, multipliers.Select(m => (string)m["Name"]));
-        Assert.Equal(new[] { "0", "300000", "500000", "4000000" }, multipliers.Select(m => m["MultiplierValue"]!.ToString()));
+        Assert.Equal(new[] { "0x", "3x", "2x", "4x", "8x", "12x", "20x", "40x" }, multipliers.Select(m => (string)m["Name"]));
+        Assert.Equal(new[] { "0", "300000", "200000", "400000", "800000", "1200000", "2000000", "4000000" },
+            multipliers.Select(m => m["MultiplierValue"]!.ToString()));
     }
 
     [Fact]
