@@ -319,12 +319,7 @@ public class AdminTests
     const string NewCrimeCashPresale = "0xcc00000000000000000000000000000000000019";
     const string CustomToken = "0xcc0000000000000000000000000000000000001a";
 
-    // GameStateBar's own timers (its clock, its 20 s price poll) outlive the test's stand-in host: the bar is left out.
-    static IRenderedComponent<App> Open(AppTestContext app)
-    {
-        app.ComponentFactories.AddStub<Shared.GameStateBar.GameStateBar>();
-        return app.Open("/admin");
-    }
+    static IRenderedComponent<App> Open(AppTestContext app) => app.Open("/admin");
 
     // The owner on the seeded game with the admin key stored (as ValidateApiKey stores it), on the given tab.
     static IRenderedComponent<App> OpenAdmin(AppTestContext app, string tab)

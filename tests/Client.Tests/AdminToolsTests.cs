@@ -260,10 +260,7 @@ public class AdminToolsTests
         {
             Assert.Contains(shown, Panel(page).InnerHtml);
             Assert.Contains("display: none", page.Find(".container-gearbox").GetAttribute("style"));
-            Assert.NotNull(page.FindComponent<Shared.GameStateBar.GameStateBar>().Instance.PriceTakerTimer);
         }, Wait);
-        // The game-state bar's price timer outlives the test and its host (its tick then ends the test run): stopped here.
-        page.FindComponent<Shared.GameStateBar.GameStateBar>().Instance.PriceTakerTimer.Stop();
         return page;
     }
 

@@ -17,7 +17,7 @@ public class DashboardTests
     [Fact]
     public void RewardClaimsToCashAndWithdrawsLp()
     {
-        using var app = Start();
+        using var app = new AppTestContext();
         var page = app.Open("/dashboard/reward/0");
         page.WaitForAssertion(() => Assert.Contains("15 CCASH", page.Markup), Wait);
 
@@ -44,7 +44,7 @@ public class DashboardTests
     [Fact]
     public void ProfileSavesNameBioAndAvatarWithTheSignedNonce()
     {
-        using var app = Start();
+        using var app = new AppTestContext();
         var page = app.Open("/dashboard/profile");
         page.WaitForAssertion(() => Assert.Equal("Player One", page.Find("input.form-control-profile").GetAttribute("value")), Wait);
 
@@ -63,7 +63,7 @@ public class DashboardTests
     [Fact]
     public void ProfileRefusesAnAvatarOverTheSizeLimit()
     {
-        using var app = Start();
+        using var app = new AppTestContext();
         var page = app.Open("/dashboard/profile");
         page.WaitForAssertion(() => Assert.Equal("Player One", page.Find("input.form-control-profile").GetAttribute("value")), Wait);
 
@@ -76,7 +76,7 @@ public class DashboardTests
     [Fact]
     public void CustodialUserShowsAndConfirmsThePrivateKey()
     {
-        using var app = Start();
+        using var app = new AppTestContext();
         var backWallet = new HttpClient { BaseAddress = new Uri(app.HostUrl + "/backwallet/api/") };
         var login = new JObject { ["Email"] = "boss@example.com", ["Password"] = "secret" };
         var address = Post(backWallet, "user", login)["Address"]!.ToString();
@@ -102,13 +102,16 @@ public class DashboardTests
 
         Click(page, "button.btn-move", "confirm");
         page.WaitForAssertion(() => Assert.Contains("Do you save the key ?", page.Markup), Wait);
-        // "Yes" (the stored token and account removed) waits for TestWallet to answer InvokeVoidAsync("localStorage.removeItem")
+        Click(page, "button", "Yes");
+        page.WaitForAssertion(() => Assert.False(app.Wallet.LocalStorage.ContainsKey("backWalletToken")), Wait);
+        Assert.False(app.Wallet.LocalStorage.ContainsKey("backWalletAccount"));
+        Assert.False(app.Services.GetRequiredService<Services.AppState>().IsBackWalletClient);
     }
 
     [Fact]
     public void AssetsShowTheBoughtAssetsAndBoosts()
     {
-        using var app = Start();
+        using var app = new AppTestContext();
         var page = app.Open("/dashboard/AssetsAndNFTAssets");
         page.WaitForAssertion(() => Assert.Contains("Pistol", page.Markup), Wait);
 
@@ -121,7 +124,7 @@ public class DashboardTests
     [Fact]
     public void NftAssetsSaveTheChosenSlotsAndUnsetThePreviousRound()
     {
-        using var app = Start();
+        using var app = new AppTestContext();
         var page = app.Open("/dashboard/AssetsAndNFTAssets");
         page.WaitForAssertion(() => Assert.Contains("Pistol", page.Markup), Wait);
         Click(page, "button", "NFT assets");
@@ -146,7 +149,7 @@ public class DashboardTests
     [Fact]
     public void StatisticsTabsShowTheSeededRows()
     {
-        using var app = Start();
+        using var app = new AppTestContext();
         var page = app.Open("/dashboard/statistics");
         page.WaitForAssertion(() => Assert.Contains("Pistol", page.Markup), Wait);
 
@@ -166,7 +169,7 @@ public class DashboardTests
     [Fact]
     public void StatisticsSortsAndPagesThroughTheSubgraph()
     {
-        using var app = Start();
+        using var app = new AppTestContext();
         var page = app.Open("/dashboard/statistics");
         page.WaitForAssertion(() => Assert.Contains("Pistol", page.Markup), Wait);
         // a narrow screen: two rows a page
@@ -178,16 +181,6 @@ public class DashboardTests
         page.WaitForAssertion(() => Assert.Equal(new[] { "1,000", "700" }, Amounts(page)), Wait);
         Click(page, ".pagination a, .pagination button", "2");
         page.WaitForAssertion(() => Assert.Equal(new[] { "300" }, Amounts(page)), Wait);
-    }
-
-    // The browser runs the app on one thread; here System.Timers callbacks that re-render (GameStateBar's countdown, the
-    // AppState timer's subscribers) come on pool threads and would end the test host, so they are kept out.
-    private static AppTestContext Start(string account = Seed.Player)
-    {
-        var app = new AppTestContext(account);
-        app.ComponentFactories.AddStub<Shared.GameStateBar.GameStateBar>();
-        app.Services.GetRequiredService<Services.AppState>().Timer.Stop();
-        return app;
     }
 
     private static void Click(IRenderedComponent<App> page, string selector, string text) =>
