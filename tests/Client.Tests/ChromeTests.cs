@@ -95,7 +95,7 @@ public class ChromeTests
         Assert.Contains("$ 0.002", stats);
         Assert.Equal(new[] { "0", "1" }, page.FindAll(".day-counter-block").Select(d => d.TextContent));
 
-        page.FindAll(".game-stats span[blazor\\:onclick]").First(s => s.TextContent.StartsWith("CCash")).Click();
+        page.WaitForAssertion(() => page.FindAll(".game-stats span[blazor\\:onclick]").First(s => s.TextContent.StartsWith("CCash")).Click(), Wait);
         var call = app.Wallet.Calls.Single(c => c.Identifier == "WalletService.addTokenToWallet");
         Assert.Equal(new object[] { "0xcc00000000000000000000000000000000000014", "CCASH", 2, "https://assets.example/icons/crime_cash.svg" }, call.Args);
     }
