@@ -17,14 +17,10 @@ public record FunctionInfo(Type Message, FunctionABI Abi, string Signature, stri
 
 public record EventInfo(Type Dto, EventABI Abi, string Signature, string Topic);
 
-public record DeploymentInfo(string Name, string ByteCode);
-
 public class Abi
 {
     public readonly Dictionary<string, List<FunctionInfo>> BySelector = new(StringComparer.OrdinalIgnoreCase);
-    public readonly Dictionary<string, FunctionInfo> BySignature = new();
     public readonly Dictionary<string, EventInfo> Events = new();
-    public readonly List<DeploymentInfo> Deployments = new();
 
     public Abi(Assembly domain)
     {
@@ -38,7 +34,6 @@ public class Abi
                     var signature = CanonicalSignature(abi.Name, abi.InputParameters);
                     var info = new FunctionInfo(type, abi, signature, "0x" + abi.Sha3Signature.Substring(0, 8).ToLowerInvariant(),
                         type.GetCustomAttribute<FunctionAttribute>()!.DTOReturnType);
-                    BySignature.TryAdd(signature, info);
                     if (!BySelector.TryGetValue(info.Selector, out var list)) BySelector[info.Selector] = list = new();
                     list.Add(info);
                 }
@@ -47,12 +42,6 @@ public class Abi
                     var abi = ABITypedRegistry.GetEvent(type);
                     var signature = CanonicalSignature(abi.Name, abi.InputParameters);
                     Events.TryAdd(signature, new EventInfo(type, abi, signature, "0x" + abi.Sha3Signature.ToLowerInvariant()));
-                }
-                else if (typeof(ContractDeploymentMessage).IsAssignableFrom(type) && type.GetConstructor(Type.EmptyTypes) != null)
-                {
-                    var byteCode = ((ContractDeploymentMessage)Activator.CreateInstance(type)!).ByteCode;
-                    if (!string.IsNullOrEmpty(byteCode?.Replace("0x", "")))
-                        Deployments.Add(new DeploymentInfo(type.Name.Replace("Deployment", ""), byteCode.Replace("0x", "").ToLowerInvariant()));
                 }
             }
             catch (Exception e)

@@ -29,9 +29,9 @@ public class Chain
     public int ChainId { get; }
     public string PlayerAddress { get; }
 
-    public Chain(JObject seed, Assembly? domain = null)
+    public Chain(JObject seed)
     {
-        _abi = new Abi(domain ?? Assembly.Load("Domain"));
+        _abi = new Abi(Assembly.Load("Domain"));
         ChainId = (int)seed["chainId"]!;
         _block = (long)seed["blockNumber"]!;
         _names["$now"] = DateTimeOffset.UtcNow.ToUnixTimeSeconds();
@@ -99,8 +99,6 @@ public class Chain
     {
         lock (_lock) return new JArray(_transactions.Select(t => t.DeepClone()));
     }
-
-    public string? PrivateKey(string address) => _keys.GetValueOrDefault(address);
 
     public int Nonce(string address) => _transactions.Count(t => string.Equals(t["from"]!.ToString(), address, StringComparison.OrdinalIgnoreCase));
 
@@ -201,10 +199,7 @@ public class Chain
         var logs = new JArray();
         if (to == null)
         {
-            var contractAddress = ContractUtils.CalculateContractAddress(from, nonce);
-            record["contractAddress"] = contractAddress;
-            var code = data.Substring(2).ToLowerInvariant();
-            record["deployment"] = _abi.Deployments.Where(d => code.StartsWith(d.ByteCode)).OrderByDescending(d => d.ByteCode.Length).FirstOrDefault()?.Name;
+            record["contractAddress"] = ContractUtils.CalculateContractAddress(from, nonce);
         }
         else if (Function(to, data) is { } function)
         {

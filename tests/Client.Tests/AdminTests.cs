@@ -43,7 +43,7 @@ public class AdminTests
     public void SetupDeploysTheGameStepByStepAndPostsEachAddress()
     {
         using var app = new AppTestContext(Seed.Owner);
-        AdminDelete(app, "contracts");
+        app.AdminApi(HttpMethod.Delete, "contracts");
         // Tabs of other jobs that fail to load without the game's contracts (in the browser: the error bar).
         app.ComponentFactories.AddStub<Shared.AdminMenu.CrimeGoldStakingSettings>();
         app.ComponentFactories.AddStub<Shared.AdminMenu.DailyBuyAssetLimitSettings>();
@@ -378,11 +378,4 @@ public class AdminTests
     static (string, string, string) Lower((string, string, string) t) => (t.Item1.ToLower(), t.Item2.ToLower(), t.Item3);
 
     static Services.AppState State(AppTestContext app) => (Services.AppState)app.Services.GetService(typeof(Services.AppState));
-
-    static void AdminDelete(AppTestContext app, string path)
-    {
-        using var request = new HttpRequestMessage(HttpMethod.Delete, $"{app.HostUrl}/api/{path}");
-        request.Headers.TryAddWithoutValidation("Authorization", Seed.AdminApiKey);
-        new HttpClient().SendAsync(request).Result.EnsureSuccessStatusCode();
-    }
 }

@@ -66,6 +66,18 @@ public class AppTestContext : BunitContext
     public JArray Transactions() =>
         JArray.Parse(new HttpClient().GetStringAsync(HostUrl + "/rpc/transactions").GetAwaiter().GetResult());
 
+    public JArray ApiRequests() =>
+        JArray.Parse(new HttpClient().GetStringAsync(HostUrl + "/api-requests").GetAwaiter().GetResult());
+
+    /// A write to the stand-in API as the admin, with the admin key.
+    public void AdminApi(HttpMethod method, string path, JToken body = null)
+    {
+        using var request = new HttpRequestMessage(method, $"{HostUrl}/api/{path}");
+        request.Headers.TryAddWithoutValidation("Authorization", Seed.AdminApiKey);
+        if (body != null) request.Content = new StringContent(body.ToString(), Encoding.UTF8, "application/json");
+        new HttpClient().Send(request).EnsureSuccessStatusCode();
+    }
+
     public JToken Api(string path) =>
         JToken.Parse(new HttpClient().GetStringAsync($"{HostUrl}/api/{path}").GetAwaiter().GetResult());
 

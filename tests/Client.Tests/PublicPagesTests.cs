@@ -108,7 +108,7 @@ public class PublicPagesTests
     public void MaintenanceOnKeepsPlayersOnTheMaintenancePages()
     {
         using var app = new AppTestContext();
-        TurnMaintenanceOn(app);
+        app.AdminApi(HttpMethod.Post, "game/maintenance", new JObject { ["Result"] = true });
         var page = app.Open("/");
         page.WaitForAssertion(() => Assert.EndsWith("/maintenance", Uri(app)), Wait);
         page.WaitForAssertion(() => Assert.Contains("The website is under maintenance. We apologize", page.Markup), Wait);
@@ -200,15 +200,5 @@ public class PublicPagesTests
         app.DisposeComponentsAsync().GetAwaiter().GetResult();
         stop.Dispose();
         return app.Open(navigation.History.First().Uri);
-    }
-
-    private static void TurnMaintenanceOn(AppTestContext app)
-    {
-        var request = new HttpRequestMessage(HttpMethod.Post, app.HostUrl + "/api/game/maintenance")
-        {
-            Content = new StringContent(new JObject { ["Result"] = true }.ToString(), Encoding.UTF8, "application/json")
-        };
-        request.Headers.TryAddWithoutValidation("Authorization", Seed.AdminApiKey);
-        new HttpClient().Send(request).EnsureSuccessStatusCode();
     }
 }

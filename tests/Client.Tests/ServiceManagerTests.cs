@@ -28,9 +28,7 @@ public class ServiceManagerTests
     public async Task TheGameIsDeployedOnlyOnceCrimeCashIsKnown()
     {
         using var app = new AppTestContext();
-        using var http = new HttpClient();
-        http.DefaultRequestHeaders.Add("Authorization", Seed.AdminApiKey);
-        await http.DeleteAsync($"{app.HostUrl}/api/contracts/ccash/current");
+        app.AdminApi(HttpMethod.Delete, "contracts/ccash/current");
         var manager = app.Services.GetRequiredService<ServiceManager>();
         var web3 = await app.Services.GetRequiredService<IEthereumHostProvider>().GetWeb3Async();
 

@@ -95,10 +95,10 @@ public class SocialTests
         foreach (var (button, count) in new[] { ("Kick", 1), ("New leader", 2), ("Delete", 3) })
         {
             page.InvokeAsync(() => Button(page, button).Click()).GetAwaiter().GetResult();
-            page.WaitForAssertion(() => Assert.Equal(count, Requests(app).Count), Wait);
+            page.WaitForAssertion(() => Assert.Equal(count, app.ApiRequests().Count), Wait);
         }
 
-        var requests = Requests(app);
+        var requests = app.ApiRequests();
         Assert.All(requests, r => Assert.Equal(Seed.Player, (string)r["userAddress"]));
         Assert.Equal(("DELETE", "Clans/my/kick"), ((string)requests[0]["method"], (string)requests[0]["path"]));
         Assert.Equal(Seed.Owner, (string)requests[0]["body"]!["ClanMemberAddress"]);
@@ -118,7 +118,7 @@ public class SocialTests
 
         page.WaitForAssertion(() =>
         {
-            var request = Assert.Single(Requests(app));
+            var request = Assert.Single(app.ApiRequests());
             Assert.Equal(("DELETE", "Clans/my/leave", Seed.Owner),
                 ((string)request["method"], (string)request["path"], (string)request["userAddress"]));
         }, Wait);
@@ -141,7 +141,7 @@ public class SocialTests
 
         page.WaitForAssertion(() =>
         {
-            var requests = Requests(app);
+            var requests = app.ApiRequests();
             Assert.Equal(2, requests.Count);
             Assert.Equal(("POST", "Clans/1/join"), ((string)requests[0]["method"], (string)requests[0]["path"]));
             Assert.Equal(("POST", "Clans/my/create"), ((string)requests[1]["method"], (string)requests[1]["path"]));
@@ -215,7 +215,4 @@ public class SocialTests
 
     private static string[] Values(IRenderedComponent<App> page) =>
         page.FindAll(".leaderboard-body__value").Select(n => n.TextContent.Trim()).ToArray();
-
-    private static JArray Requests(AppTestContext app) =>
-        JArray.Parse(new HttpClient().GetStringAsync(app.HostUrl + "/api-requests").GetAwaiter().GetResult());
 }
