@@ -26,16 +26,12 @@ public class AdminTests
     public void OwnerValidatesTheApiKeyAndSeesTheTabs()
     {
         using var app = new AppTestContext(Seed.Owner);
-        var page = Open(app);
-        page.WaitForAssertion(() => page.Find("#apiKey"), Wait);
-        Change(page, "#apiKey", Seed.AdminApiKey);
-        Click(page, ".blazored-modal-content button.btn-warning");
-        page.WaitForAssertion(() => Assert.Equal("\"admin-key-1\"", app.Wallet.LocalStorage.GetValueOrDefault("apiKey")), Wait);
+        var page = OpenAdmin(app, "5");
+        Assert.Equal("\"admin-key-1\"", app.Wallet.LocalStorage.GetValueOrDefault("apiKey"));
         Assert.True(State(app).ApiKeyValidated);
 
         // Every tab is there; "Add NFT asset" is a form only (its Add button has no handler in the code).
         Assert.Equal(21, page.Find("select.form-select").QuerySelectorAll("option").Length);
-        Change(page, "select.form-select", "5");
         page.WaitForAssertion(() => Assert.Contains("Add NFT asset", page.Find(Panel + "h2").TextContent), Wait);
     }
 
@@ -47,11 +43,7 @@ public class AdminTests
         // Tabs of other jobs that fail to load without the game's contracts (in the browser: the error bar).
         app.ComponentFactories.AddStub<Shared.AdminMenu.CrimeGoldStakingSettings>();
         app.ComponentFactories.AddStub<Shared.AdminMenu.DailyBuyAssetLimitSettings>();
-        var page = Open(app);
-        page.WaitForAssertion(() => page.Find("#apiKey"), Wait);
-        Change(page, "#apiKey", Seed.AdminApiKey);
-        Click(page, ".blazored-modal-content button.btn-warning");
-
+        var page = OpenAdmin(app, "0");
         page.WaitForAssertion(() => page.Find(Panel + "input[placeholder^='storage address']"), Wait);
         Change(page, Panel + "input[placeholder^='storage address']", Storage);
         Change(page, Panel + "input[placeholder^='Crime address']", CrimeGold);
@@ -321,11 +313,13 @@ public class AdminTests
 
     static IRenderedComponent<App> Open(AppTestContext app) => app.Open("/admin");
 
-    // The owner on the seeded game with the admin key stored (as ValidateApiKey stores it), on the given tab.
+    // The owner on a first visit: types the admin key in the modal, then opens the given tab.
     static IRenderedComponent<App> OpenAdmin(AppTestContext app, string tab)
     {
-        app.Wallet.LocalStorage["apiKey"] = "\"admin-key-1\"";
         var page = Open(app);
+        page.WaitForAssertion(() => page.Find("#apiKey"), Wait);
+        Change(page, "#apiKey", Seed.AdminApiKey);
+        Click(page, ".blazored-modal-content button.btn-warning");
         page.WaitForAssertion(() => page.Find("select.form-select"), Wait);
         Change(page, "select.form-select", tab);
         return page;

@@ -35,11 +35,11 @@ public class AdminToolsTests
         Change(page, () => Inputs(page)[2], NewcomerKey[2..]);
         Click(page, "Change");
 
-        page.WaitForAssertion(() => Assert.Single(app.ApiRequests()), Wait);
+        page.WaitForAssertion(() => Assert.Single(Writes(app)), Wait);
         Assert.All(app.Transactions(), tx => Assert.Equal((Seed.Owner, Storage), ((string)tx["from"], (string)tx["to"])));
         Assert.Equal(new[] { $"setGovernance({Seed.Newcomer},True)", $"setController({Seed.Newcomer},False)", $"setController({Seed.Newcomer},True)" },
             Calls(app));
-        var request = app.ApiRequests()[0];
+        var request = Writes(app)[0];
         Assert.Equal(("POST", "contracts/cfo", NewcomerKey), ((string)request["method"], (string)request["path"], (string)request["body"]!["Address"]));
     }
 
@@ -87,7 +87,7 @@ public class AdminToolsTests
         Click(page, "Get Unused Keys");
         page.WaitForAssertion(() => Assert.Equal(2, Saved(app).Count), Wait);
 
-        var request = Assert.Single(app.ApiRequests());
+        var request = Assert.Single(Writes(app));
         Assert.Equal(("POST", "Bonus/BonusKeys"), ((string)request["method"], (string)request["path"]));
         Assert.Equal((3, 10.5m), ((int)request["body"]!["AmountOfKeys"], (decimal)request["body"]!["AmountOfTokens"]));
         var files = Saved(app);
@@ -107,7 +107,7 @@ public class AdminToolsTests
         Click(page, "Set max members");
 
         page.WaitForAssertion(() => Assert.Contains("Clan max members: <span class=\"text-orange\">12</span>", page.Markup), Wait);
-        var request = Assert.Single(app.ApiRequests());
+        var request = Assert.Single(Writes(app));
         Assert.Equal(("POST", "Clans/max-members", 12), ((string)request["method"], (string)request["path"], (int)request["body"]!["Result"]));
     }
 
@@ -152,22 +152,22 @@ public class AdminToolsTests
 
         Change(page, () => Inputs(page)[0], "1000");
         Click(page, "Save Leaderboards before finish round");
-        page.WaitForAssertion(() => Assert.Equal(10, app.ApiRequests().Count), Wait);
+        page.WaitForAssertion(() => Assert.Equal(10, Writes(app).Count), Wait);
         Click(page, "Delete Leaderboards before finish round");
-        page.WaitForAssertion(() => Assert.Equal(20, app.ApiRequests().Count), Wait);
+        page.WaitForAssertion(() => Assert.Equal(20, Writes(app).Count), Wait);
         Change(page, () => Panel(page).QuerySelector("select")!, "Weekly");
         Change(page, () => Inputs(page)[0], "2");
         Click(page, "Save Weekly Leaderboards");
-        page.WaitForAssertion(() => Assert.Equal(22, app.ApiRequests().Count), Wait);
+        page.WaitForAssertion(() => Assert.Equal(22, Writes(app).Count), Wait);
         Click(page, "Delete Weekly Leaderboards");
-        page.WaitForAssertion(() => Assert.Equal(24, app.ApiRequests().Count), Wait);
+        page.WaitForAssertion(() => Assert.Equal(24, Writes(app).Count), Wait);
 
-        var requests = app.ApiRequests().Select(r => ((string)r["method"], (string)r["path"])).ToArray();
+        var requests = Writes(app).Select(r => ((string)r["method"], (string)r["path"])).ToArray();
         Assert.Equal(final.Select(p => ("POST", p))
             .Concat(final.Select(p => ("DELETE", p)))
             .Concat(new[] { ("POST", "Leaderboard/Weekly/Cash/1/2"), ("POST", "Leaderboard/Weekly/Power/1/2") })
             .Concat(new[] { ("DELETE", "Leaderboard/Weekly/Cash/1/2"), ("DELETE", "Leaderboard/Weekly/Power/1/2") }), requests);
-        var monthlyPower = (JArray)app.ApiRequests()[3]["body"]!;
+        var monthlyPower = (JArray)Writes(app)[3]["body"]!;
         Assert.Equal(10, monthlyPower.Count);
         Assert.Equal((Seed.Player.ToLowerInvariant(), "270"), ((string)monthlyPower[0]["Crimer"], (string)monthlyPower[0]["Value"]));
         Assert.Equal((Seed.Owner.ToLowerInvariant(), "100"), ((string)monthlyPower[1]["Crimer"], (string)monthlyPower[1]["Value"]));
@@ -252,8 +252,10 @@ public class AdminToolsTests
 
     private static IRenderedComponent<App> OpenTab(AppTestContext app, string tab, string shown)
     {
-        app.Wallet.LocalStorage["apiKey"] = "\"" + Seed.AdminApiKey + "\"";
         var page = app.Open("/admin");
+        page.WaitForAssertion(() => page.Find("#apiKey"), Wait);
+        Change(page, () => page.Find("#apiKey"), Seed.AdminApiKey);
+        page.InvokeAsync(() => page.Find(".blazored-modal-content button.btn-warning").Click()).GetAwaiter().GetResult();
         page.WaitForAssertion(() => page.Find(".col-lg-3 select"), Wait);
         Change(page, () => page.Find(".col-lg-3 select"), tab);
         page.WaitForAssertion(() =>
@@ -263,6 +265,9 @@ public class AdminToolsTests
         }, Wait);
         return page;
     }
+
+    /// The API writes after the admin key's validation.
+    private static List<JToken> Writes(AppTestContext app) => app.ApiRequests().Skip(1).ToList();
 
     private static IElement Panel(IRenderedComponent<App> page) => page.Find("div[style='display: unset']");
 

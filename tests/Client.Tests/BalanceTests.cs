@@ -158,8 +158,10 @@ public class BalanceTests
         using var app = new AppTestContext();
         var page = app.Open("/dashboard/balance/Bank");
         page.WaitForAssertion(() => Press(page, "USD Coin LP"), Wait);
-        page.WaitForAssertion(() => Assert.Equal("1 CCASH", Value(page, "APY")), Wait);
         Assert.EndsWith("/dashboard/balance/pool/1", app.Services.GetRequiredService<NavigationManager>().Uri);
+        // The pool's own address opens the pool, as on a reload.
+        page = app.Open("/dashboard/balance/pool/1");
+        page.WaitForAssertion(() => Assert.Equal("1 CCASH", Value(page, "APY")), Wait);
         Assert.Equal("0 USD", Value(page, "USDC"));
         Assert.Equal("5", Value(page, "staking users"));
         Assert.Equal("40,000,000,000,000,000,000 USDC", Value(page, "total locked"));

@@ -1,6 +1,7 @@
 using System.Text;
 using AngleSharp.Dom;
 using Bunit;
+using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Forms;
 using Microsoft.Extensions.DependencyInjection;
 using Nethereum.Contracts;
@@ -144,6 +145,11 @@ public class DashboardTests
         Click(page, "button", "unset from previous round");
         var unset = WaitForTransaction(page, app, "createNewCrimer()");
         Assert.Equal("0x0811F09ED9AA1926A6BBE92E7C524CD9A568EB56", unset["to"]!.ToString(), ignoreCase: true);
+
+        // The tab's own address opens it too.
+        page = app.Open("/dashboard/nft-assets");
+        page.WaitForAssertion(() => Assert.Contains("Golden Gun", page.Markup), Wait);
+        Assert.EndsWith("/dashboard/nft-assets", app.Services.GetRequiredService<NavigationManager>().Uri);
     }
 
     [Fact]

@@ -118,7 +118,7 @@ public class FortuneWheelTests
 
         page.WaitForAssertion(() => Assert.NotEmpty(page.FindAll(".nft-asset-list-item-modal")), Wait);
         var items = page.FindAll(".nft-asset-list-item-modal");
-        Assert.Equal(new[] { "Steel Bat" }, items.Select(i => i.QuerySelector(".nft-asset-list-item-title-modal")!.TextContent));
+        Assert.Equal(new[] { "Steel Bat", "Lucky Charm" }, items.Select(i => i.QuerySelector(".nft-asset-list-item-title-modal")!.TextContent));
         Assert.EndsWith("/images/nft-2.png", items[0].QuerySelector("img")!.GetAttribute("src"));
 
         page.Find(".nft-asset-list-container-modal .btn-cross").Click();

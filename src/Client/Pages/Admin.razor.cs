@@ -70,7 +70,7 @@ public class Admin : StateDataChangeableBase
         {
             builder.AddMarkupContent(2, "<span class=\"text-white\">You have no rights to access this page</span>");
         }
-        else if (AppState.ApiKeyValidated || AppState.IsOwner)
+        else if (AppState.ApiKeyValidated)
         {
             builder.OpenElement(3, "div");
             builder.AddAttribute(4, "class", "row");

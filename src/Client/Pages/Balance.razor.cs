@@ -186,7 +186,7 @@ namespace Client.Pages
                 builder.AddAttribute(62, "LinkName", DashboardBalanceType.StakingCrimeCash.ToString());
                 builder.CloseComponent();
             }
-            else if (CurrentLiquidityPoolIndexActive > 0)
+            else if (CurrentLiquidityPoolIndexActive > 0 && IsAvailableLiquidityPoolToken)
             {
                 builder.OpenComponent<TokenLPStakingFarmComponent>(63);
                 builder.AddAttribute(64, "FarmService", FarmService);
@@ -290,6 +290,10 @@ namespace Client.Pages
             if ("pool" != arrLinkName)
             {
                 ActiveTab = Enum.TryParse<DashboardBalanceType>(arrLinkName, out var pool) ? pool : DashboardBalanceType.Bank;
+            }
+            else
+            {
+                CurrentLiquidityPoolIndexActive = IndexPool ?? 0;
             }
         }
 

@@ -23,7 +23,8 @@ public partial class Dashboard : IDisposable
         AnotherRoute,
         Faq,
         ReferralProgram,
-        PoolsHistory
+        PoolsHistory,
+        NftAssets
     }
 
     private DashboardTabName _activeTab;
@@ -37,7 +38,7 @@ public partial class Dashboard : IDisposable
 
             if (value == DashboardTabName.Default)
             {
-                NavigationManager!.NavigateTo("/dashboard/balance");
+                NavigationManager!.NavigateTo("/dashboard/balance/Bank");
             }
         }
     }

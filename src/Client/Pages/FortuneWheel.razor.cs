@@ -1038,7 +1038,7 @@ namespace Client.Pages
 
                 var returnList = new List<NftAssetComponent.NftAssetInfo>();
 
-                foreach (var assetStat in nftsStatistics.WeaponIds)
+                foreach (var assetStat in nftsStatistics.WeaponIds.Concat(nftsStatistics.PerkIds))
                 {
                     Logger.LogInformation($"assetStat: {assetStat}");
 

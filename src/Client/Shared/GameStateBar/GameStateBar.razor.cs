@@ -65,6 +65,7 @@ public class GameStateBar : StateDataChangeableBase
 
     private Web3 _web3;
     private SubgraphCrimersQueryService _subGraphCrimersQueryService;
+    private bool _disposed;
 
     protected override void BuildRenderTree(RenderTreeBuilder __builder)
     {
@@ -206,6 +207,7 @@ public class GameStateBar : StateDataChangeableBase
         Criminals = criminalsFromGraph;
 
         StateHasChanged();
+        if (_disposed) return;
         
         PriceTakerTimer = new System.Timers.Timer(20000);
 
@@ -362,5 +364,13 @@ public class GameStateBar : StateDataChangeableBase
     {
         StateHasChanged();
         return Task.CompletedTask;
+    }
+
+    protected override void Dispose(bool disposing)
+    {
+        _disposed = true;
+        PriceTakerTimer?.Stop();
+        NewRoundInTimer?.Stop();
+        base.Dispose(disposing);
     }
 }

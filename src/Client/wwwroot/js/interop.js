@@ -26,7 +26,10 @@ window.WalletService = {
     addTokenToWallet: (address, symbol, decimals, image) => {
         const options = { address, symbol, decimals };
         if (image) options.image = image;
-        return window.ethereum.request({ method: 'wallet_watchAsset', params: { type: 'ERC20', options } });
+        if (!window.ethereum) return null;
+        return window.ethereum.request({ method: 'wallet_watchAsset', params: { type: 'ERC20', options } })
+            .catch(e => DotNet.invokeMethodAsync('Client', 'HandleJsInteropException', JSON.stringify({ code: e.code, message: e.message, data: e.data })))
+            .then(() => null);
     }
 };
 

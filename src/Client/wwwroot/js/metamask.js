@@ -21,12 +21,14 @@ window.NethereumMetamaskInterop = (function () {
         DotNet.invokeMethodAsync('Client', 'MetamaskAvailableChanged', true);
     }, { once: true });
 
-    const reporting = fn => async (...args) => {
+    // rethrow: for callers that catch (signing, switching chains); the others get null once the error is shown.
+    const reporting = (fn, rethrow = true) => async (...args) => {
         try {
             return await fn(...args);
         } catch (e) {
             report(e);
-            throw e;
+            if (rethrow) throw e;
+            return null;
         }
     };
 
@@ -43,7 +45,7 @@ window.NethereumMetamaskInterop = (function () {
             listen();
             const accounts = await request('eth_requestAccounts');
             return accounts[0];
-        }),
+        }, false),
 
         IsMetamaskAvailable: () => {
             listen();
