@@ -34,8 +34,6 @@ public class Chain
         _abi = new Abi(Assembly.Load("Domain"));
         ChainId = (int)seed["chainId"]!;
         _block = (long)seed["blockNumber"]!;
-        _names["$now"] = DateTimeOffset.UtcNow.ToUnixTimeSeconds();
-        _names["$yesterday"] = DateTimeOffset.UtcNow.AddDays(-1).ToUnixTimeSeconds();
         foreach (var c in (JObject)seed["contracts"]!)
         {
             _contracts[c.Key] = c.Value!.ToString();
@@ -127,8 +125,14 @@ public class Chain
             .ThenByDescending(x => x.i)
             .Select(x => x.c)
             .FirstOrDefault();
-        return entry == null ? ZeroWords : Abi.EncodeOutput(function, entry["result"]!);
+        return entry == null ? ZeroWords : Abi.EncodeOutput(function, Substitute(entry["result"]!, Times()));
     }
+
+    // $now and $yesterday: the time the call or transaction is answered.
+    static Dictionary<string, JToken> Times() => new()
+    {
+        ["$now"] = DateTimeOffset.UtcNow.ToUnixTimeSeconds(), ["$yesterday"] = DateTimeOffset.UtcNow.AddDays(-1).ToUnixTimeSeconds()
+    };
 
     // Multicall: each inner call answered as eth_call would answer it.
     string Aggregate(FunctionInfo function, List<object?> args)
@@ -206,7 +210,7 @@ public class Chain
             var (named, ordered) = SafeDecode(function, data);
             record["function"] = function.Signature;
             record["arguments"] = named;
-            var values = new Dictionary<string, JToken>(_names) { ["$from"] = from, ["$to"] = to, ["$value"] = new JValue(value), ["$hash"] = hash };
+            var values = new Dictionary<string, JToken>(_names.Concat(Times())) { ["$from"] = from, ["$to"] = to, ["$value"] = new JValue(value), ["$hash"] = hash };
             for (var i = 0; i < ordered.Count; i++) values["$arg" + i] = Abi.ToJson(ordered[i]);
             foreach (var arg in named) values["$" + arg.Key] = arg.Value!;
             if (_transactionSeeds[function.Signature] is JObject seed)

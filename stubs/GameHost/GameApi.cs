@@ -79,6 +79,7 @@ public class GameApi
         {
             Stored? stored;
             lock (_lock) stored = _store.GetValueOrDefault(full) ?? _store.GetValueOrDefault(path);
+            if (stored == null && System.Text.RegularExpressions.Regex.IsMatch(path, @"^clans/\d+$")) stored = FromJson(new JArray()); // a clan without members
             if (stored == null) ctx.Response.StatusCode = 404;
             else await Write(ctx, stored);
         }

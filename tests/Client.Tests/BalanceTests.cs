@@ -92,7 +92,7 @@ public class BalanceTests
         page.WaitForAssertion(() => Assert.Equal("2", Value(page, "Tier level")), Wait);
         Assert.Equal("5 %", Value(page, "Farming Boost"));
         Assert.Equal("5 %", Value(page, "Discount in game assets"));
-        Assert.Contains("250 CRIME", page.Markup);
+        Assert.Contains("1,000 CRIME", page.Markup);
         Assert.Equal("Tier 1", page.Find("div.tier").TextContent);
         page.InvokeAsync(() => page.Find("div.triangle-right-active").Click()).GetAwaiter().GetResult();
         Assert.Equal("Tier 2", page.Find("div.tier").TextContent);

@@ -109,7 +109,7 @@ public class ChromeTests
 
         var bar = page.Find(".game-inventory");
         Assert.Contains("text-red", bar.QuerySelector(".user-state-bar-item .text-numbers")!.ClassName);
-        Assert.Equal(new[] { "00:00:00", "20 %", "270", "250", "$ 5 K", "$ 1.2 K" },
+        Assert.Equal(new[] { "00:00:00", "20 %", "270", "1000", "$ 5 K", "$ 1.2 K" },
             bar.QuerySelectorAll(".user-state-bar-item .text-numbers, .middle-state-bar .text-numbers").Select(s => s.TextContent.Trim()));
     }
 

@@ -55,7 +55,7 @@ public class FortuneWheelTests
     [Fact]
     public void RollingWithoutEnoughCrimeOpensThePancakeswapModal()
     {
-        using var app = new AppTestContext();
+        using var app = new AppTestContext(Seed.Owner);
         var page = Open(app);
         Tab(page, "perks").Click();
         page.WaitForAssertion(() => Assert.Contains("Spin (300) Crime", page.Find("button.btn-spin").TextContent), Wait);
