@@ -88,7 +88,7 @@ public class GameApi
             JToken reply;
             lock (_lock)
             {
-                if (body != null) _store[full] = body;
+                if (body != null) Store(path, full, body, request.Query);
                 reply = _replies.GetValueOrDefault(full) ?? _replies.GetValueOrDefault(path) ?? new JObject { ["result"] = true };
                 if (reply is JArray cases && cases.Count > 0 && cases.All(c => c is JObject o && o.ContainsKey("reply")))
                     reply = cases.FirstOrDefault(c => c["when"] is not JObject when || When(when, body))?["reply"] ?? new JObject { ["result"] = true };
@@ -104,6 +104,31 @@ public class GameApi
         }
         else ctx.Response.StatusCode = 405;
     }
+
+    // A write kept where the client reads it: the profile (userinfo?id=&name=&desc=) at userinfo/{id} and in the userinfo list,
+    // an avatar (images/user/{acc}.jpeg) at images/{acc}.jpeg, the referral stage (posted to the stage list) at referralstages/current.
+    // An item written to a list is added to it, in place of the item with its ContractId; anything else is kept at its path.
+    void Store(string path, string full, Stored body, IQueryCollection query)
+    {
+        if (path == "userinfo" && query.ContainsKey("id"))
+        {
+            body = FromJson(new JObject { ["Name"] = query["name"].ToString(), ["Description"] = query["desc"].ToString(), ["ContractId"] = query["id"].ToString() });
+            _store[Key("userinfo/" + query["id"])] = body;
+        }
+        if (path.StartsWith("images/user/")) path = full = "images/" + path["images/user/".Length..];
+        if (path == "referralstages") path = full = "referralstages/current";
+        if (_store.GetValueOrDefault(path) is { } stored && Parse(stored) is JArray list && Parse(body) is JObject item)
+        {
+            var id = item.GetValue("ContractId", StringComparison.OrdinalIgnoreCase)?.ToString();
+            list.Where(i => id != null && string.Equals(i["ContractId"]?.ToString(), id, StringComparison.OrdinalIgnoreCase)).ToList().ForEach(i => i.Remove());
+            list.Add(item);
+            _store[path] = FromJson(list);
+        }
+        else _store[full] = body;
+    }
+
+    static JToken? Parse(Stored stored) =>
+        stored.ContentType.StartsWith("application/json") ? ParseOrText(Encoding.UTF8.GetString(stored.Body)) : null;
 
     public JArray Requests()
     {

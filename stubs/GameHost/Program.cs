@@ -38,7 +38,7 @@ public class Program
         app.MapGet("/wallet.js", ctx =>
         {
             ctx.Response.ContentType = "application/javascript";
-            return ctx.Response.WriteAsync(WalletScript.Text($"{ctx.Request.Scheme}://{ctx.Request.Host}/rpc", chain.PlayerAddress, chain.ChainId));
+            return ctx.Response.WriteAsync(WalletScript.Text($"{ctx.Request.Scheme}://{ctx.Request.Host}/rpc", chain.PlayerAddress.ToLowerInvariant(), chain.ChainId));
         });
         return app;
     }

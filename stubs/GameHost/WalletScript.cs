@@ -1,4 +1,4 @@
-// Stand-in for the Metamask extension: GET /wallet.js sets window.ethereum holding the seeded player account and handing requests to /rpc.
+// Stand-in for the Metamask extension: GET /wallet.js sets window.ethereum holding the seeded player account (in lower case, as Metamask gives it) and handing requests to /rpc.
 namespace GameHost;
 
 public static class WalletScript

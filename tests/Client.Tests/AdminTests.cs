@@ -85,7 +85,7 @@ public class AdminTests
         page.WaitForAssertion(() => page.Find(Panel + "input[placeholder='Stage number']"), Wait);
         Change(page, Panel + "input[placeholder='Stage number']", "2");
         Press(page, "Change");
-        page.WaitForAssertion(() => Assert.Equal(2, (int)app.Api("referralstages")["Result"]), Wait);
+        page.WaitForAssertion(() => Assert.Equal(2, (int)app.Api("referralstages/current")["Result"]), Wait);
 
         Press(page, "Switch");
         page.WaitForAssertion(() => Assert.True((bool)app.Api("game/maintenance")["Result"]), Wait);
@@ -221,17 +221,17 @@ public class AdminTests
         Change(page, Panel + "#cost", "30");
         page.FindComponent<InputFile>().UploadFiles(InputFileContent.CreateFromBinary(new byte[] { 0x89, 0x50, 0x4e, 0x47 }, "shotgun.png", contentType: "image/png"));
         Click(page, Panel + "button.btn-warning.text-white");
-        page.WaitForAssertion(() => Assert.Equal("Shotgun", (string)app.Api("assets")["Name"]), Wait);
+        page.WaitForAssertion(() => Assert.Equal("Shotgun", (string)app.Api("assets").Last!["Name"]), Wait);
         var asset = Sent(app, "addAssetToGame").Single()["arguments"];
         Assert.Equal(("1", "50", "3000"), ((string)asset["Type"], (string)asset["Value"], (string)asset["Cost"]));
-        Assert.Equal((string)asset["Index"], (string)app.Api("assets")["Index"]);
+        Assert.Equal((string)asset["Index"], (string)app.Api("assets").Last!["Index"]);
         Assert.NotNull(new HttpClient().GetStringAsync($"{app.HostUrl}/api/images/1-{asset["Index"]}.png").Result);
 
         Change(page, "select.form-select", "6");
         Press(page, "Start round");
         page.WaitForAssertion(() => Assert.Equal(2, (int)app.Api("contracts/roundNumber")["Result"]), Wait);
         Assert.Equal(CrimeCash, ((string)Sent(app, "startRound").Single()["arguments"]["NewCrimeCash"]).ToLower());
-        Assert.Equal(2, (int)app.Api("CrimeCashGameRounds")["ActualRoundNumber"]);
+        Assert.Equal(2, (int)app.Api("CrimeCashGameRounds").Last!["ActualRoundNumber"]);
         Assert.True((bool)app.Api("contracts/isCCashUsed")["Result"]);
     }
 

@@ -38,7 +38,7 @@ public class AdminToolsTests
         page.WaitForAssertion(() => Assert.Single(app.ApiRequests()), Wait);
         Assert.All(app.Transactions(), tx => Assert.Equal((Seed.Owner, Storage), ((string)tx["from"], (string)tx["to"])));
         Assert.Equal(new[] { $"setGovernance({Seed.Newcomer},True)", $"setController({Seed.Newcomer},False)", $"setController({Seed.Newcomer},True)" },
-            Calls(app));
+            Calls(app), StringComparer.OrdinalIgnoreCase);
         var request = app.ApiRequests()[0];
         Assert.Equal(("POST", "contracts/cfo", NewcomerKey), ((string)request["method"], (string)request["path"], (string)request["body"]!["Address"]));
     }
@@ -53,7 +53,7 @@ public class AdminToolsTests
         page.InvokeAsync(() => Inputs(page)[0].Input(Seed.Newcomer)).GetAwaiter().GetResult();
         Click(page, "Send NFT to Address");
 
-        page.WaitForAssertion(() => Assert.Equal(new[] { $"mintItem(1,1,{Seed.Newcomer})" }, Calls(app)), Wait);
+        page.WaitForAssertion(() => Assert.Equal(new[] { $"mintItem(1,1,{Seed.Newcomer})" }, Calls(app), StringComparer.OrdinalIgnoreCase), Wait);
         Assert.Equal(NftItem, (string)app.Transactions()[0]["to"]);
     }
 
@@ -129,16 +129,16 @@ public class AdminToolsTests
 
         Change(page, () => Inputs(page)[0], NewcomerKey);
         Click(page, "Save");
-        page.WaitForAssertion(() => Assert.Contains("Current sender address: " + Seed.Newcomer, page.Markup), Wait);
+        page.WaitForAssertion(() => Assert.Contains("Current sender address: " + Seed.Newcomer, page.Markup, StringComparison.OrdinalIgnoreCase), Wait);
         var upload = Xlsx(("Address", "NFTId", "TxHash"), (Seed.Player, 1, "0xalreadysent"), (Seed.Owner, 3, null));
         page.FindComponent<Shared.AdminMenu.NFTAutoSender>().FindComponent<InputFile>().UploadFiles(InputFileContent.CreateFromBinary(upload, "send.xlsx"));
         page.WaitForAssertion(() => Button(page, "Send NFTs"), Wait);
         Click(page, "Send NFTs");
 
         page.WaitForAssertion(() => Assert.Equal(2, Saved(app).Count), Wait);
-        Assert.Equal(new[] { $"mintItem(3,1,{Seed.Owner})" }, Calls(app));
+        Assert.Equal(new[] { $"mintItem(3,1,{Seed.Owner})" }, Calls(app), StringComparer.OrdinalIgnoreCase);
         var tx = app.Transactions()[0];
-        Assert.Equal((Seed.Newcomer, NftItem), ((string)tx["from"], (string)tx["to"]));
+        Assert.Equal((Seed.Newcomer, NftItem), (((string)tx["from"]).ToLowerInvariant(), (string)tx["to"]));
         Assert.Equal(new[] { "0xalreadysent", (string)tx["hash"] }, Saved(app)[1].Rows.Skip(1).Select(r => r[2]));
     }
 

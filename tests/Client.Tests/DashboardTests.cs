@@ -54,10 +54,10 @@ public class DashboardTests
         Click(page, "button.btn-profile", "save");
 
         page.WaitForAssertion(() => Assert.Contains("Info successfully updated", page.Markup), Wait);
-        var stored = app.Api($"userinfo?id={Seed.Player}&name=Boss&desc=Runs%20the%20town");
-        Assert.Equal("Boss", stored["name"]!.ToString());
-        Assert.Equal("Runs the town", stored["desc"]!.ToString());
-        Assert.Equal(new byte[] { 1, 2, 3 }, Get(app, $"api/images/user/{Seed.Player}.jpeg"));
+        var stored = app.Api($"userinfo/{Seed.Player}");
+        Assert.Equal("Boss", stored["Name"]!.ToString());
+        Assert.Equal("Runs the town", stored["Description"]!.ToString());
+        Assert.Equal(new byte[] { 1, 2, 3 }, Get(app, $"api/images/{Seed.Player}.jpeg"));
     }
 
     [Fact]

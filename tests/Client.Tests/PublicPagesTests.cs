@@ -167,7 +167,7 @@ public class PublicPagesTests
             JToken.Parse(app.Wallet.SessionStorage["ReferralUserAccount"]).ToString().ToLowerInvariant());
         page.WaitForAssertion(() =>
         {
-            var click = app.Api("referral");
+            var click = app.Api("referral").Last!;
             Assert.Equal(Seed.Player.ToLowerInvariant(), click["AddressAddTo"]!.ToString().ToLowerInvariant());
             Assert.Equal(Seed.Newcomer, click["AddressFrom"]!.ToString());
         }, Wait);
