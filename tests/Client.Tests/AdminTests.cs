@@ -181,19 +181,19 @@ public class AdminTests
     {
         using var app = new AppTestContext(Seed.Owner);
         var page = OpenAdmin(app, "6");
-        page.WaitForAssertion(() => Assert.Contains("Current day: 1", page.Find(Panel + "div.mb-2.d-flex").TextContent), Wait);
+        page.WaitForAssertion(() => Assert.Contains("Current day: 8", page.Find(Panel + "div.mb-2.d-flex").TextContent), Wait);
 
-        // Day by day to day 30; the weekly leaderboards are saved on days 7, 15 and 23.
-        for (var day = 2; day <= 30; day++)
+        // Day by day to day 30; the weekly leaderboards are saved on days 15 and 23.
+        for (var day = 9; day <= 30; day++)
         {
             Press(page, "Update round day");
             page.WaitForAssertion(() => Assert.Contains($"Current day: {day}", page.Find(Panel + "div.mb-2.d-flex").TextContent), Wait);
         }
-        Assert.Equal(29, Sent(app, "updateRoundDay").Length);
+        Assert.Equal(22, Sent(app, "updateRoundDay").Length);
         foreach (var week in new[] { 2, 3 })
         {
-            Assert.NotEmpty(app.Api($"Leaderboard/Weekly/Power/1/{week}"));
-            Assert.NotEmpty(app.Api($"Leaderboard/Weekly/Cash/1/{week}"));
+            Assert.NotEmpty(app.Api($"Leaderboard/Weekly/Power/3/{week}"));
+            Assert.NotEmpty(app.Api($"Leaderboard/Weekly/Cash/3/{week}"));
         }
 
         Press(page, "Finish round");
@@ -229,9 +229,9 @@ public class AdminTests
 
         Change(page, "select.form-select", "6");
         Press(page, "Start round");
-        page.WaitForAssertion(() => Assert.Equal(2, (int)app.Api("contracts/roundNumber")["Result"]), Wait);
+        page.WaitForAssertion(() => Assert.Equal(4, (int)app.Api("contracts/roundNumber")["Result"]), Wait);
         Assert.Equal(CrimeCash, ((string)Sent(app, "startRound").Single()["arguments"]["NewCrimeCash"]).ToLower());
-        Assert.Equal(2, (int)app.Api("CrimeCashGameRounds")["ActualRoundNumber"]);
+        Assert.Equal(4, (int)app.Api("CrimeCashGameRounds")["ActualRoundNumber"]);
         Assert.True((bool)app.Api("contracts/isCCashUsed")["Result"]);
     }
 

@@ -147,8 +147,8 @@ public class AdminToolsTests
     {
         using var app = new AppTestContext(Seed.Owner);
         var page = OpenTab(app, "18", "Save Leaderboards before finish round");
-        var final = new[] { "Overall/Crime/1", "Overall/Weapons/1", "Overall/Perks/1", "Monthly/Power/1", "Monthly/Cash/1",
-            "Monthly/Referrals/1", "Monthly/Weapons/1", "Monthly/Perks/1", "Weekly/Power/1/4", "Weekly/Cash/1/4" }.Select(p => "Leaderboard/" + p);
+        var final = new[] { "Overall/Crime/3", "Overall/Weapons/3", "Overall/Perks/3", "Monthly/Power/3", "Monthly/Cash/3",
+            "Monthly/Referrals/3", "Monthly/Weapons/3", "Monthly/Perks/3", "Weekly/Power/3/4", "Weekly/Cash/3/4" }.Select(p => "Leaderboard/" + p);
 
         Change(page, () => Inputs(page)[0], "1000");
         Click(page, "Save Leaderboards before finish round");
@@ -165,8 +165,8 @@ public class AdminToolsTests
         var requests = app.ApiRequests().Select(r => ((string)r["method"], (string)r["path"])).ToArray();
         Assert.Equal(final.Select(p => ("POST", p))
             .Concat(final.Select(p => ("DELETE", p)))
-            .Concat(new[] { ("POST", "Leaderboard/Weekly/Cash/1/2"), ("POST", "Leaderboard/Weekly/Power/1/2") })
-            .Concat(new[] { ("DELETE", "Leaderboard/Weekly/Cash/1/2"), ("DELETE", "Leaderboard/Weekly/Power/1/2") }), requests);
+            .Concat(new[] { ("POST", "Leaderboard/Weekly/Cash/3/2"), ("POST", "Leaderboard/Weekly/Power/3/2") })
+            .Concat(new[] { ("DELETE", "Leaderboard/Weekly/Cash/3/2"), ("DELETE", "Leaderboard/Weekly/Power/3/2") }), requests);
         var monthlyPower = (JArray)app.ApiRequests()[3]["body"]!;
         Assert.Equal(10, monthlyPower.Count);
         Assert.Equal((Seed.Player.ToLowerInvariant(), "270"), ((string)monthlyPower[0]["Crimer"], (string)monthlyPower[0]["Value"]));
@@ -218,7 +218,7 @@ public class AdminToolsTests
         page.WaitForAssertion(() => Assert.Equal(2, app.Transactions().Count), Wait);
 
         Assert.All(app.Transactions(), tx => Assert.Equal(CrimerInfo, (string)tx["to"]));
-        Assert.Equal(new[] { "setNextDailyBuyAssetLimitStatus(1,3,True)", "setNextDailyBuyAssetLimit(1,3,25)" }, Calls(app));
+        Assert.Equal(new[] { "setNextDailyBuyAssetLimitStatus(3,3,True)", "setNextDailyBuyAssetLimit(3,3,25)" }, Calls(app));
     }
 
     [Fact]

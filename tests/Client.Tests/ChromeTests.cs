@@ -93,7 +93,7 @@ public class ChromeTests
         var stats = page.Find(".game-stats").TextContent;
         Assert.Contains("Criminals2", stats);
         Assert.Contains("$ 0.002", stats);
-        Assert.Equal(new[] { "0", "1" }, page.FindAll(".day-counter-block").Select(d => d.TextContent));
+        Assert.Equal(new[] { "0", "8" }, page.FindAll(".day-counter-block").Select(d => d.TextContent));
 
         page.WaitForAssertion(() => page.FindAll(".game-stats span[blazor\\:onclick]").First(s => s.TextContent.StartsWith("CCash")).Click(), Wait);
         var call = app.Wallet.Calls.Single(c => c.Identifier == "WalletService.addTokenToWallet");

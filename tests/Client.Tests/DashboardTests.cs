@@ -36,7 +36,7 @@ public class DashboardTests
         page.WaitForAssertion(() => page.Find("#allowance").Input("1000"), Wait);
         Click(page, "button.btn-move", "withdraw");
         var unstake = WaitForTransaction(page, app, "unstakeLp(uint16,uint256,uint256)");
-        Assert.Equal("1", unstake["arguments"]!["RoundNumber"]!.ToString());
+        Assert.Equal("3", unstake["arguments"]!["RoundNumber"]!.ToString());
         Assert.Equal("1", unstake["arguments"]!["PoolIndex"]!.ToString());
         Assert.Equal("1000", unstake["arguments"]!["Amount"]!.ToString());
     }

@@ -46,14 +46,14 @@ public class DomainRulesTests
         using var app = new AppTestContext();
         var subgraph = app.Services.GetRequiredService<SubgraphQueryService>();
 
-        var second = await subgraph.GetPartCrimerInfoStoragesBySeasonNumberOrderByParam(1,
+        var second = await subgraph.GetPartCrimerInfoStoragesBySeasonNumberOrderByParam(3,
             CrimerInfoStorageOrderByType.Power, OrderByDirectionType.Descending, 1, 1);
-        var first = await subgraph.GetPartCrimerInfoStoragesBySeasonNumberOrderByParam(1,
+        var first = await subgraph.GetPartCrimerInfoStoragesBySeasonNumberOrderByParam(3,
             CrimerInfoStorageOrderByType.Power, OrderByDirectionType.Ascending, 1, 0);
 
         Assert.Equal(Seed.Owner.ToLower(), Assert.Single(second).CrimerAddress);
         Assert.Equal(Seed.Owner.ToLower(), Assert.Single(first).CrimerAddress);
-        Assert.Equal(2, await subgraph.GetAllCrimerInfoStoragesBySeasonNumberCount(1));
+        Assert.Equal(2, await subgraph.GetAllCrimerInfoStoragesBySeasonNumberCount(3));
         Assert.Equal(0, await subgraph.GetAllCrimerInfoStoragesBySeasonNumberCount(2));
     }
 

@@ -54,7 +54,7 @@ public class NavModalsTests
         page.WaitForAssertion(() => Assert.Equal(4, page.FindAll(".reward-list-modal-text").Count), Wait);
         var entries = page.FindAll(".reward-list-modal-text");
         Assert.Equal("season reward", entries[0].TextContent.Trim());
-        Assert.Contains("disabled", entries[0].ClassName);
+        Assert.DoesNotContain("disabled", entries[0].ClassName);
         Assert.Equal("crimecash stacking Reward", entries[1].TextContent.Trim());
         Assert.DoesNotContain("disabled", entries[1].ClassName);
         Assert.All(entries.Skip(2), e => Assert.Contains("disabled", e.ClassName));

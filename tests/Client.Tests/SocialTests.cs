@@ -20,7 +20,7 @@ public class SocialTests
         var page = app.Open("/leaderboard");
         page.WaitForAssertion(() =>
         {
-            Assert.Contains("Round 1", page.Markup);
+            Assert.Contains("Round 3", page.Markup);
             Assert.Equal(new[] { "Player One", "The Owner" }, Names(page));
             Assert.Equal("270", Values(page)[0]);
         }, Wait);
@@ -28,9 +28,9 @@ public class SocialTests
         Button(page, "Weekly").Click();
         page.WaitForAssertion(() =>
         {
-            Assert.Contains("Week 1", page.Markup);
+            Assert.Contains("Week 2", page.Markup);
             Assert.Equal(new[] { "Player One" }, Names(page));
-            Assert.Equal("70", Values(page)[0]);
+            Assert.Equal("60", Values(page)[0]);
         }, Wait);
 
         Button(page, "Overall").Click();
@@ -56,7 +56,7 @@ public class SocialTests
             Assert.Equal("claimCGoldReward(uint256,uint16,bytes32[])", (string)tx["function"]);
             Assert.Equal(Game, (string)tx["to"], ignoreCase: true);
             Assert.Equal("200", tx["arguments"]!["CrimerReward"]!.ToString());
-            Assert.Equal("0", tx["arguments"]!["PreviousRoundNumber"]!.ToString());
+            Assert.Equal("2", tx["arguments"]!["PreviousRoundNumber"]!.ToString());
             Assert.Equal(new[] { "0x165365ed5ea8c47264a17a092f987122238c071a71bca728a8c3614fe59c4fb7" },
                 tx["arguments"]!["CrimerdMerkleTreeProofs"]!.Select(p => p.ToString()));
         }, Wait);
