@@ -159,6 +159,12 @@ public class BalanceTests
         var page = app.Open("/dashboard/balance/Bank");
         page.WaitForAssertion(() => Press(page, "USD Coin LP"), Wait);
         Assert.EndsWith("/dashboard/balance/pool/1", app.Services.GetRequiredService<NavigationManager>().Uri);
+        // Back to the tab and Forward to the pool again: one tab highlighted each time.
+        foreach (var (uri, tab) in new[] { ("/dashboard/balance/Bank", "Bank"), ("/dashboard/balance/pool/1", "USD Coin LP") })
+        {
+            page.InvokeAsync(() => app.Services.GetRequiredService<NavigationManager>().NavigateTo(uri)).GetAwaiter().GetResult();
+            page.WaitForAssertion(() => Assert.Equal(new[] { tab }, page.FindAll(".btn-group button.active").Select(b => b.TextContent.Trim())), Wait);
+        }
         // The pool's own address opens the pool, as on a reload.
         page = app.Open("/dashboard/balance/pool/1");
         page.WaitForAssertion(() => Assert.Equal("1 CCASH", Value(page, "APY")), Wait);

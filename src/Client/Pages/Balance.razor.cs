@@ -290,9 +290,11 @@ namespace Client.Pages
             if ("pool" != arrLinkName)
             {
                 ActiveTab = Enum.TryParse<DashboardBalanceType>(arrLinkName, out var pool) ? pool : DashboardBalanceType.Bank;
+                CurrentLiquidityPoolIndexActive = 0;
             }
             else
             {
+                ActiveTab = DashboardBalanceType.None;
                 CurrentLiquidityPoolIndexActive = IndexPool ?? 0;
             }
         }

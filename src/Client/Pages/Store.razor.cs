@@ -358,10 +358,10 @@ public class Store : StateDataChangeableBase
             case AssetOrderByType.None:
                 assets = await Http.GetAsync<IEnumerable<Asset>>("assets");
                 break;
-            case AssetOrderByType.Power when orderByDirection is OrderByDirectionType.Descending:
+            case AssetOrderByType.Power when orderByDirection is OrderByDirectionType.Ascending:
                 assets = (await Http.GetAsync<IEnumerable<Asset>>("assets"))?.OrderBy(asset => asset.Power);
                 break;
-            case AssetOrderByType.Power when orderByDirection is OrderByDirectionType.Ascending:
+            case AssetOrderByType.Power when orderByDirection is OrderByDirectionType.Descending:
                 assets = (await Http.GetAsync<IEnumerable<Asset>>("assets"))?.OrderByDescending(asset => asset.Power);
                 break;
             case AssetOrderByType.Cost when orderByDirection is OrderByDirectionType.Ascending:

@@ -170,7 +170,7 @@ namespace Client.Shared.Dashboard.Balance
             builder.OpenComponent<InputModal>(52);
             builder.AddAttribute(53, "IsOpened", _modalData.IsModalOpened);
             builder.AddAttribute(54, "ModalTitle", _modalData.Title);
-            builder.AddAttribute(55, "OnModalClose", new Action(() => _modalData = new ModalData()));
+            builder.AddAttribute(55, "OnModalClose", new Action(() => { _modalData = new ModalData(); StateHasChanged(); }));
             builder.AddAttribute(56, "ChildContent", (RenderFragment)RenderModalContent);
             builder.CloseComponent();
         }
