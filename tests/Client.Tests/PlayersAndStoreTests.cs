@@ -90,10 +90,10 @@ public class PlayersAndStoreTests
         Click(page, ".asset-property-text > div", "price");
         Click(page, ".asset-property-text > div", "price");
         page.WaitForAssertion(() => Assert.Equal(new[] { "Shotgun 57 CCASH", "Pistol 23.75 CCASH", "Knife 9.5 CCASH" }, AssetRows(page)), Wait);
-        Click(page, ".asset-property-text > div", "Power");
-        page.WaitForAssertion(() => Assert.Equal(new[] { "Knife 9.5 CCASH", "Pistol 23.75 CCASH", "Shotgun 57 CCASH" }, AssetRows(page)), Wait);
 
         Click(page, "div.asset-title", "defense");
+        page.WaitForAssertion(() => Assert.Equal(new[] { "Vest 23.75 CCASH", "Jacket 9.5 CCASH" }, AssetRows(page)), Wait);
+        Click(page, ".asset-property-text > div", "Defense");
         page.WaitForAssertion(() => Assert.Equal(new[] { "Jacket 9.5 CCASH", "Vest 23.75 CCASH" }, AssetRows(page)), Wait);
         Click(page, "div.asset-title", "full protection");
         page.WaitForAssertion(() => Assert.Equal(new[] { "Bodyguard 28.5 CCASH" }, AssetRows(page)), Wait);
