@@ -37,7 +37,7 @@ namespace Client.Exceptions.Metamask
                 }
                 else if (model.DataNested?.Type == JTokenType.Array)
                 {
-                    var masicContains = model.DataNested.Values<Data>()
+                    var masicContains = model.DataNested.ToObject<Data[]>()
                             .Where(x => !string.IsNullOrEmpty(x?.Message))
                             .Select(x => x.Message.ToLower())
                             .Append(model?.Message?.ToLower()).ToArray();
