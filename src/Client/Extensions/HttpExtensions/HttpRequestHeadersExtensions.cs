@@ -34,7 +34,7 @@ namespace Client.Extensions.HttpExtensions
 
                 case IBrowserFile file:
                     var bytes = new byte[file.Size];
-                    await file.OpenReadStream(2098000).ReadAsync(bytes);
+                    await file.OpenReadStream(2098000).ReadExactlyAsync(bytes);
                     
                     request.Content = new MultipartFormDataContent()
                     {
