@@ -49,7 +49,7 @@ namespace Client.Extensions
 
         public static bool IsAddress(this string str)
         {
-            return !string.IsNullOrEmpty(str) && Regex.IsMatch(str, @"0x[0-9a-zA-Z]{40}");
+            return !string.IsNullOrEmpty(str) && Regex.IsMatch(str, @"^0x[0-9a-fA-F]{40}$");
         }
 
         public static bool IsZeroAddress(this string str)
