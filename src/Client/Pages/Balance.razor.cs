@@ -24,6 +24,7 @@ namespace Client.Pages
     [Route("/dashboard/balance/pool/{IndexPool:int}")]
     public class Balance : StateDataChangeableBase
     {
+        private System.Timers.ElapsedEventHandler _timerElapsedHandler;
         [CascadingParameter] public Loader Loader { get; set; }
 
         [CascadingParameter] public Shared.Error Error { get; set; }
@@ -304,7 +305,8 @@ namespace Client.Pages
             var round = AppState.RoundNumber;
             FarmService = new FarmService(ServiceManager, AppState.CurrentAccountAddress, Logger, ToastService,
                 Configuration, round, Http, EthereumHostProvider);
-            AppState.Timer.Elapsed += async (_, _) => await OnTimerTick();
+            _timerElapsedHandler = async (_, _) => await OnTimerTick();
+            AppState.Timer.Elapsed += _timerElapsedHandler;
             TipsTogglerEventHandler += TipToggler;
             InitCrimer();
             await Loader.WaitForAll(GetFarmingInfo());
@@ -343,6 +345,12 @@ namespace Client.Pages
                     Logger.LogInformation("crimer is not found");
                 }
             }
+        }
+
+        protected override void Dispose(bool disposing)
+        {
+            AppState.Timer.Elapsed -= _timerElapsedHandler;
+            base.Dispose(disposing);
         }
 
         #endregion
