@@ -163,8 +163,15 @@ namespace Client.Pages
         {
             if (!address.Contains("TBD"))
             {
-                await Js.InvokeVoidAsync("navigator.clipboard.writeText", address);
-                ToastService.ShowInfo("Address " + address + " was copied to clipboard");
+                try
+                {
+                    await Js.InvokeVoidAsync("navigator.clipboard.writeText", address);
+                    ToastService.ShowInfo("Address " + address + " was copied to clipboard");
+                }
+                catch (JSException)
+                {
+                    ToastService.ShowError("Address " + address + " could not be copied to clipboard");
+                }
             }
         }
 
