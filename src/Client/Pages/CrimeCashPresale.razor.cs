@@ -629,12 +629,12 @@ public class CrimeCashPresale : StateDataChangeableBase
                 Logger.LogWarning($"Amount: {amount}");
 
                 var approvedAmount = await GetApprovedAmount();
-                var isAlreadyApproved = await IsApproveUserStableMetamask();
+                var isAlreadyApproved = approvedAmount >= StableCoinAmount || await IsApproveUserStableMetamask();
 
                 Logger.LogDebug($"approvedAmount: {approvedAmount}");
                 Logger.LogDebug($"isAlreadyApproved: {isAlreadyApproved}");
 
-                if (approvedAmount == default && !isAlreadyApproved)
+                if (!isAlreadyApproved)
                 {
                     return;
                 }
