@@ -571,7 +571,7 @@ namespace Client.Pages
             Logger.LogDebug($"Winner NFT id: {winningId}");
             _isSpinning = true;
 
-            var take_randomAssetNFT = Multipliers.First(v => v.Id == winningId);
+            var take_randomAssetNFT = Multipliers.First(v => v.Name == winnerNft.Name);
             var randomAssetNftIndex = Multipliers.IndexOf(take_randomAssetNFT);
 
             await _fortuneWheelService.SpinTheWheel(Multipliers, randomAssetNftIndex);
