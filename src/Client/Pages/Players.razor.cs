@@ -476,7 +476,15 @@ namespace Client.Pages
 
         private async Task CheckLootedCrimers()
         {
-            _userInfos = await LoadUpCrimerInfoStoragesBySeasonNumber(PlayersOnPage);
+            if (_currentUserSearchFilter?.Length >= 3)
+            {
+                _userInfos = await GetFilteredInfos();
+                UpdatePaginationData(_userInfos.Count);
+                StateHasChanged();
+                return;
+            }
+
+            _userInfos = await LoadUpCrimerInfoStoragesBySeasonNumber(PlayersOnPage, 0, _orderByFilter.OrderByDirectionType, _orderByFilter.crimerInfoStorageOrderByType);
             UpdatePaginationData((int)AppState.Criminals);
 
             StateHasChanged();
@@ -496,7 +504,7 @@ namespace Client.Pages
             _stolenCountLimit = gameSettings.MaxStolenCountLimit;
 
             userInfosFromDB = await Http.GetAsync<List<UserInfo>>("contracts/users");
-            _userInfos = await GetPartCrimerInfoStoragesBySeasonNumber();
+            _userInfos = await LoadUpCrimerInfoStoragesBySeasonNumber(PlayersOnPage);
 
             UpdatePaginationData((int)AppState.Criminals);
             StateHasChanged();
@@ -669,6 +677,16 @@ namespace Client.Pages
             Logger.LogInformation($"new page: {newPage}");
             _currentPage = newPage;
             _queryPage = _currentPage;
+            if (_currentUserSearchFilter?.Length >= 3)
+            {
+                List<CrimerPaginatedInfo> filteredInfos = await GetFilteredInfos();
+                UpdatePaginationData(filteredInfos.Count);
+                _currentPage = newPage;
+                _userInfos = filteredInfos.Skip(PlayersOnPage * (newPage - 1)).Take(PlayersOnPage).ToList();
+                StateHasChanged();
+                return;
+            }
+
             _userInfos = await LoadUpCrimerInfoStoragesBySeasonNumber(PlayersOnPage, PlayersOnPage * (newPage - 1), _orderByFilter.OrderByDirectionType, _orderByFilter.crimerInfoStorageOrderByType);
             StateHasChanged();
         }
