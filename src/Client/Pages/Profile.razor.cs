@@ -470,7 +470,7 @@ public class Profile : StateDataChangeableBase
     private async Task CancelNewUserDataInfo()
     {
         var fetchedInfo = await GetUserInfoAsync();
-        _info = fetchedInfo ?? ServiceManager.DefaultUserInfo;
+        _info = fetchedInfo ?? ServiceManager.DefaultUserInfo.Clone();
         ResetStateButtons();
     }
 
