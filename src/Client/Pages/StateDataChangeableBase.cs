@@ -16,6 +16,7 @@ public class StateDataChangeableBase : ComponentBase, IDisposable
     
     protected override async Task OnInitializedAsync()
     {
+        AppState.OnDataChange -= OnAppStateChange;
         AppState.OnDataChange += OnAppStateChange;
     }
 
