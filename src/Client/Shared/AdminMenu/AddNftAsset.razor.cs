@@ -134,8 +134,10 @@ namespace Client.Shared.AdminMenu
             {
                 builder.OpenElement(43, "select");
                 builder.AddAttribute(44, "class", "form-select bg-transparent text-orange");
-                builder.AddAttribute(45, "bind-value", "AssetType");
-                builder.AddAttribute(46, "bind-value:event", "onchange");
+                builder.AddAttribute(45, "value", BindConverter.FormatValue(AssetType));
+                builder.AddAttribute(46, "onchange",
+                    EventCallback.Factory.CreateBinder(this, (string value) => AssetType = value, AssetType));
+                builder.SetUpdatesAttributeName("value");
                 builder.OpenElement(47, "option");
                 builder.AddAttribute(48, "disabled");
                 builder.AddContent(49, "Choose Asset type");
