@@ -166,7 +166,9 @@ public class CrimeGoldStakingSettings : StateDataChangeableBase
                 builder.CloseElement();
                 builder.AddContent(31, " == ");
                 builder.AddContent(32,
-                    BigInteger.Parse(_tiersAsString[index].ShouldBeStaked).ToDecimal(CrimeGoldDecimals));
+                    BigInteger.TryParse(_tiersAsString[index].ShouldBeStaked, out var shouldBeStaked)
+                        ? shouldBeStaked.ToDecimal(CrimeGoldDecimals).ToString()
+                        : "invalid number");
                 builder.AddContent(33, " CrimeGold");
                 builder.CloseElement();
 
@@ -363,18 +365,14 @@ public class CrimeGoldStakingSettings : StateDataChangeableBase
 
     private void AddTier()
     {
-        var tiers = _tiers;
-        tiers.Add(new CrimeGoldStakingTier());
-        _tiers = tiers;
+        _tiersAsString.Add(new CrimeGoldStakingTierAsStrings());
     }
 
     private void DeleteTier()
     {
-        var tiers = _tiers;
-        if (tiers.Count == 0)
+        if (_tiersAsString.Count == 0)
             return;
-        tiers.RemoveAt(tiers.Count - 1);
-        _tiers = tiers;
+        _tiersAsString.RemoveAt(_tiersAsString.Count - 1);
     }
 
     private async Task SetTiers()
