@@ -110,6 +110,7 @@ public partial class DeployCCashWithPresale : StateDataChangeableBase
         {
             _pricePerTokenInStable = value;
             MinPayWithTokenAmount = value;
+            MaxCCashAmount = _maxPayWithTokenAmount / _pricePerTokenInStable;
         }
     }
     decimal MinPayWithTokenAmount { get; set; }
