@@ -214,6 +214,7 @@ public class GovernanceManipulation : StateDataChangeableBase
         catch(Exception e)
         {
             Logger.LogError("Failed while changing cfo add ress. " + e.Message);
+            ToastService.ShowError("Error while changing CFO key");
         }
     }
 
