@@ -205,16 +205,20 @@ namespace Client.Shared.AdminMenu
         {
             try
             {
-                await _leaderboardService.DeleteLeaderboardOverallCrime(_actualRoundNumber);
-                await _leaderboardService.DeleteLeaderboardOverallWeapons(_actualRoundNumber);
-                await _leaderboardService.DeleteLeaderboardOverallPerks(_actualRoundNumber);
-                await _leaderboardService.DeleteLeaderboardMonthlyPower(_actualRoundNumber);
-                await _leaderboardService.DeleteLeaderboardMonthlyCash(_actualRoundNumber);
-                await _leaderboardService.DeleteLeaderboardMonthlyReferrals(_actualRoundNumber);
-                await _leaderboardService.DeleteLeaderboardMonthlyWeapons(_actualRoundNumber);
-                await _leaderboardService.DeleteLeaderboardMonthlyPerks(_actualRoundNumber);
-                await _leaderboardService.DeleteLeaderboardWeeklyPower(_actualRoundNumber, 4);
-                await _leaderboardService.DeleteLeaderboardWeeklyCash(_actualRoundNumber, 4);
+                var success = await _leaderboardService.DeleteLeaderboardOverallCrime(_actualRoundNumber);
+                success &= await _leaderboardService.DeleteLeaderboardOverallWeapons(_actualRoundNumber);
+                success &= await _leaderboardService.DeleteLeaderboardOverallPerks(_actualRoundNumber);
+                success &= await _leaderboardService.DeleteLeaderboardMonthlyPower(_actualRoundNumber);
+                success &= await _leaderboardService.DeleteLeaderboardMonthlyCash(_actualRoundNumber);
+                success &= await _leaderboardService.DeleteLeaderboardMonthlyReferrals(_actualRoundNumber);
+                success &= await _leaderboardService.DeleteLeaderboardMonthlyWeapons(_actualRoundNumber);
+                success &= await _leaderboardService.DeleteLeaderboardMonthlyPerks(_actualRoundNumber);
+                success &= await _leaderboardService.DeleteLeaderboardWeeklyPower(_actualRoundNumber, 4);
+                success &= await _leaderboardService.DeleteLeaderboardWeeklyCash(_actualRoundNumber, 4);
+                if (!success)
+                {
+                    throw new Exception("Cannot delete leaderboards from db.");
+                }
                 _toastService.ShowSuccess("Success");
             }
             catch (Exception e)
