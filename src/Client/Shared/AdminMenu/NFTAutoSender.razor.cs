@@ -54,7 +54,7 @@ namespace Client.Shared.AdminMenu
 
         private BigInteger _maxGasPrice
         {
-            get => BigInteger.Parse(_maxGasPriceString) * new BigInteger(Math.Pow(10, 9));
+            get => decimal.TryParse(_maxGasPriceString, out var gwei) ? new BigInteger(gwei * 1000000000m) : BigInteger.Zero;
             set => _maxGasPriceString = (value / new BigInteger(Math.Pow(10, 9))).ToString();
         }
 
@@ -261,10 +261,13 @@ namespace Client.Shared.AdminMenu
                             Amount = 1
                         };
 
+                        var txHash = await service.MintItemRequestAsync(mintItemInput);
+                        _listOfNFTAutoSenderInfos[i].TxHash = txHash;
+
                         var cts = new System.Threading.CancellationTokenSource();
                         cts.CancelAfter(30000); // waits 30 secs
 
-                        var receipt = await service.MintItemRequestAndWaitForReceiptAsync(mintItemInput, cts);
+                        var receipt = await _web3.TransactionManager.TransactionReceiptService.PollForReceiptAsync(txHash, cts.Token);
 
                         Logger.LogInformation(receipt.TransactionHash ?? "");
                         _listOfNFTAutoSenderInfos[i].TxHash = receipt.TransactionHash;
