@@ -143,9 +143,9 @@ public partial class CrimeCashGameService : ContractWeb3ServiceBase
         return ContractHandler.SendRequestAndWaitForReceiptAsync(updateRoundDayFunction, cancellationToken);
     }
 
-    public Task<string> FinishRoundRequestAsync(FinishRoundFunction finishRoundFunction)
+    public Task<TransactionReceipt> FinishRoundRequestAndWaitForReceiptAsync(FinishRoundFunction finishRoundFunction, CancellationTokenSource cancellationToken = null)
     {
-        return ContractHandler.SendRequestAsync(finishRoundFunction);
+        return ContractHandler.SendRequestAndWaitForReceiptAsync(finishRoundFunction, cancellationToken);
     }
 
     public override List<Type> GetAllFunctionTypes()

@@ -317,13 +317,15 @@ namespace Client.Shared.AdminMenu
                     throw new Exception();
 
                 var gasPrice = await _web3!.Eth.GasPrice.SendRequestAsync();
-                await ServiceManager.CrimeCashGameService.FinishRoundRequestAsync(
+                var finishRoundReceipt = await ServiceManager.CrimeCashGameService.FinishRoundRequestAndWaitForReceiptAsync(
                     new FinishRoundFunction
                     {
                         FromAddress = AppState.CurrentAccountAddress,
                         WinnersFromLeaderboardMerkleTreeRoot = rootHash,
                         GasPrice = gasPrice.Value
                     });
+                if (finishRoundReceipt == null || finishRoundReceipt.Status?.Value == 0)
+                    throw new Exception("FinishRound transaction failed.");
             }
             catch (Exception e)
             {
