@@ -97,10 +97,15 @@ public partial class UpdateApyRate : StateDataChangeableBase
         try
         {
             var currentGasPrice = await _web3.Eth.GasPrice.SendRequestAsync();
+            var allPoolInfos = await _serviceManager.CrimeCashGamePoolsService.GetAllPoolInfosQueryAsync(AppState.RoundNumber);
+            var contractPoolIndex = allPoolInfos.ReturnValue1
+                .Select((pool, index) => (pool, index))
+                .Where(t => t.pool.Exists)
+                .ElementAt(_selectedPoolIndex.Value).index;
             await Loader.WaitFor(_serviceManager.CrimeCashGamePoolsService.SetApyRateRequestAndWaitForReceiptAsync(
                 new SetApyRateFunction
                 {
-                    PoolIndex = _selectedPoolIndex.Value,
+                    PoolIndex = contractPoolIndex,
                     Rates = PoolsValues.Select(v => SelectedPool.Exists && !SelectedPool.IsCrimeCash ? v.ToBigInteger(_cCashPrecision) : v.ToBigInteger(0)).ToList(),
                     FromAddress = AppState.CurrentAccountAddress,
                     GasPrice = currentGasPrice.Value
