@@ -101,12 +101,12 @@ public partial class Loader
     //
     public Task<T[]> WaitForAll<T>(params Task<T>[] tasks)
     {
-        return Task.WhenAll(tasks.Select(v => Process(v)));
+        return Process(Task.WhenAll(tasks));
     }
 
     public Task WaitForAll(params Task[] tasks)
     {
-        return Task.WhenAll(tasks.Select(v => Process(v)));
+        return Process(Task.WhenAll(tasks));
     }
 
     public Task<T> WaitFor<T>(Task<T> task, bool disableBackground = true)
