@@ -430,18 +430,18 @@ public class GameTransactionComponent : StateDataChangeableBase
 
     private void SetPercentBank(decimal percent)
     {
-        if (IsAmountLowOrEqualZero(_userCashInBankChanged)) return;
+        if (IsAmountLowOrEqualZero(_userCashInBank)) return;
 
-        _userCashInBankChanged *= percent;
+        _userCashInBankChanged = _userCashInBank * percent;
         UserSendCashFromBankToHand = _userCashInBankChanged;
         StateHasChanged();
     }
 
     private void SetPercentHand(decimal percent)
     {
-        if (IsAmountLowOrEqualZero(_userCashInHandChanged)) return;
+        if (IsAmountLowOrEqualZero(_userCashInHand)) return;
 
-        _userCashInHandChanged *= percent;
+        _userCashInHandChanged = _userCashInHand * percent;
         UserSendCashFromHandToBank = _userCashInHandChanged;
         StateHasChanged();
     }
