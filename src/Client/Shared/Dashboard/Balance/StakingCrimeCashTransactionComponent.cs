@@ -287,12 +287,12 @@ public class StakingCrimeCashTransactionComponent : StateDataChangeableBase
     /// <param name="percent">A certain part of a whole number between 0 and 1.</param>
     private void SetPercentStake(decimal percent)
     {
-        if (_userStakeChanged <= decimal.Zero)
+        if (_userStake <= decimal.Zero)
         {
             return;
         }
 
-        _userStakeChanged *= percent;
+        _userStakeChanged = _userStake * percent;
         UserSendCashToPool = _userStakeChanged;
         StateHasChanged();
     }
@@ -371,6 +371,8 @@ public class StakingCrimeCashTransactionComponent : StateDataChangeableBase
             var amountInBigInt = stakeAmount.ToBigInteger(_ccashPrecision);
             await Loader.WaitFor(StakeCrimeCashAmount(CrimeCashPoolInfo, amountInBigInt), true);
             CrimeCashPoolInfo = await FarmService.GetCrimeCashPool();
+            _userStake = CrimeCashPoolInfo.Balance.ToDecimal(CrimeCashPoolInfo.Decimals);
+            _userStakedCCash = (await UserStakedCCash()).ToDecimal(_ccashPrecision);
             
             UserSendCashToPool = decimal.Zero;
             StateHasChanged();
