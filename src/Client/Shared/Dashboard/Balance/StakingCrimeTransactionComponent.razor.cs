@@ -632,6 +632,7 @@ namespace Client.Shared.Dashboard.Balance
                     {
                         _unstakeTimer.Stop();
                         _unstakeTimer.Dispose();
+                        _unstakeTimer = new Timer(1000);
                         StateHasChanged();
                         await Initialize();
                     }
@@ -670,7 +671,7 @@ namespace Client.Shared.Dashboard.Balance
                 Nethereum.Hex.HexTypes.HexBigInteger approveGasPrice = await _web3.Eth.GasPrice.SendRequestAsync();
                 ApproveFunction approveFunction = new()
                 {
-                    Amount = new BigInteger(ulong.MaxValue),
+                    Amount = BigInteger.Pow(2, 256) - 1,
                     Spender = ServiceManager["CrimeGoldStaking"] ?? string.Empty,
                     FromAddress = AppState.CurrentAccountAddress,
                     GasPrice = approveGasPrice.Value
