@@ -313,11 +313,11 @@ namespace Client.Shared.Dashboard.Balance
 
         protected override async Task OnInitializedAsync()
         {
-            if (!AppState.IsEverythingDeployed || !AppState.IsRoundOpened)
-                return;
-            
             _web3 = await EthereumHostProvider.GetWeb3Async();
             TipsTogglerEventHandler += TipToggler;
+
+            if (!AppState.IsEverythingDeployed || !AppState.IsRoundOpened)
+                return;
             
             await Loader.WaitFor(Task.CompletedTask);
         }
@@ -352,7 +352,7 @@ namespace Client.Shared.Dashboard.Balance
             try
             {
                 _isStakeBtnDisabled = true;
-                var amount = _modalData.InputData.ToBigInteger(0);
+                var amount = _modalData.InputData.ToBigInteger(_modalData.CurrentStakingBlockInfo.IsCrimeCash ? 2 : 0);
                 Logger.LogInformation($"Amount: {amount}");
 
                 if (_modalData.CurrentStakingBlockInfo.IsCrimeCash)
