@@ -257,8 +257,10 @@ namespace Client.Shared
                     asset => asset,
                     (assetIndexType, assetInfo) =>
                     {
-                        var asset = assets.First(asset => asset.Index == assetIndexType.AssetIndex &&
+                        var asset = assets.FirstOrDefault(asset => asset.Index == assetIndexType.AssetIndex &&
                                                           asset.Type == assetIndexType.AssetType);
+                        if (asset == null)
+                            return null;
                         BigInteger amount = 0;
 
                         foreach (var User in assetInfo)
@@ -276,7 +278,7 @@ namespace Client.Shared
                             Type = (int)asset.Type,
                             IsBoostBought = true
                         };
-                    }).ToList();
+                    }).Where(info => info != null).ToList();
 
             var userBoostStatistic = userAssetStatistic.Where(t => t.AssetType == 3).ToList();
 
