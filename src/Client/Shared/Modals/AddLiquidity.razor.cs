@@ -422,7 +422,7 @@ namespace Client.Shared.Modals
                 {
                     FromAddress = AppState.CurrentAccountAddress,
                     Spender = router.ContractHandler.ContractAddress,
-                    Value = BigInteger.Pow(int.MaxValue, 2),
+                    Value = BigInteger.Pow(2, 256) - 1,
                     GasPrice = gasPrice.Value
                 };
                 var anotherTokenERC20Token = new IERC20Service(_web3, AnotherTokenAddress);
