@@ -315,7 +315,7 @@ public class InfoModal : StateDataChangeableBase
             }
             
             _crimerAttack = Crimer.Attack.ToDecimal() + CalculatePercentageFrom(Crimer.Attack.ToDecimal(), Crimer.NftPerkAttackBoost.ToDecimal()) + CalculatePercentageFrom(Crimer.Attack.ToDecimal(), Crimer.NftPerkPowerBoost.ToDecimal());
-            _crimerDefense = Crimer.Defense.ToDecimal() + CalculatePercentageFrom(Crimer.Defense.ToDecimal(), Crimer.NftPerkDefenseBoost.ToDecimal()) + CalculatePercentageFrom(Crimer.Attack.ToDecimal(), Crimer.NftPerkPowerBoost.ToDecimal());
+            _crimerDefense = Crimer.Defense.ToDecimal() + CalculatePercentageFrom(Crimer.Defense.ToDecimal(), Crimer.NftPerkDefenseBoost.ToDecimal()) + CalculatePercentageFrom(Crimer.Defense.ToDecimal(), Crimer.NftPerkPowerBoost.ToDecimal());
             _boost = Crimer.Boost + Crimer.NftPerkStakeBoost;
             _power = _crimerAttack + _crimerDefense;
             const int decimals = 2;
