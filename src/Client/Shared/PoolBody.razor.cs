@@ -103,6 +103,9 @@ namespace Client.Shared
                 return;
             }
 
+            if (CurrentPoolInfo == null || StatisticsByDays == null)
+                return;
+
             var isCrimeCash = CurrentPoolInfo.PoolInfoRaw.IsCrimeCash;
             const string payoutTip = "<ul class=\"text-saria-condensed ul-tips-text text-start\"><li class=\"tips-marker\"><span class=\"text-orange\">Payout:</span> Select your payout mode, direct to your bank balance, OR get your payout directly to your cash balance and receive 200%</li></ul>";
             const string ccashLabel = "<span class=\"label label-color-gray\">CCASH</span>";
