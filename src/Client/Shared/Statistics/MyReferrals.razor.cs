@@ -484,6 +484,7 @@ namespace Client.Shared.Statistics
         
         private async Task InitializePage()
         {
+            TipsTogglerEventHandler -= TipToggler;
             TipsTogglerEventHandler += TipToggler;
 
             try
