@@ -287,7 +287,10 @@ public class UserStateBar : StateDataChangeableBase
             _crimerAttack = attack.ToDecimal();
             _crimerDefense = defense.ToDecimal();
 
-            _boost = await ServiceManager.CrimerInfoStorageService.GetCrimerFarmBoostQueryAsync(AppState.CurrentAccountAddress);
+            if (ServiceManager.CrimerInfoStorageService is not null)
+            {
+                _boost = await ServiceManager.CrimerInfoStorageService.GetCrimerFarmBoostQueryAsync(AppState.CurrentAccountAddress);
+            }
 
             _power = _crimerAttack + _crimerDefense;
 
