@@ -1002,10 +1002,10 @@ namespace Client.Shared
 
         private void SetPercentStake(decimal percent)
         {
-            if(_unstakeInputValueChanged <= 0)
+            if(_unstakeValue <= 0)
                 return;
             
-            _unstakeInputValueChanged = _unstakeInputValueChanged * percent;
+            _unstakeInputValueChanged = _unstakeValue * percent;
             UnstakeInputValue = _unstakeInputValueChanged;
             StateHasChanged();
         }

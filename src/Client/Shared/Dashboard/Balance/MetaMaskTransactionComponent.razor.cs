@@ -444,24 +444,24 @@ public class MetaMaskTransactionComponent : StateDataChangeableBase
 
 	private void SetPercentBankForWithdrawal(decimal percent)
 	{
-		if (IsAmountLowOrEqualZero(_cashToWithdrawChanged))
+		if (IsAmountLowOrEqualZero(_userCashInBank))
 		{
 			return;
 		}
 
-		_cashToWithdrawChanged *= percent;
+		_cashToWithdrawChanged = _userCashInBank * percent;
 		CashToWithdraw = _cashToWithdrawChanged;
 		StateHasChanged();
 	}
 
 	private void SetPercentForDeposit(decimal percent)
 	{
-		if (IsAmountLowOrEqualZero(_userSendCCashFromMetamaskToBankChanged))
+		if (IsAmountLowOrEqualZero(_userCCashBalanceMetamask))
 		{
 			return;
 		}
 
-		_userSendCCashFromMetamaskToBankChanged *= percent;
+		_userSendCCashFromMetamaskToBankChanged = _userCCashBalanceMetamask * percent;
 		UserSendCCashFromMetamaskToBank = _userSendCCashFromMetamaskToBankChanged;
 		StateHasChanged();
 	}

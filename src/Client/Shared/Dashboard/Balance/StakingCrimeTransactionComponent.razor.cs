@@ -500,12 +500,12 @@ namespace Client.Shared.Dashboard.Balance
 
         private void SetPercentStake(decimal percent)
         {
-            if (_userStakeChanged <= 0)
+            if (_userStake <= 0)
             {
                 ToastService.ShowError("Your don't have CRIME.");
                 return;
             }
-            _userStakeChanged = _userStakeChanged * percent;
+            _userStakeChanged = _userStake * percent;
             UserSendCrime = _userStakeChanged;
             StateHasChanged();
         }
@@ -525,12 +525,12 @@ namespace Client.Shared.Dashboard.Balance
         
         private void SetPercentUnstake(decimal percent)
         {
-            if (_userUnstakeChanged <= 0)
+            if (_stakeCrime <= 0)
             {
                 ToastService.ShowError("You staked nothing.");
                 return;
             }
-            _userUnstakeChanged *= percent;
+            _userUnstakeChanged = _stakeCrime * percent;
             UserUnstakeCrime = _userUnstakeChanged;
             StateHasChanged();
         }
