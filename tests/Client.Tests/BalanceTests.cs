@@ -1,3 +1,5 @@
+using System.Globalization;
+using System.Numerics;
 using AngleSharp.Dom;
 using Bunit;
 using Microsoft.AspNetCore.Components;
@@ -56,6 +58,11 @@ public class BalanceTests
         Type(page, 0, "5000");
         Assert.False(Button(page, "move to cash").HasAttribute("disabled"));
         Assert.Empty(app.Transactions());
+
+        // The percent buttons take their part of the bank balance, not of the amount already in the box.
+        foreach (var percent in new[] { "50%", "25%" })
+            page.InvokeAsync(() => page.FindAll("span[type=button]").First(s => s.TextContent.Trim() == percent).Click()).GetAwaiter().GetResult();
+        Assert.Equal(1250m, decimal.Parse(page.FindAll("input[type=number]")[0].GetAttribute("value")!, CultureInfo.InvariantCulture));
     }
 
     [Fact]
@@ -117,6 +124,7 @@ public class BalanceTests
         Assert.Equal("40000000000000000000", txs[0]["arguments"]!["Amount"]!.ToString());
         Assert.Equal("approve(address,uint256)", txs[1]["function"]);
         Assert.Equal("0xcc00000000000000000000000000000000000002", txs[1]["to"]);
+        Assert.Equal((BigInteger.Pow(2, 256) - 1).ToString(), txs[1]["arguments"]!["Amount"]!.ToString());
         Assert.Equal("stake(uint256)", txs[2]["function"]);
         Assert.Equal("50500000000000000000", txs[2]["arguments"]!["Amount"]!.ToString());
         Assert.Equal("unstakeWithFee(uint256)", txs[3]["function"]);

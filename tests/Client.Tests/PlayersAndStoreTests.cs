@@ -59,6 +59,9 @@ public class PlayersAndStoreTests
         Assert.Equal("stealCash(address)", (string)steal["function"]);
         Assert.Equal(Seed.Owner, (string)steal["arguments"]["Crimer"], ignoreCase: true);
         page.WaitForAssertion(() => Assert.Equal(new[] { "Player One" }, PlayerNames(page)), Wait);
+        // The box is checked when the page loads: the looted crimer stays hidden.
+        page = app.Open("/players");
+        page.WaitForAssertion(() => Assert.Equal(new[] { "Player One" }, PlayerNames(page)), Wait);
 
         page.InvokeAsync(() => page.Find("#isDontShowLootedChecked").Change(false));
         page.WaitForAssertion(() => Assert.Equal(new[] { "Player One", "The Owner" }, PlayerNames(page)), Wait);

@@ -21,6 +21,8 @@ public class StringExtensionsTests
         Assert.True("0x0000000000000000000000000000000000000000".IsZeroAddress());
         Assert.True("0xAbC0000000000000000000000000000000000001".IsAddress());
         Assert.False("0x123".IsAddress());
+        Assert.False("0xZZZ0000000000000000000000000000000000001".IsAddress());
+        Assert.False("to 0xAbC0000000000000000000000000000000000001".IsAddress());
         Assert.False("".IsAddress());
     }
 }
