@@ -7,7 +7,7 @@ using Xunit;
 
 namespace Client.Tests;
 
-/// Admin tabs 11-21 (issue 18), reached by the owner through /admin.
+/// Admin tabs 11-21, reached by the owner through /admin.
 public class AdminToolsTests
 {
     private static readonly TimeSpan Wait = TimeSpan.FromSeconds(20);

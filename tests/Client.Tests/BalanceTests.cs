@@ -8,7 +8,7 @@ using Xunit;
 
 namespace Client.Tests;
 
-/// Dashboard > Balance: the bank, wallet, CRIME staking, CCASH staking and LP pool tabs (issue 15).
+/// Dashboard > Balance: the bank, wallet, CRIME staking, CCASH staking and LP pool tabs.
 public class BalanceTests
 {
     private static readonly TimeSpan Wait = TimeSpan.FromSeconds(20);

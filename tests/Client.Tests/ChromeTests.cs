@@ -8,7 +8,7 @@ using Xunit;
 
 namespace Client.Tests;
 
-/// The chrome around every page: start-up, the wallet widget, the state bars and the info navigation (issue 9).
+/// The chrome around every page: start-up, the wallet widget, the state bars and the info navigation.
 public class ChromeTests
 {
     private static readonly TimeSpan Wait = TimeSpan.FromSeconds(20);

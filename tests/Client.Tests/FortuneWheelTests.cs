@@ -6,7 +6,7 @@ using Xunit;
 
 namespace Client.Tests;
 
-/// Issue 13: the fortune wheel page (/fortune-wheel) and its modals against the seeded marketplace and CCASH wheel.
+/// The fortune wheel page (/fortune-wheel) and its modals against the seeded marketplace and CCASH wheel.
 public class FortuneWheelTests
 {
     private static readonly TimeSpan Wait = TimeSpan.FromSeconds(20);

@@ -10,7 +10,7 @@ using Xunit;
 
 namespace Client.Tests;
 
-/// Issue 19: the nav icons' modals (info, reward list, referral invite) and the small shared components.
+/// The nav icons' modals (info, reward list, referral invite) and the small shared components.
 public class NavModalsTests
 {
     private static readonly TimeSpan Wait = TimeSpan.FromSeconds(20);

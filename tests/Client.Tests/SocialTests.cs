@@ -6,7 +6,7 @@ using Xunit;
 
 namespace Client.Tests;
 
-/// Leaderboard, clans, bonus and referral program (issue 14).
+/// Leaderboard, clans, bonus and referral program.
 public class SocialTests
 {
     private static readonly TimeSpan Wait = TimeSpan.FromSeconds(20);
