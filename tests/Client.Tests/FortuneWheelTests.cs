@@ -1,3 +1,4 @@
+using System.Numerics;
 using System.Text.RegularExpressions;
 using AngleSharp.Dom;
 using Bunit;
@@ -48,7 +49,7 @@ public class FortuneWheelTests
         var txs = app.Transactions();
         Assert.Equal(new[] { "approve(address,uint256)", "rollRandomWeapon()" }, txs.Select(t => (string) t["function"]));
         Assert.Equal(Marketplace, ((string) txs[0]["arguments"]!["Spender"])!.ToLowerInvariant());
-        Assert.Equal(ulong.MaxValue.ToString(), (string) txs[0]["arguments"]!["Amount"]);
+        Assert.Equal((BigInteger.Pow(2, 256) - 1).ToString(), (string) txs[0]["arguments"]!["Amount"]);
         Assert.Equal(Marketplace, ((string) txs[1]["to"])!.ToLowerInvariant());
     }
 

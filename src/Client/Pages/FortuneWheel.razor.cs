@@ -623,7 +623,7 @@ namespace Client.Pages
 
                 var approveFunction = new ApproveFunction
                 {
-                    Amount = new BigInteger(ulong.MaxValue),
+                    Amount = BigInteger.Pow(2, 256) - 1,
                     Spender = ServiceManager["CrimeMarketplace"] ?? string.Empty,
                     FromAddress = AppState.CurrentAccountAddress,
                     GasPrice = gasPriceApprove
