@@ -1,9 +1,9 @@
 using System.Globalization;
-using System.Numerics;
 using AngleSharp.Dom;
 using Bunit;
 using Microsoft.AspNetCore.Components;
 using Microsoft.Extensions.DependencyInjection;
+using Nethereum.ABI;
 using Xunit;
 
 namespace Client.Tests;
@@ -124,7 +124,7 @@ public class BalanceTests
         Assert.Equal("40000000000000000000", txs[0]["arguments"]!["Amount"]!.ToString());
         Assert.Equal("approve(address,uint256)", txs[1]["function"]);
         Assert.Equal("0xcc00000000000000000000000000000000000002", txs[1]["to"]);
-        Assert.Equal((BigInteger.Pow(2, 256) - 1).ToString(), txs[1]["arguments"]!["Amount"]!.ToString());
+        Assert.Equal(IntType.MAX_UINT256_VALUE.ToString(), txs[1]["arguments"]!["Amount"]!.ToString());
         Assert.Equal("stake(uint256)", txs[2]["function"]);
         Assert.Equal("50500000000000000000", txs[2]["arguments"]!["Amount"]!.ToString());
         Assert.Equal("unstakeWithFee(uint256)", txs[3]["function"]);

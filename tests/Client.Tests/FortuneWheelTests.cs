@@ -1,8 +1,8 @@
-using System.Numerics;
 using System.Text.RegularExpressions;
 using AngleSharp.Dom;
 using Bunit;
 using Domain.Models.Nft;
+using Nethereum.ABI;
 using Xunit;
 
 namespace Client.Tests;
@@ -49,7 +49,7 @@ public class FortuneWheelTests
         var txs = app.Transactions();
         Assert.Equal(new[] { "approve(address,uint256)", "rollRandomWeapon()" }, txs.Select(t => (string) t["function"]));
         Assert.Equal(Marketplace, ((string) txs[0]["arguments"]!["Spender"])!.ToLowerInvariant());
-        Assert.Equal((BigInteger.Pow(2, 256) - 1).ToString(), (string) txs[0]["arguments"]!["Amount"]);
+        Assert.Equal(IntType.MAX_UINT256_VALUE.ToString(), (string) txs[0]["arguments"]!["Amount"]);
         Assert.Equal(Marketplace, ((string) txs[1]["to"])!.ToLowerInvariant());
     }
 

@@ -27,6 +27,7 @@ using Microsoft.AspNetCore.Components.Web;
 using Microsoft.Extensions.Configuration;
 using Microsoft.Extensions.Logging;
 using Microsoft.JSInterop;
+using Nethereum.ABI;
 using Nethereum.Contracts;
 using Error = Client.Shared.Error;
 using Nethereum.Hex.HexTypes;
@@ -623,7 +624,7 @@ namespace Client.Pages
 
                 var approveFunction = new ApproveFunction
                 {
-                    Amount = BigInteger.Pow(2, 256) - 1,
+                    Amount = IntType.MAX_UINT256_VALUE,
                     Spender = ServiceManager["CrimeMarketplace"] ?? string.Empty,
                     FromAddress = AppState.CurrentAccountAddress,
                     GasPrice = gasPriceApprove

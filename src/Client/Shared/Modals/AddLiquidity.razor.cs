@@ -23,6 +23,7 @@ using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Rendering;
 using Microsoft.AspNetCore.Components.Web;
 using Microsoft.Extensions.Logging;
+using Nethereum.ABI;
 using Nethereum.Hex.HexTypes;
 using Nethereum.UI;
 using Nethereum.Web3;
@@ -422,7 +423,7 @@ namespace Client.Shared.Modals
                 {
                     FromAddress = AppState.CurrentAccountAddress,
                     Spender = router.ContractHandler.ContractAddress,
-                    Value = BigInteger.Pow(2, 256) - 1,
+                    Value = IntType.MAX_UINT256_VALUE,
                     GasPrice = gasPrice.Value
                 };
                 var anotherTokenERC20Token = new IERC20Service(_web3, AnotherTokenAddress);

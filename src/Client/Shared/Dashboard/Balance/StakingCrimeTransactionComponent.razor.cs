@@ -22,6 +22,7 @@ using Microsoft.AspNetCore.Components.Rendering;
 using Microsoft.AspNetCore.Components.Web;
 using Microsoft.Extensions.Configuration;
 using Microsoft.Extensions.Logging;
+using Nethereum.ABI;
 using Nethereum.Contracts;
 using Nethereum.Web3;
 using Timer = System.Timers.Timer;
@@ -671,7 +672,7 @@ namespace Client.Shared.Dashboard.Balance
                 Nethereum.Hex.HexTypes.HexBigInteger approveGasPrice = await _web3.Eth.GasPrice.SendRequestAsync();
                 ApproveFunction approveFunction = new()
                 {
-                    Amount = BigInteger.Pow(2, 256) - 1,
+                    Amount = IntType.MAX_UINT256_VALUE,
                     Spender = ServiceManager["CrimeGoldStaking"] ?? string.Empty,
                     FromAddress = AppState.CurrentAccountAddress,
                     GasPrice = approveGasPrice.Value
