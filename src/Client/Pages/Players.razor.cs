@@ -550,17 +550,6 @@ namespace Client.Pages
             return crimerPaginatedInfos.Take(PlayersOnPage).ToList();
         }
 
-        private async Task<List<CrimerPaginatedInfo>> GetPartCrimerInfoStoragesBySeasonNumber()
-        {
-            IEnumerable<CrimerInfoStorageGraphModel> userInfosDtos =
-                await SubgraphQueryService.GetPartCrimerInfoStoragesBySeasonNumber((int)AppState.RoundNumber, PlayersOnPage, 0);
-
-            if (userInfosFromDB == null || userInfosFromDB.Count == 0)
-                userInfosFromDB = await Http.GetAsync<List<UserInfo>>("contracts/users");
-
-            return await GetCrimerPaginatedInfo(userInfosDtos, userInfosFromDB);
-        }
-
         private async Task<List<CrimerPaginatedInfo>> GetCrimerInfoStorageBySeasonNumberAndAddress(List<UserInfo> crimersInfoInDB)
         {
             IEnumerable<CrimerInfoStorageGraphModel> userInfosDtos = await SubgraphQueryService.GetCrimerInfoStorageBySeasonNumberAndAddressList(
