@@ -212,6 +212,11 @@ public class BalanceTests
         var call = app.Wallet.Calls.Single(c => c.Identifier == "WalletService.addTokenToWallet");
         Assert.Equal("0xcc00000000000000000000000000000000000016", call.Args[0].ToString()!.ToLowerInvariant());
         Assert.Equal("CCA-USD LP", call.Args[1]);
+
+        // The CCASH/USDC pair cannot be read: the price comes through the router instead.
+        app.Configuration["PairTradingCrimeCashUSDC"] = "0xcc000000000000000000000000000000000000ff";
+        page = app.Open("/dashboard/balance/pool/1");
+        page.WaitForAssertion(() => Assert.Equal("2.5 USD", Value(page, "USDC")), Wait);
     }
 
     private static string Value(IRenderedComponent<App> page, string label) =>

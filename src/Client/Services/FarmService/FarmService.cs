@@ -234,7 +234,7 @@ public class FarmService
         }
         else
         {
-            UniswapV2Router02Service? router = null;
+            var router = new UniswapV2Router02Service(_web3, _serviceManager.SwapRouterAddress.Address);
             try
             {
                 // there throws exceptions if the pool was not created
