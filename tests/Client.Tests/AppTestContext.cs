@@ -24,6 +24,10 @@ public class AppTestContext : BunitContext
     public string HostUrl { get; }
     public TestWallet Wallet { get; }
     public IConfiguration Configuration { get; }
+    /// The JSON-RPC requests that the app sent to the chain.
+    public List<string> RpcRequests { get; } = new();
+    /// The method whose next request fails, as on a network or provider error.
+    public string FailingRpcMethod { get; set; }
 
     public AppTestContext(string account = Seed.Player)
     {
@@ -40,6 +44,7 @@ public class AppTestContext : BunitContext
         Services.AddLogging();
         Program.AddServices(Services, Configuration, new LoggingBuilder(Services));
         Services.AddSingleton<IJSRuntime>(Wallet);
+        Services.AddHttpClient("Rpc").AddHttpMessageHandler(() => new RpcRecorder(this));
 
         // The browser runs the app on one thread: the app's timer ticks there, as on the renderer's dispatcher here.
         Services.GetRequiredService<Services.AppState>().Timer.SynchronizingObject = new OnDispatcher(Renderer.Dispatcher);
@@ -66,6 +71,24 @@ public class AppTestContext : BunitContext
     public JArray Transactions() =>
         JArray.Parse(new HttpClient().GetStringAsync(HostUrl + "/rpc/transactions").GetAwaiter().GetResult());
 
+    /// The reads of the game and crimer storage contracts that one tick of the app's timer makes: the state bars and
+    /// the info modal read them on each tick. Counted between the next two ticks.
+    public int GameReadsPerTick()
+    {
+        var counts = new List<int>();
+        System.Timers.ElapsedEventHandler count = (_, _) =>
+        {
+            lock (RpcRequests)
+                counts.Add(RpcRequests.Count(r => r.Contains("eth_call") && (r.Contains("0xcc00000000000000000000000000000000000005")
+                    || r.Contains("0xcc0000000000000000000000000000000000000a"))));
+        };
+        var timer = Services.GetRequiredService<Services.AppState>().Timer;
+        timer.Elapsed += count;
+        SpinWait.SpinUntil(() => counts.Count >= 3, TimeSpan.FromSeconds(30));
+        timer.Elapsed -= count;
+        return counts[2] - counts[1];
+    }
+
     public JArray ApiRequests() =>
         JArray.Parse(new HttpClient().GetStringAsync(HostUrl + "/api-requests").GetAwaiter().GetResult());
 
@@ -85,6 +108,19 @@ public class AppTestContext : BunitContext
     {
         base.Dispose(disposing);
         _host.StopAsync().GetAwaiter().GetResult();
+    }
+
+    private class RpcRecorder(AppTestContext app) : DelegatingHandler
+    {
+        protected override async Task<HttpResponseMessage> SendAsync(HttpRequestMessage request, CancellationToken cancellationToken)
+        {
+            var body = await request.Content!.ReadAsStringAsync(cancellationToken);
+            lock (app.RpcRequests) app.RpcRequests.Add(body);
+            if (app.FailingRpcMethod == null || !body.Contains($"\"method\":\"{app.FailingRpcMethod}\"")) return await base.SendAsync(request, cancellationToken);
+            app.FailingRpcMethod = null;
+            return new HttpResponseMessage(System.Net.HttpStatusCode.OK)
+                { Content = new StringContent("{\"jsonrpc\":\"2.0\",\"id\":1,\"error\":{\"code\":-32000,\"message\":\"network error\"}}") };
+        }
     }
 
     private class OnDispatcher(Dispatcher dispatcher) : ISynchronizeInvoke

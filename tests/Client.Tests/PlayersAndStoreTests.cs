@@ -52,6 +52,13 @@ public class PlayersAndStoreTests
         var loot = page.FindAll("div.players-body")[1].QuerySelector("button.btn-warning")!;
         Assert.False(loot.HasAttribute("disabled"));
 
+        // The gas price cannot be read: the button is usable again for the next try.
+        app.FailingRpcMethod = "eth_gasPrice";
+        page.InvokeAsync(() => page.FindAll("div.players-body")[1].QuerySelector("button.btn-warning")!.Click()).GetAwaiter().GetResult();
+        page.WaitForAssertion(() => Assert.Null(app.FailingRpcMethod), Wait);
+        page.WaitForAssertion(() => Assert.False(page.FindAll("div.players-body")[1].QuerySelector("button.btn-warning")!.HasAttribute("disabled")), Wait);
+        Assert.Empty(app.Transactions());
+
         page.InvokeAsync(() => page.FindAll("div.players-body")[1].QuerySelector("button.btn-warning")!.Click());
 
         page.WaitForAssertion(() => Assert.Contains("You successfully looted 50 CCASH", page.Markup), Wait);

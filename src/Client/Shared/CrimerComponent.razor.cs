@@ -108,16 +108,16 @@ namespace Client.Shared
         private async Task Loot()
         {
             _isLootBtnDisabled = true;
-            var gasPrice = await Web3.Eth.GasPrice.SendRequestAsync();
-            
-            var stealCashFunction = new StealCashFunction2 {
-                Crimer = Item.Item1.CrimerContractAddress,
-                FromAddress = AppState.CurrentAccountAddress,
-                GasPrice = gasPrice.Value
-            };
-            
             try
             {
+                var gasPrice = await Web3.Eth.GasPrice.SendRequestAsync();
+
+                var stealCashFunction = new StealCashFunction2 {
+                    Crimer = Item.Item1.CrimerContractAddress,
+                    FromAddress = AppState.CurrentAccountAddress,
+                    GasPrice = gasPrice.Value
+                };
+
                 if (ServiceManager.CrimerInfoService != null)
                 {
                     var stealCash = 
