@@ -181,6 +181,12 @@ public class DashboardTests
         // a narrow screen: two rows a page
         app.Services.GetRequiredService<Services.AppState>().Dimension = new Models.BrowserDimension { Width = 600, Height = 800 };
 
+        // Bought assets by time: Knife (bought first), Pistol, then the other way round.
+        Click(page, ".sorting-buttons .btn", "Time");
+        page.WaitForAssertion(() => Assert.Equal(new[] { "Knife", "Pistol" }, AssetNames(page)), Wait);
+        Click(page, ".sorting-buttons .btn", "Time");
+        page.WaitForAssertion(() => Assert.Equal(new[] { "Pistol", "Knife" }, AssetNames(page)), Wait);
+
         Click(page, "button", "deposits & withdrawal");
         page.WaitForAssertion(() => Assert.Equal(new[] { "1,000", "300" }, Amounts(page)), Wait);
         Click(page, "button.sorting-time", "Amount");
@@ -198,6 +204,9 @@ public class DashboardTests
         page.WaitForAssertion(() => Assert.NotNull(found = app.Transactions().FirstOrDefault(t => t["function"]?.ToString() == function)), Wait);
         return found;
     }
+
+    private static string[] AssetNames(IRenderedComponent<App> page) =>
+        page.FindAll(".mobile-table").Select(t => t.QuerySelector(".mobile-table-text")!.TextContent.Trim()).ToArray();
 
     private static string[] Amounts(IRenderedComponent<App> page) =>
         page.FindAll(".mobile-table").Select(t => t.QuerySelectorAll(".mobile-table-text")[1].TextContent.Trim()).ToArray();

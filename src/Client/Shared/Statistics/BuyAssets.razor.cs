@@ -219,7 +219,7 @@ public class BuyAssets : StateDataChangeableBase
                         when orderByDirection == OrderByDirectionType.Ascending
                         => (await SubgraphQueryService.GetPartUserAssetsByUserAndSeasonNumber(
                             _statisticsService.SelectedAccount, (int)AppState.RoundNumber,
-                            (int)type, AssetOrderByType.Time, OrderByDirectionType.Descending,
+                            (int)type, AssetOrderByType.Time, OrderByDirectionType.Ascending,
                             first,
                             skipAmount)).ToList(),
 
@@ -227,7 +227,7 @@ public class BuyAssets : StateDataChangeableBase
                         when orderByDirection == OrderByDirectionType.Descending
                         => (await SubgraphQueryService.GetPartUserAssetsByUserAndSeasonNumber(
                             _statisticsService.SelectedAccount, (int)AppState.RoundNumber,
-                            (int)type, AssetOrderByType.Time, OrderByDirectionType.Ascending,
+                            (int)type, AssetOrderByType.Time, OrderByDirectionType.Descending,
                             first,
                             skipAmount)).ToList(),
 
