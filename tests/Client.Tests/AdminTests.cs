@@ -260,6 +260,19 @@ public class AdminTests
         Assert.Equal((CrimeCash, UsdToken), (((string)added["TokenA"]).ToLower(), ((string)added["TokenB"]).ToLower()));
         // 100 CCASH at the pair's 1 000 000 CCASH : 2 000 USDC.
         Assert.Equal(("10000", "200000"), ((string)added["AmountADesired"], (string)added["AmountBDesired"]));
+
+        // With WBNB too, each amount may come out 2% short at the most: 100 CCASH and 0.0004 WBNB.
+        page.WaitForAssertion(() => Assert.Contains("Pair LP token address", page.Markup), Wait);
+        Click(page, "button.blazored-modal-close");
+        Settle(page);
+        page.Find(Panel + "#isWbnb").Change(true);
+        Click(page, Panel + "button.btn-warning");
+        page.WaitForAssertion(() => Assert.Contains("create lp token", page.Markup), Wait);
+        Input(page, "input[placeholder='CrimeCash amount']", "100");
+        Click(page, ".blazored-modal-content button.btn-profile");
+        page.WaitForAssertion(() => Assert.Single(Sent(app, "addLiquidityETH")), Wait);
+        added = Sent(app, "addLiquidityETH")[0]["arguments"];
+        Assert.Equal(("9800", "392000000000000"), ((string)added["AmountTokenMin"], (string)added["AmountETHMin"]));
     }
 
     [Fact]

@@ -392,15 +392,16 @@ namespace Client.Shared.Modals
                 await ModalInstance.CancelAsync();
                 return;
             }
+            var slippage = 2;
             if (IsWbnb)
             {
                 var addLiquidityETHRequest = new AddLiquidityETHFunction
                 {
                     FromAddress = AppState.CurrentAccountAddress,
                     Token = TokenFromAddress,
-                    AmountTokenMin = 0,
+                    AmountTokenMin = amountADesired - (amountADesired / 100 * slippage),
                     AmountTokenDesired = TokenFromAmount.ToBigInteger(TokenFromPrecision),
-                    AmountETHMin = 0,
+                    AmountETHMin = amountBDesired - (amountBDesired / 100 * slippage),
                     To = AppState.CurrentAccountAddress,
                     Deadline = DateTimeOffset.Now.ToUnixTimeMilliseconds() + (long)TimeSpan.FromDays(1000).Ticks,
                     AmountToSend = TokenToAmount.ToBigInteger(AnotherTokenPrecision),
@@ -445,7 +446,6 @@ namespace Client.Shared.Modals
                     return;
                 }
 
-                var slippage = 2;
                 var addLiquidityRequest = new AddLiquidityFunction
                 {
                     FromAddress = AppState.CurrentAccountAddress,
