@@ -40,6 +40,16 @@ public class NavModalsTests
         page.Find(".info-modal-button").Click();
         page.WaitForAssertion(() => Assert.Empty(page.FindAll(".info-modal-wrapper")), Wait);
         Assert.Equal("appScroll.Enable", app.Wallet.Calls.Last(c => c.Identifier.StartsWith("appScroll")).Identifier);
+
+        // Closed, the modal reads no more: opened and closed twice again, a tick reads as much as before.
+        var readsPerTick = app.GameReadsPerTick();
+        for (var i = 0; i < 2; i++)
+        {
+            page.Find("ul.no-see li.nav-info a").Click();
+            page.WaitForAssertion(() => page.Find(".info-modal-button").Click(), Wait);
+            page.WaitForAssertion(() => Assert.Empty(page.FindAll(".info-modal-wrapper")), Wait);
+        }
+        Assert.Equal(readsPerTick, app.GameReadsPerTick());
     }
 
     [Fact]

@@ -244,10 +244,7 @@ public class InfoModal : StateDataChangeableBase
 		};
 		
 
-		AppState.Timer.Elapsed += async (_, _) =>
-		{
-		    await OnTimerTick();
-		};
+		AppState.Timer.Elapsed += OnAppTimerElapsed;
 		
 		var currentDate = DateTimeOffset.UtcNow;
 		var tomorrow = currentDate.AddDays(1);
@@ -330,6 +327,16 @@ public class InfoModal : StateDataChangeableBase
 		    Logger.LogError(e.Message);
 	    }
     }
+
+	private async void OnAppTimerElapsed(object? sender, ElapsedEventArgs e) => await OnTimerTick();
+
+	protected override void Dispose(bool disposing)
+	{
+		AppState.Timer.Elapsed -= OnAppTimerElapsed;
+		_timer?.Dispose();
+		_newRoundInTimer?.Dispose();
+		base.Dispose(disposing);
+	}
 
 	private async Task OnTimerTick()
 	{
