@@ -111,6 +111,18 @@ public class ChromeTests
         Assert.Contains("text-red", bar.QuerySelector(".user-state-bar-item .text-numbers")!.ClassName);
         Assert.Equal(new[] { "00:00:00", "20 %", "270", "1000", "$ 5 K", "$ 1.2 K" },
             bar.QuerySelectorAll(".user-state-bar-item .text-numbers, .middle-state-bar .text-numbers").Select(s => s.TextContent.Trim()));
+
+        // Left for the landing page and back twice: the bars left behind read no more.
+        var readsPerTick = app.GameReadsPerTick();
+        var navigation = app.Services.GetRequiredService<NavigationManager>();
+        for (var i = 0; i < 2; i++)
+        {
+            page.InvokeAsync(() => navigation.NavigateTo("/home")).GetAwaiter().GetResult();
+            page.WaitForAssertion(() => Assert.Empty(page.FindAll(".middle-state-bar")), Wait);
+            page.InvokeAsync(() => navigation.NavigateTo("/")).GetAwaiter().GetResult();
+            page.WaitForAssertion(() => Assert.Contains("$ 5 K", page.Find(".middle-state-bar").TextContent), Wait);
+        }
+        Assert.Equal(readsPerTick, app.GameReadsPerTick());
     }
 
     [Fact]

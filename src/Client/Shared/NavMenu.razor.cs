@@ -252,7 +252,7 @@ namespace Client.Shared
 
             NavigationManager.LocationChanged += LocationChanged;
 
-            AppState.Timer.Elapsed += async (s, e) => { await OnTimerTick(s, e); };
+            AppState.Timer.Elapsed += OnAppTimerElapsed;
         }
 
         protected override Task OnAppStateChange(object sender, AppState newAccount)
@@ -271,6 +271,8 @@ namespace Client.Shared
             _collapseNavMenu = false;
             StateHasChanged();
         }
+
+        private async void OnAppTimerElapsed(object s, ElapsedEventArgs e) => await OnTimerTick(s, e);
 
         private async Task OnTimerTick(object sender, ElapsedEventArgs e)
         {
@@ -313,9 +315,11 @@ namespace Client.Shared
             }
         }
 
-        void IDisposable.Dispose()
+        protected override void Dispose(bool disposing)
         {
             NavigationManager.LocationChanged -= LocationChanged;
+            AppState.Timer.Elapsed -= OnAppTimerElapsed;
+            base.Dispose(disposing);
         }
     }
 }

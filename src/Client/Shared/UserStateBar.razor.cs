@@ -209,9 +209,18 @@ public class UserStateBar : StateDataChangeableBase
             StateHasChanged();
         };
 
-        AppState.Timer.Elapsed += async (object s, ElapsedEventArgs e) => await OnTimerTick(s, e);
+        AppState.Timer.Elapsed += OnAppTimerElapsed;
 
         ShowPopUpProtection();
+    }
+
+    private async void OnAppTimerElapsed(object s, ElapsedEventArgs e) => await OnTimerTick(s, e);
+
+    protected override void Dispose(bool disposing)
+    {
+        AppState.Timer.Elapsed -= OnAppTimerElapsed;
+        _timer?.Dispose();
+        base.Dispose(disposing);
     }
 
     private async Task OnTimerTick(object sender, ElapsedEventArgs e)
