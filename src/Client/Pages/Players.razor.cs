@@ -544,10 +544,10 @@ namespace Client.Pages
 
                 crimerPaginatedInfos.AddRange(paginatedInfos);
 
-                skipAmount += PlayersOnPage;
-            } while (crimerPaginatedInfos.Count != PlayersOnPage && crimerPaginatedInfos.Count < PlayersOnPage);
+                skipAmount += first;
+            } while (crimerPaginatedInfos.Count != first && crimerPaginatedInfos.Count < first);
 
-            return crimerPaginatedInfos.Take(PlayersOnPage).ToList();
+            return crimerPaginatedInfos.Take(first).ToList();
         }
 
         private async Task<List<CrimerPaginatedInfo>> GetCrimerInfoStorageBySeasonNumberAndAddress(List<UserInfo> crimersInfoInDB)
@@ -676,7 +676,8 @@ namespace Client.Pages
                 return;
             }
 
-            _userInfos = await LoadUpCrimerInfoStoragesBySeasonNumber(PlayersOnPage, PlayersOnPage * (newPage - 1), _orderByFilter.OrderByDirectionType, _orderByFilter.crimerInfoStorageOrderByType);
+            _userInfos = (await LoadUpCrimerInfoStoragesBySeasonNumber(PlayersOnPage * newPage, 0, _orderByFilter.OrderByDirectionType, _orderByFilter.crimerInfoStorageOrderByType))
+                .Skip(PlayersOnPage * (newPage - 1)).ToList();
             StateHasChanged();
         }
 
