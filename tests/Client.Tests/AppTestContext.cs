@@ -72,21 +72,22 @@ public class AppTestContext : BunitContext
         JArray.Parse(new HttpClient().GetStringAsync(HostUrl + "/rpc/transactions").GetAwaiter().GetResult());
 
     /// The reads of the game and crimer storage contracts that one tick of the app's timer makes: the state bars and
-    /// the info modal read them on each tick. Counted between the next two ticks.
+    /// the info modal read them on each tick. Counted between the next two ticks, half a period after each, when the
+    /// reads of the tick have been sent.
     public int GameReadsPerTick()
     {
         var counts = new List<int>();
-        System.Timers.ElapsedEventHandler count = (_, _) =>
+        System.Timers.ElapsedEventHandler count = (_, _) => Task.Delay(2500).ContinueWith(_ =>
         {
             lock (RpcRequests)
                 counts.Add(RpcRequests.Count(r => r.Contains("eth_call") && (r.Contains("0xcc00000000000000000000000000000000000005")
                     || r.Contains("0xcc0000000000000000000000000000000000000a"))));
-        };
+        });
         var timer = Services.GetRequiredService<Services.AppState>().Timer;
         timer.Elapsed += count;
         SpinWait.SpinUntil(() => counts.Count >= 3, TimeSpan.FromSeconds(30));
         timer.Elapsed -= count;
-        return counts[2] - counts[1];
+        lock (RpcRequests) return counts[2] - counts[1];
     }
 
     public JArray ApiRequests() =>

@@ -175,11 +175,11 @@ public class DashboardTests
     [Fact]
     public void StatisticsSortsAndPagesThroughTheSubgraph()
     {
+        // a narrow screen: two rows a page
         using var app = new AppTestContext();
+        app.Wallet.Width = 600;
         var page = app.Open("/dashboard/statistics");
         page.WaitForAssertion(() => Assert.Contains("Pistol", page.Markup), Wait);
-        // a narrow screen: two rows a page
-        app.Services.GetRequiredService<Services.AppState>().Dimension = new Models.BrowserDimension { Width = 600, Height = 800 };
 
         // Bought assets by time: Knife (bought first), Pistol, then the other way round.
         Click(page, ".sorting-buttons .btn", "Time");

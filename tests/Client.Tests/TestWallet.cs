@@ -12,6 +12,7 @@ public class TestWallet : IJSInProcessRuntime
     private readonly HttpClient _rpc;
     public string Account { get; set; }
     public int ChainId { get; set; }
+    public int Width { get; set; } = 1280;
     public Dictionary<string, string> LocalStorage { get; } = new();
     public Dictionary<string, string> SessionStorage { get; } = new();
     public List<(string Identifier, object[] Args)> Calls { get; } = new();
@@ -36,7 +37,7 @@ public class TestWallet : IJSInProcessRuntime
             "NethereumMetamaskInterop.Sign" => JObject.Parse(Rpc(JsonConvert.SerializeObject(new
                 { jsonrpc = "2.0", id = 1, method = "personal_sign", @params = new[] { args[0], Account } })))["result"]!.ToString(),
             "NethereumMetamaskInterop.SwitchChain" => SwitchChain((int) args[0]),
-            "dimensions.getDimensions" => new Models.BrowserDimension { Width = 1280, Height = 800 },
+            "dimensions.getDimensions" => new Models.BrowserDimension { Width = Width, Height = 800 },
             "localStorage.getItem" => LocalStorage.GetValueOrDefault((string) args[0]),
             "localStorage.setItem" => Set(LocalStorage, args),
             "localStorage.removeItem" => LocalStorage.Remove((string) args[0]),
